@@ -1,0 +1,7 @@
+namespace IxvaLia.Droid.Helpers
+{
+    public interface IOnAddToFavoritesListener
+    {
+        void OnAddToFavoritesClick(int position);
+    }
+}

@@ -1,0 +1,8 @@
+namespace IxvaLia.Droid.Helpers
+{
+    public interface IOnRecyclerMoveItem
+    {
+        void OnItemSelected();
+        void OnItemClear();
+    }
+}

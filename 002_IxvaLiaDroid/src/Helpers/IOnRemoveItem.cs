@@ -1,0 +1,7 @@
+namespace IxvaLia.Droid.Helpers
+{
+    public interface IOnRemoveItem
+    {
+        void OnItemRemoved(int position);
+    }
+}

@@ -1,0 +1,38 @@
+using System;
+using AndroidX.RecyclerView.Widget;
+using LinearLayoutManager = AndroidX.RecyclerView.Widget.LinearLayoutManager;
+
+namespace IxvaLia.Droid.Helpers
+{
+
+    /// <summary>
+    /// Raises LoadMore on every scroll while the last item is visible, so handlers must ignore
+    /// repeats while loading. Example: 20 items, first visible 15, 5 children gives 20 &gt;= 20.
+    /// </summary>
+    public class IRecyclerInfiniteScrollListener : RecyclerView.OnScrollListener
+    {
+        public delegate void LoadMoreEventHandler(object sender, EventArgs e);
+        public event LoadMoreEventHandler LoadMore;
+
+        private LinearLayoutManager layoutManager;
+
+        public IRecyclerInfiniteScrollListener(LinearLayoutManager layoutManager)
+        {
+            this.layoutManager = layoutManager;
+        }
+
+        public override void OnScrolled(RecyclerView recyclerView, int dx, int dy)
+        {
+            base.OnScrolled(recyclerView, dx, dy);
+            var visibleItemCount = recyclerView.ChildCount;
+            var totalItemCount = recyclerView.GetAdapter().ItemCount;
+            var p = layoutManager.FindFirstVisibleItemPosition();
+
+            if ((visibleItemCount + p) >= totalItemCount)
+            {
+                LoadMore?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace IxvaLia.Droid.Helpers
+{
+    public interface IUnderlayingButtonListener
+    {
+        void OnClick(int position);
+    }
+}

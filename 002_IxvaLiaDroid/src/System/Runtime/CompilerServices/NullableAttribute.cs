@@ -1,0 +1,30 @@
+using System;
+
+namespace System.Runtime.CompilerServices
+{
+    [AttributeUsage(
+        AttributeTargets.Class |
+        AttributeTargets.Event |
+        AttributeTargets.Field |
+        AttributeTargets.GenericParameter |
+        AttributeTargets.Parameter |
+        AttributeTargets.Property |
+        AttributeTargets.ReturnValue,
+        AllowMultiple = false,
+        Inherited = false)]
+    internal sealed class NullableAttribute
+        : Attribute
+    {
+        public readonly byte[] NullableFlags;
+
+        public NullableAttribute(byte value)
+        {
+            NullableFlags = new byte[] { value };
+        }
+
+        public NullableAttribute(byte[] value)
+        {
+            NullableFlags = value;
+        }
+    }
+}
