@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using NorraZo.Core.Extensions;
 using NorraZo.Core.Interfaces.Models;
 using NorraZo.Core.Interfaces.Services;
@@ -39,6 +40,16 @@ namespace NorraZo.Core.Services
         public void ShowAlert(ICoreAlert alert)
         {
             extension.ShowAlert(alert);
+        }
+
+        /// <summary>
+        /// Completes with true once the user confirms.
+        /// </summary>
+        public Task<bool> ShowAlertAsync(string message, string confirmTitle)
+        {
+            var tcs = new TaskCompletionSource<bool>();
+            extension.ShowConfirmationAlert(message, confirmTitle, () => tcs.TrySetResult(true));
+            return tcs.Task;
         }
 
         public void ShowException(Exception ex)

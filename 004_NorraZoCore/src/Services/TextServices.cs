@@ -288,7 +288,7 @@ namespace NorraZo.Core.Services
         /// with "(" get their range trimmed so that the bracket is left out of the range. An empty
         /// search value throws.
         /// </summary>
-        public static Dictionary<int, int> AllIndexesOf(string str, int startIndex, params string[] values)
+        public static Dictionary<int, int> AllIndexesOf(this string str, int startIndex, params string[] values)
         {
             var indexes = new Dictionary<int, int>();
             foreach (string value in values)

@@ -3,7 +3,7 @@ using System.IO;
 using System.Net;
 using System.Net.Http;
 
-namespace IxvaLia.Core.Services
+namespace NorraZo.Core.Extensions
 {
     public static class ExceptionsService
     {

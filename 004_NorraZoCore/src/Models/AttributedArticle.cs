@@ -1,6 +1,7 @@
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
-namespace IxvaLia.Core.Models
+namespace NorraZo.Core.Models
 {
     public class AttributedArticle
     {
@@ -8,6 +9,7 @@ namespace IxvaLia.Core.Models
 
         public string Text { get; set; }
         public ObservableCollection<AttributedPart> Attributes { get; set; }
+        public Dictionary<string, int> OriginPositions { get; set; }
     }
 
     public class AttributedPart
