@@ -33,7 +33,7 @@ namespace IxvaLia.Tests
                 new ExtendedWord { Id = 1, DevaWord = "अग्नि", Origin = "Apte", Translation = "fire, sacrificial fire" },
                 new ExtendedWord { Id = 2, DevaWord = "अग्नि", Origin = "spokensanskrit", Translation = "fire" },
             };
-            var article = DictionaryArticlesService.GetAttributedTranslations(words, "fire", false, SanskritScript.Devanagari);
+            var article = DictionaryArticlesService.GetAttributedTranslations(words, "fire", false, NorraZo.Core.SanskritScript.Devanagari);
 
             Assert.Contains("Apte", article.Text);
             Assert.Contains("Spoken Sanskrit", article.Text);

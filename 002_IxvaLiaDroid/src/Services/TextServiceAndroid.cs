@@ -13,13 +13,6 @@ namespace IxvaLia.Droid.Services
 {
     public static class TextServiceAndroid
     {
-        public static char[] devaChars = { 'अ', 'आ', 'इ', 'ई', 'उ', 'ऊ', 'ए', 'ऐ', 'ओ', 'औ', 'ऋ', 'ॠ', 'ऌ', 'ॡ', 'क', 'ख', 'ग', 'घ', 'ङ', 'च', 'छ', 'ज', 'झ', 'ञ', 'ट', 'ठ', 'ड', 'ढ', 'ण', 'त', 'थ', 'द', 'ध', 'न', 'प', 'फ', 'ब', 'भ', 'म', 'य', 'र', 'ल', 'व', 'श', 'ष', 'स', 'ह' };
-
-        public static char[] devaVowels = { 'अ', 'आ', 'इ', 'ई', 'उ', 'ऊ', 'ए', 'ऐ', 'ओ', 'औ', 'ऋ', 'ॠ', 'ऌ', 'ॡ' };
-
-        public static char[] devaDiacritics = { '्', 'ा', 'ि', 'ी', 'ु', 'ू', 'े', 'ै', 'ो', 'ौ', 'ृ', 'ॄ', 'ॢ', 'ॣ' };
-
-
         internal static SpannableStringBuilder GetColoredBaseForm(string form, bool baseWordFirst)
         {
             // Replaces "ǹ" with one "n", so indexes in this copy match the original form one for
@@ -312,10 +305,10 @@ namespace IxvaLia.Droid.Services
                 foreach (var indexLengthPair in indexes)
                 {
                     var curIndexEnd = indexLengthPair.Value;
-                    var diacritics = new char[devaDiacritics.Length + 2];
+                    var diacritics = new char[Core.Services.TextService.devaDiacritics.Length + 2];
                     diacritics[0] = 'ः';
                     diacritics[1] = 'ं';
-                    devaDiacritics.CopyTo(diacritics, 2);
+                    Core.Services.TextService.devaDiacritics.CopyTo(diacritics, 2);
                     // Extends the highlight over following visarga, anusvara, virama and vowel
                     // signs, so a search for a bare consonant also covers the signs attached to
                     // it. The bound check stops at the end of the text.

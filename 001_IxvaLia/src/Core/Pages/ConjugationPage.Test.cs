@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using IxvaLia.Core.Models;
 using IxvaLia.Core.Services;
 using NorraZo.Core.Services;
+using PreferableScript = IxvaLia.SanskritScript;
 
 namespace IxvaLia.Core.Pages
 {

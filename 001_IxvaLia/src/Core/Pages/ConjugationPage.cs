@@ -6,6 +6,9 @@ using System.Threading.Tasks;
 using IxvaLia.Core.Models;
 using IxvaLia.Core.Services;
 using NorraZo.Core.Services;
+using MessageService = IxvaLia.Core.Services.MessageService;
+using PreferableScript = IxvaLia.SanskritScript;
+using GrammarScript = IxvaLia.SanskritScript;
 
 namespace IxvaLia.Core.Pages
 {

@@ -6,6 +6,7 @@ using IxvaLia.Core.Models;
 using IxvaLia.Core.Services;
 using System.Linq;
 using NorraZo.Core.Services;
+using MessageService = IxvaLia.Core.Services.MessageService;
 
 namespace IxvaLia.Core.Pages
 {

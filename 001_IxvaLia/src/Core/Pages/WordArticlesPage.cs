@@ -11,6 +11,7 @@ using IxvaLia.Core.Services;
 using IxvaLia.LocalDB.Services;
 using NorraZo.Core.Models;
 using NorraZo.Core.Services;
+using MessageService = IxvaLia.Core.Services.MessageService;
 
 namespace IxvaLia.Core.Pages
 {

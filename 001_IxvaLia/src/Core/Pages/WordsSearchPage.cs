@@ -203,7 +203,7 @@ namespace IxvaLia.Core.Pages
                 return;
             }
 
-            int volume = (direction == TranslationDirection.Default) ? pageHighVolume : pageLowVolume;
+            int volume = (direction == TranslationDirection.DevaEng) ? pageHighVolume : pageLowVolume;
             // Load-more derives the page from the number of items already loaded, for example 60
             // items at 30 per page gives page 2.
             int page = extraRange ? GetWordsPage(volume) : 0;
@@ -269,7 +269,7 @@ namespace IxvaLia.Core.Pages
 
             WordsLoadStatus = null;
 
-            if (direction == TranslationDirection.Default)
+            if (direction == TranslationDirection.DevaEng)
             {
                 if (mode == SearchMode.Strict || mode == SearchMode.NonStrict)
                 {
@@ -309,7 +309,7 @@ namespace IxvaLia.Core.Pages
             {
                 WordsSet = new WordsSet { WordsList = new ObservableCollection<WordPreview>() };
             }
-            int volume = (direction == TranslationDirection.Default) ? pageHighVolume : pageLowVolume;
+            int volume = (direction == TranslationDirection.DevaEng) ? pageHighVolume : pageLowVolume;
             int page = extraRange ? GetWordsPage(volume) : 0;
 
             bool reverse = direction == TranslationDirection.EngDeva;
@@ -375,7 +375,7 @@ namespace IxvaLia.Core.Pages
                     // Responses for a request, mode or direction that is no longer current are
                     // dropped, so slow replies never overwrite newer results.
                     if (resp.Data.Request.Equals(SearchRequest) && mode == SelectedMode
-                        && SelectedDirection == TranslationDirection.Default)
+                        && SelectedDirection == TranslationDirection.DevaEng)
                     {
                         if (resp.Error != null)
                         {
@@ -495,7 +495,7 @@ namespace IxvaLia.Core.Pages
 
                     var resp = await service.GetGrammar(request, activeToken.Token);
                     if (resp.Data.Request.Equals(SearchRequest) && SelectedMode == SearchMode.BaseForms
-                        && SelectedDirection == TranslationDirection.Default)
+                        && SelectedDirection == TranslationDirection.DevaEng)
                     {
                         if (resp.Error != null)
                         {

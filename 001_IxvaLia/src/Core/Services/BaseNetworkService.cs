@@ -1,9 +1,6 @@
 using System;
-using IxvaLia.Core.Interfaces.Services;
-using IxvaLia.Core.Models.Constants;
 using Plugin.Connectivity;
 using Plugin.Connectivity.Abstractions;
-using IxvaLia.Core.Job;
 using NorraZo.Core.Interfaces.Services;
 using NorraZo.Core.Services;
 

@@ -136,9 +136,9 @@ namespace IxvaLia.Core.Services
             {
                 switch (VersionManager.VersionType)
                 {
-                    case SanVersionType.SANSKRIT_ENGLISH:
+                    case SanVersionType.Standart:
                         return "IxvaLia";
-                    case SanVersionType.IOS:
+                    case SanVersionType.iOS:
                         return "IxvaLia iOS";
                     case SanVersionType.PRO:
                         return "IxvaLia PRO";

@@ -142,7 +142,7 @@ namespace IxvaLia.Core.Services
         static string GetSearchMode()
         {
             string searchMode = "";
-            if (VersionManager.VersionType == VersionType.Common)
+            if (VersionManager.VersionType == SanVersionType.Standart)
             {
                 switch (Settings.SearchMode)
                 {

@@ -9,7 +9,9 @@ namespace IxvaLia.Core.Services
 		/// <summary>
 		/// Base address used by the inherited request methods.
 		/// </summary>
-		protected override string API { get { return "http://203.0.113.10:8593/"; } }
+		protected override string API { get { return System.Environment.GetEnvironmentVariable("IXVALIA_API") ?? "http://203.0.113.10:8593/"; } }
+
+		protected override string baseUrl { get { return API; } }
 
 		/// <summary>
 		/// Resolves and names a new logger each time this property is read.

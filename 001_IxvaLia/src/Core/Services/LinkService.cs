@@ -40,7 +40,7 @@ namespace IxvaLia.Core.Services
         public static string GetConjugationTitle(string word, int group, SanConjugationTypeLatin conjugation)
         {
             var result = $"Conjugation of word {word} in cl.{group}";
-            if (conjugation != SanConjugationTypeLatin.Any) { result += $" in {conjugation}"; }
+            if (conjugation != SanConjugationTypeLatin.Normal) { result += $" in {conjugation}"; }
             return result;
         }
 

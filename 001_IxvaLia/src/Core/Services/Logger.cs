@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using NLog;
 using NorraZo.Core.Interfaces.Services;
+using ILogger = NorraZo.Core.Interfaces.Services.ILogger;
 
 namespace IxvaLia.Core.Services
 {

@@ -3,6 +3,8 @@ using IxvaLia.Core.Interfaces;
 using IxvaLia.Core.Pages;
 using NorraZo.Core.Interfaces.Services;
 using NorraZo.Core.Services;
+using NorraZo.Core.Extensions;
+using IMessageExtension = IxvaLia.Core.Interfaces.IMessageExtension;
 
 namespace IxvaLia.Core.Services
 {

@@ -3,7 +3,6 @@ using Newtonsoft.Json;
 using Plugin.Connectivity;
 using IxvaLia.Core.Models;
 using NorraZo.Core;
-using NorraZo.Core.Abstraction;
 using NorraZo.Core.Interfaces.Services;
 using NorraZo.Core.Models;
 using NorraZo.Core.Services;

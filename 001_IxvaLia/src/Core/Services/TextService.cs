@@ -1,0 +1,280 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Text.RegularExpressions;
+using IxvaLia.Core.Models;
+using NorraZo.Core.Services;
+using AttributedArticle = NorraZo.Core.Models.AttributedArticle;
+using ExtendedWord = NorraZo.Core.Models.ExtendedWord;
+
+namespace IxvaLia.Core.Services
+{
+    /// <summary>
+    /// Text rules of the pages: grammar names (the Devanagari and Latin enums pair by value), forms
+    /// as shown, origin forms, and articles through NorraZo's TextServices and DictionaryArticlesService.
+    /// </summary>
+    public static class TextService
+    {
+        public static char[] devaChars = { 'अ', 'आ', 'इ', 'ई', 'उ', 'ऊ', 'ए', 'ऐ', 'ओ', 'औ', 'ऋ', 'ॠ', 'ऌ', 'ॡ', 'क', 'ख', 'ग', 'घ', 'ङ', 'च', 'छ', 'ज', 'झ', 'ञ', 'ट', 'ठ', 'ड', 'ढ', 'ण', 'त', 'थ', 'द', 'ध', 'न', 'प', 'फ', 'ब', 'भ', 'म', 'य', 'र', 'ल', 'व', 'श', 'ष', 'स', 'ह' };
+
+        public static char[] devaVowels = { 'अ', 'आ', 'इ', 'ई', 'उ', 'ऊ', 'ए', 'ऐ', 'ओ', 'औ', 'ऋ', 'ॠ', 'ऌ', 'ॡ' };
+
+        public static char[] devaDiacritics = { '्', 'ा', 'ि', 'ी', 'ु', 'ू', 'े', 'ै', 'ो', 'ौ', 'ृ', 'ॄ', 'ॢ', 'ॣ' };
+
+        /// <summary>The tense keys of the conjugation tables, SanTense names.</summary>
+        public static readonly List<string> SanTenses = Enum.GetNames(typeof(SanTense)).ToList();
+
+        // क्त्वा and ल्यप् are both absolutives, so SanVerbIndeclinable does not pair by value here.
+        static readonly SanVerbIndeclinableLatin[] indeclinablesLatin =
+            { SanVerbIndeclinableLatin.Infinitive, SanVerbIndeclinableLatin.Absolutive, SanVerbIndeclinableLatin.Absolutive, SanVerbIndeclinableLatin.Periphrastic_Perfect };
+
+        static readonly Dictionary<string, string> tooltips = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        {
+            ["AV."] = "Atharvaveda", ["A.V."] = "Atharvaveda", ["АВ."] = "Atharvaveda", ["Ācāranirṇ."] = "Ācāranirṇaya",
+            ["Ait."] = "Aitareya", ["AitĀr."] = "Aitareya-āraṇyaka", ["AitBr."] = "Aitareya-brāhmaṇa", ["AitUp."] = "Aitareya-upaniṣad",
+            ["Āpast."] = "Āpastamba", ["Āp."] = "Āpastamba", ["Āpast.Śr."] = "Āpastamba-śrauta-sūtra", ["ĀpŚr."] = "Āpastamba-śrauta-sūtra",
+            ["ĀpGṛ."] = "Āpastamba-gṛhya-sūtra", ["ĀŚvŚr."] = "Āśvalāyana-śrauta-sūtra", ["Ār."] = "Āraṇyaka", ["Bg."] = "Bhagavad-gītā",
+            ["Bhāg."] = "Bhāgavata-purāṇa", ["BhP."] = "Bhāgavata-purāṇa", ["Bhartṛ."] = "Bhartṛhari", ["BṛĀrUp."] = "Bṛhad-āraṇyaka-upaniṣad",
+            ["C."] = "Classical Sanskrit", ["К."] = "Classical Sanskrit", ["V."] = "Vedic", ["В."] = "Vedic", ["Ved."] = "Vedic",
+            ["Cat."] = "Catalogus catalogorum", ["Caus."] = "Causative", ["cs."] = "Causative", ["Cāṇ."] = "Cāṇakya", ["Chāṇ."] = "Cāṇakya",
+            ["Ch. Up."] = "Chāndogya-upaniṣad", ["ChUp."] = "Chāndogya-upaniṣad", ["Comp."] = "Compound", ["InCompound"] = "In a compound",
+            ["Daśar."] = "Daśarūpa", ["Desid."] = "Desiderative", ["des."] = "Desiderative", ["dés."] = "Desiderative", ["Hariv."] = "Harivaṃśa",
+            ["Hit."] = "Hitopadeśa", ["Intens."] = "Intensive", ["intv."] = "Intensive", ["int."] = "Intensive", ["KāśīKh."] = "Kāśī-khaṇḍa",
+            ["KaśīKh."] = "Kāśī-khaṇḍa", ["Kathās."] = "Kathāsaritsāgara", ["Kauś."] = "Kauśika-sūtra", ["Kir."] = "Kirātārjunīya",
+            ["Ku."] = "Kumārasambhava", ["KūrmaP."] = "Kūrma-purāṇa", ["L."] = "Lexicographers", ["Malli."] = "Mallinātha",
+            ["MBh."] = "Mahābhārata", ["MhBh."] = "Mahābhārata", ["Mb."] = "Mahābhārata", ["Megh."] = "Meghadūta", ["Mn."] = "Manusmṛti",
+            ["Mudr."] = "Mudrārākṣasa", ["Muṇd."] = "Muṇḍaka-upaniṣad", ["MuṇdUp."] = "Muṇḍaka-upaniṣad", ["N."] = "Name", ["n."] = "Name",
+            ["Naigh."] = "Naighaṇṭuka", ["Pāṇ."] = "Pāṇini", ["Pañc."] = "Pañcatantra", ["Pañch."] = "Pañcatantra", ["Pañcat."] = "Pañcatantra",
+            ["Pass."] = "Passive", ["ps."] = "Passive", ["Pat."] = "Patañjali", ["Pur."] = "Purāṇa", ["Rāj."] = "Rājataraṅgiṇī",
+            ["Rājat."] = "Rājataraṅgiṇī", ["R."] = "Rāmāyaṇa", ["Rām."] = "Rāmāyaṇa", ["RV."] = "Ṛgveda", ["Śāk."] = "Śakuntalā", ["Śak."] = "Śakuntalā",
+            ["Ṣaḍv.Br."] = "Ṣaḍviṃśa-brāhmaṇa", ["ShaḍvBr."] = "Ṣaḍviṃśa-brāhmaṇa", ["ŚāṅkhBr."] = "Śāṅkhāyana-brāhmaṇa",
+            ["ŚāṅkhGṛ."] = "Śāṅkhāyana-gṛhya-sūtra", ["ŚāṅkhGr."] = "Śāṅkhāyana-gṛhya-sūtra", ["ŚāṅkhŚr."] = "Śāṅkhāyana-śrauta-sūtra",
+            ["ŚBr."] = "Śatapatha-brāhmaṇa", ["Sūryas."] = "Sūrya-siddhānta", ["ŚvetUp."] = "Śvetāśvatara-upaniṣad", ["TS."] = "Taittirīya-saṃhitā",
+            ["v.l."] = "varia lectio, a various reading", ["VarBṛS."] = "Varāhamihira's Bṛhat-saṃhitā", ["Yājñ."] = "Yājñavalkya",
+            ["Vikr."] = "Vikramorvaśī", ["VP."] = "Viṣṇu-purāṇa", ["V.P."] = "Viṣṇu-purāṇa", ["VS."] = "Vājasaneyi-saṃhitā", ["W."] = "Wilson",
+            ["E."] = "Etymology", ["ifc."] = "At the end of a compound", ["iic."] = "At the beginning of a compound", ["moy."] = "Middle voice",
+            ["act."] = "Active voice"
+        };
+
+        /// <summary>
+        /// Name (separators shown as " / " and spaces) of the member of enum `to` with the value `value` has as a
+        /// member of one of `from`; null when it names none.
+        /// </summary>
+        static string Pair(string value, Type to, params Type[] from)
+        {
+            if (string.IsNullOrWhiteSpace(value))
+                return null;
+            var key = Regex.Replace(value.Trim(), @"\s*/\s*", "___").Replace(' ', '_');
+            foreach (var type in from)
+            {
+                if (Enum.TryParse(type, key, true, out var member) && Enum.IsDefined(to, Convert.ToInt32(member)))
+                    return Enum.GetName(to, Convert.ToInt32(member)).Replace("___", " / ").Replace('_', ' ');
+            }
+            return null;
+        }
+
+        public static string GetTenseLatin(string tense) => Pair(tense, typeof(SanTenseLatin), typeof(SanTense), typeof(SanTenseLatin)) ?? tense;
+
+        public static string GetVoiceLatin(string voice) => Pair(voice, typeof(SanVoiceLatin), typeof(SanVoice), typeof(SanVoiceLatin)) ?? voice;
+
+        public static string GetIndeclVerbFormLatin(string form) =>
+            Enum.TryParse(typeof(SanVerbIndeclinable), form?.Trim(), out var member) && Enum.IsDefined(typeof(SanVerbIndeclinable), member)
+                ? indeclinablesLatin[(int)member].ToString().Replace('_', ' ') : form;
+
+        /// <summary>SanParticipleLatin name with spaces, e.g. "Present Active Participle"; "" when unknown.</summary>
+        public static string GetFullVerbFormName(string participleName) =>
+            Pair(participleName, typeof(SanParticipleLatin), typeof(SanParticiple), typeof(SanParticipleLatin)) ?? "";
+
+        public static string GetFullVerbFormNameDeva(string participleName) =>
+            Pair(participleName, typeof(SanParticiple), typeof(SanParticiple), typeof(SanParticipleLatin)) ?? "";
+
+        public static SanConjugationTypeLatin GetSanConjugationTypeLatin(SanConjugationType type) => (SanConjugationTypeLatin)(int)type;
+
+        public static string GetDevaConjugationType(SanConjugationTypeLatin type) => ((SanConjugationType)(int)type).ToString();
+
+        public static SanGenderLatinShort ToShort(this SanGenderLatin gender) => (SanGenderLatinShort)(int)gender;
+
+        /// <summary>The root as the server keys it: Devanagari only, without √, stress marks or homonym numbers.</summary>
+        public static string ToProperVerbForm(string word) =>
+            word == null ? null : new string(TakeOnlyDevanagari(word).Where(i => i != '\u0951' && i != '\u0952' && !(i >= '०' && i <= '९')).ToArray());
+
+        /// <summary>Up to four variants of a form, one a line; empty ones are left out.</summary>
+        public static string MakeComplexConjugationForm(string form, string form2, string form3, string form4) =>
+            string.Join("\n", new[] { form, form2, form3, form4 }.Where(i => !string.IsNullOrEmpty(i)));
+
+        public static string MakeComplexDeclensionForm(string form, string form2, string form3) => MakeComplexConjugationForm(form, form2, form3, null);
+
+        /// <summary>A form as shown: null gives "", each variant line is trimmed and blank lines go.</summary>
+        public static string ApplyVerbCorrections(string form) =>
+            form == null ? "" : string.Join("\n", form.Split('\n').Select(i => i.Trim()).Where(i => i.Length > 0));
+
+        /// <summary>True when the last letter is a consonant with its inherent a (देव, not देवी or वाच्).</summary>
+        public static bool IsEndsOnShortA(string word) =>
+            !string.IsNullOrEmpty(word) && (word[word.Length - 1] >= 'क' && word[word.Length - 1] <= 'ह' || word[word.Length - 1] >= '\u0958' && word[word.Length - 1] <= '\u095F');
+
+        /// <summary>Feminine stem of an a-stem, देव → देवा (the ā declension Panini builds); other words stay as they are.</summary>
+        public static string GetFeminineForm(string word) => IsEndsOnShortA(word) ? word + "ा" : word;
+
+        public static string TakeOnlyDevanagari(string text) =>
+            text == null ? null : new string(text.Where(i => i >= '\u0900' && i <= '\u097F').ToArray());
+
+        /// <summary>IAST letters to plain Latin ones, one for one, so indexes found in the result fit the text.</summary>
+        public static string ReplaceDiacritics(string text)
+        {
+            const string from = "āīūṛṝḷḹṅñṭḍṇśṣṃḥǹĀĪŪṚṜḶḸṄÑṬḌṆŚṢṂḤ", to = "aiurrllnntdnssmhnAIURRLLNNTDNSSMH";
+            return text == null ? null : new string(text.Select(i => from.IndexOf(i) is var k && k >= 0 ? to[k] : i).ToArray());
+        }
+
+        public static string NormalizeKocherhinaGrammar(string grammar) =>
+            grammar?.Replace("ч.р.", "ч.").Replace("м.р.", "м.").Replace("ж.р.", "ж.").Replace("с.р.", "с.").Replace("ср.р.", "с.");
+
+        public static string NormilizeDiacritic(this string text) => DictionaryArticlesService.NormalizeDiacritic(text);
+
+        /// <summary>Drops HTML tags such as &lt;i&gt; and keeps their text.</summary>
+        public static string MuteHtmlAttributes(string text) => text == null ? null : Regex.Replace(text, "<[^>]*>", "");
+
+        public static bool StartsWithAny(string text, params string[] values) =>
+            !string.IsNullOrEmpty(text) && values.Any(i => text.StartsWith(i, StringComparison.Ordinal));
+
+        public static char GetFullVowel(char diacritic) => TextServices.GetFullVowel(diacritic);
+
+        /// <summary>Start of each match mapped to its end, as NorraZo's AllIndexesOf from index 0.</summary>
+        public static Dictionary<int, int> AllIndexesOf(string text, params string[] values) => TextServices.AllIndexesOf(text, 0, values);
+
+        /// <summary>Expansion of an abbreviation marked as a tooltip in an article (" MBh.", "(C.", "Caus;" ...); null when unknown.</summary>
+        public static string GetTooltipText(string abbreviation)
+        {
+            var key = abbreviation?.Trim().Trim('(', ')', '-', ';', ':').Trim().Replace('Š', 'Ś').Replace('š', 'ś').Replace('ǹ', 'ṅ');
+            return key != null && tooltips.TryGetValue(key, out var text) ? text : null;
+        }
+
+        static ExtendedWord ToExtendedWord(Word word) => new ExtendedWord
+        {
+            Id = int.TryParse(word.Id, out var id) ? id : 0, DevaWord = word.Name, IastWord = word.Transcription, ArticleWord = word.ArticleWord,
+            Origin = word.Origin, Language = word.Language, Translation = word.Translation ?? "", Hom = word.Hom ?? 0,
+            NounGrammar = word.Grammar, Parts = word.Parts, Conjugations = word.Conjugations, IsCompound = word.IsCompound
+        };
+
+        /// <summary>Articles split as NorraZo splits them (Stchoupak by paragraph, Monier undoubled); words that stay whole are the same objects.</summary>
+        public static ObservableCollection<Word> GetSimpleArticles(IEnumerable<Word> words)
+        {
+            if (words == null)
+                return null;
+            var sources = words.ToDictionary(ToExtendedWord, i => i);
+            return new ObservableCollection<Word>(DictionaryArticlesService.GetSimpleArticles(sources.Keys).Select(i =>
+            {
+                if (sources.TryGetValue(i, out var word))
+                {
+                    word.Translation = i.Translation;
+                    return word;
+                }
+                return new Word
+                {
+                    Id = i.Id.ToString(), Name = i.DevaWord, Transcription = i.IastWord, ArticleWord = i.ArticleWord, Origin = i.Origin, Language = i.Language,
+                    Translation = i.Translation, Hom = i.Hom, Grammar = i.NounGrammar, Parts = i.Parts, Conjugations = i.Conjugations, IsCompound = i.IsCompound
+                };
+            }));
+        }
+
+        /// <summary>
+        /// Copies of the articles as NorraZo formats them: the dictionary's own grammar and translation fields folded
+        /// into NounGrammar, Translation and Conjugations, diacritics and stress normalised. The words are not changed.
+        /// </summary>
+        public static ObservableCollection<ExtendedWord> ApplyCorrections(IEnumerable<Word> words)
+        {
+            var result = new ObservableCollection<ExtendedWord>();
+            foreach (var word in words)
+            {
+                var article = ToExtendedWord(word);
+                article.Translation = (FirstFilled(word.Translation, word.ApteTranslation, word.TranslationRus, word.TranslationUkr) ?? "").NormilizeDiacritic().NormalizeStress();
+                article.NounGrammar = FirstFilled(word.SpokenGram?.Replace("indecl.", "ind.").Replace("m.n.", "m. n."),
+                    word.LsrWordGrammar?.Replace("m., n.", "m. n."), word.ApteGrammar, word.Grammar, word.GrammarRus, word.GrammarUkr);
+                article.Conjugations = FirstFilled(word.Conjugations, NormalizeKocherhinaGrammar(word.LsrGrammar));
+                result.Add(article);
+            }
+            return result;
+        }
+
+        static string FirstFilled(params string[] values) => values.FirstOrDefault(i => !string.IsNullOrWhiteSpace(i));
+
+        /// <summary>The articles as one attributed text, in the preferred script, with grammar lines when ShowDictInfo is on.</summary>
+        public static AttributedArticle GetAttributedTranslations(ObservableCollection<ExtendedWord> articles, string highlightedWord) =>
+            DictionaryArticlesService.GetAttributedTranslations(articles, highlightedWord, Settings.ShowDictInfo, (NorraZo.Core.SanskritScript)(int)Settings.PreferableScript);
+
+        /// <summary>
+        /// One line of Latin grammar per analysis ("m, Nominative Sing.", "Caus. Present Active Third Pl.", "Infinitive"),
+        /// whose markers 002's colouring reads; an analysis with no known fields keeps its own description.
+        /// </summary>
+        static string FormatGrammar(Grammar grammar)
+        {
+            var number = Pair(grammar.Number, typeof(SanNumberLatin), typeof(SanNumber), typeof(SanNumberLatin))?.Replace("Singular", "Sing.").Replace("Plural", "Pl.");
+            var tense = Pair(grammar.Tense, typeof(SanTenseLatin), typeof(SanTense), typeof(SanTenseLatin));
+            if (tense != null)
+            {
+                var type = Pair(grammar.ConjugationType, typeof(SanConjugationTypeLatin), typeof(SanConjugationType), typeof(SanConjugationTypeLatin));
+                var typeShort = type == "Causative" ? "Caus." : type == "Desiderative" ? "Desid." : type == "Intensive" ? "Int." : null;
+                return string.Join(" ", new[] { typeShort, tense, GetVoiceLatin(grammar.Voice),
+                    Pair(grammar.Person, typeof(SanPersonLatin), typeof(SanPerson), typeof(SanPersonLatin)), number }.Where(i => !string.IsNullOrEmpty(i)));
+            }
+            var caze = Pair(grammar.Caze, typeof(VibhaktiLatin), typeof(Vibhakti), typeof(VibhaktiLatin));
+            if (caze != null)
+            {
+                var gender = Pair(grammar.Gender, typeof(SanGenderLatinShort), typeof(SanGender), typeof(SanGenderLatin), typeof(SanGenderLatinShort));
+                return (gender == null || gender == "a" ? "" : gender + ", ") + caze + (number == null ? "" : " " + number);
+            }
+            var participle = GetFullVerbFormName(grammar.GrammarDescription);
+            return participle != "" ? participle : GetIndeclVerbFormLatin(grammar.GrammarDescription);
+        }
+
+        static bool IsVerbal(SimpleGrammar form) => form.Parts.Contains("verb") || form.Parts.Contains("participle") || form.Parts.Contains("indeclinable");
+
+        static string InPreferableScript(string word) => Settings.PreferableScript == SanskritScript.Latin ? TextServices.ToTranscription(word) : word;
+
+        /// <summary>The analyses as lines of grammar, repeated ones once; sorted by base word when asked.</summary>
+        public static ObservableCollection<SimpleGrammar> GetFormattedBaseForms(IEnumerable<Grammar> grammarList, bool sort)
+        {
+            var forms = grammarList.Select(i => new SimpleGrammar
+            {
+                BaseWord = i.BaseWord,
+                FormattedGrammar = FormatGrammar(i),
+                Parts = new ObservableCollection<string>((i.Part ?? "").Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries)
+                    .Concat(i.Verb == "1" && string.IsNullOrEmpty(i.Part) ? new[] { "verb" } : new string[0]))
+            }).GroupBy(i => i.BaseWord + "|" + i.FormattedGrammar).Select(i => i.First());
+            return new ObservableCollection<SimpleGrammar>(sort ? forms.OrderBy(i => i.BaseWord, StringComparer.Ordinal) : forms);
+        }
+
+        /// <summary>Origin forms of a word page: "grammar from √root" or "grammar of noun base", each ending its line, the base tappable last.</summary>
+        public static ObservableCollection<SimpleGrammar> GetFormattedBaseForms(WordsSet2 words)
+        {
+            var forms = GetFormattedBaseForms(words.SelectMany(i => i.GrammarList ?? new ObservableCollection<Grammar>())
+                .Select(i => { i.BaseWord = TakeOnlyDevanagari(i.BaseWord); return i; }), false);
+            foreach (var form in forms)
+                form.FormattedGrammar += (IsVerbal(form) ? " from √" : " of noun ") + InPreferableScript(form.BaseWord) + "\n";
+            return forms;
+        }
+
+        /// <summary>
+        /// Origin forms for the search list: "√root - grammar" or "base - grammar". A Latin request may match several
+        /// words, so each word's forms then follow a title row holding the word.
+        /// </summary>
+        public static IEnumerable<SimpleGrammar> GetFormattedBaseForms(string request, WordsSet2 words, bool sort)
+        {
+            var isLatinRequest = string.IsNullOrEmpty(request) || !devaChars.Contains(request[0]);
+            var result = new ObservableCollection<SimpleGrammar>();
+            foreach (var word in words)
+            {
+                var forms = GetFormattedBaseForms((word.GrammarList ?? new ObservableCollection<Grammar>())
+                    .Select(i => { i.BaseWord = TakeOnlyDevanagari(i.BaseWord); return i; }), sort);
+                if (forms.Count > 0 && isLatinRequest)
+                    result.Add(new SimpleGrammar { BaseWord = InPreferableScript(word.Name), Parts = new ObservableCollection<string>() });
+                foreach (var form in forms)
+                {
+                    form.FormattedGrammar = (IsVerbal(form) ? "√" : "") + InPreferableScript(form.BaseWord) + " - " + form.FormattedGrammar;
+                    result.Add(form);
+                }
+            }
+            return result;
+        }
+    }
+}
