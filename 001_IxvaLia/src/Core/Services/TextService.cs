@@ -10,10 +10,7 @@ using ExtendedWord = NorraZo.Core.Models.ExtendedWord;
 
 namespace IxvaLia.Core.Services
 {
-    /// <summary>
-    /// Text rules of the pages: grammar names (the Devanagari and Latin enums pair by value), forms
-    /// as shown, origin forms, and articles through NorraZo's TextServices and DictionaryArticlesService.
-    /// </summary>
+    // Devanagari and Latin grammar enums pair by value; articles go through NorraZo's DictionaryArticlesService.
     public static class TextService
     {
         public static char[] devaChars = { 'अ', 'आ', 'इ', 'ई', 'उ', 'ऊ', 'ए', 'ऐ', 'ओ', 'औ', 'ऋ', 'ॠ', 'ऌ', 'ॡ', 'क', 'ख', 'ग', 'घ', 'ङ', 'च', 'छ', 'ज', 'झ', 'ञ', 'ट', 'ठ', 'ड', 'ढ', 'ण', 'त', 'थ', 'द', 'ध', 'न', 'प', 'फ', 'ब', 'भ', 'म', 'य', 'र', 'ल', 'व', 'श', 'ष', 'स', 'ह' };
@@ -22,7 +19,6 @@ namespace IxvaLia.Core.Services
 
         public static char[] devaDiacritics = { '्', 'ा', 'ि', 'ी', 'ु', 'ू', 'े', 'ै', 'ो', 'ौ', 'ृ', 'ॄ', 'ॢ', 'ॣ' };
 
-        /// <summary>The tense keys of the conjugation tables, SanTense names.</summary>
         public static readonly List<string> SanTenses = Enum.GetNames(typeof(SanTense)).ToList();
 
         // क्त्वा and ल्यप् are both absolutives, so SanVerbIndeclinable does not pair by value here.
@@ -57,10 +53,7 @@ namespace IxvaLia.Core.Services
             ["act."] = "Active voice"
         };
 
-        /// <summary>
-        /// Name (separators shown as " / " and spaces) of the member of enum `to` with the value `value` has as a
-        /// member of one of `from`; null when it names none.
-        /// </summary>
+        // Name in enum `to` of the value `value` names in one of `from` ("_" shown as " ", "___" as " / "); null if none.
         static string Pair(string value, Type to, params Type[] from)
         {
             if (string.IsNullOrWhiteSpace(value))
@@ -80,9 +73,8 @@ namespace IxvaLia.Core.Services
 
         public static string GetIndeclVerbFormLatin(string form) =>
             Enum.TryParse(typeof(SanVerbIndeclinable), form?.Trim(), out var member) && Enum.IsDefined(typeof(SanVerbIndeclinable), member)
-                ? indeclinablesLatin[(int)member].ToString().Replace('_', ' ') : form;
+                ? indeclinablesLatin[Convert.ToInt32(member)].ToString().Replace('_', ' ') : form;
 
-        /// <summary>SanParticipleLatin name with spaces, e.g. "Present Active Participle"; "" when unknown.</summary>
         public static string GetFullVerbFormName(string participleName) =>
             Pair(participleName, typeof(SanParticipleLatin), typeof(SanParticiple), typeof(SanParticipleLatin)) ?? "";
 
@@ -95,31 +87,32 @@ namespace IxvaLia.Core.Services
 
         public static SanGenderLatinShort ToShort(this SanGenderLatin gender) => (SanGenderLatinShort)(int)gender;
 
-        /// <summary>The root as the server keys it: Devanagari only, without √, stress marks or homonym numbers.</summary>
+        // The root as the server keys it: Devanagari only, without √, stress marks or homonym numbers.
         public static string ToProperVerbForm(string word) =>
             word == null ? null : new string(TakeOnlyDevanagari(word).Where(i => i != '\u0951' && i != '\u0952' && !(i >= '०' && i <= '९')).ToArray());
 
-        /// <summary>Up to four variants of a form, one a line; empty ones are left out.</summary>
         public static string MakeComplexConjugationForm(string form, string form2, string form3, string form4) =>
             string.Join("\n", new[] { form, form2, form3, form4 }.Where(i => !string.IsNullOrEmpty(i)));
 
         public static string MakeComplexDeclensionForm(string form, string form2, string form3) => MakeComplexConjugationForm(form, form2, form3, null);
 
-        /// <summary>A form as shown: null gives "", each variant line is trimmed and blank lines go.</summary>
+        // null gives "", so the result can be transliterated; variant lines are trimmed, blank ones dropped.
         public static string ApplyVerbCorrections(string form) =>
             form == null ? "" : string.Join("\n", form.Split('\n').Select(i => i.Trim()).Where(i => i.Length > 0));
 
-        /// <summary>True when the last letter is a consonant with its inherent a (देव, not देवी or वाच्).</summary>
-        public static bool IsEndsOnShortA(string word) =>
-            !string.IsNullOrEmpty(word) && (word[word.Length - 1] >= 'क' && word[word.Length - 1] <= 'ह' || word[word.Length - 1] >= '\u0958' && word[word.Length - 1] <= '\u095F');
+        public static bool IsEndsOnShortA(string word)
+        {
+            var last = string.IsNullOrEmpty(word) ? '\0' : word[word.Length - 1];
+            return last >= 'क' && last <= 'ह' || last >= '\u0958' && last <= '\u095F';
+        }
 
-        /// <summary>Feminine stem of an a-stem, देव → देवा (the ā declension Panini builds); other words stay as they are.</summary>
+        // An a-stem's feminine is in ā (देव → देवा), the declension Panini builds; other words stay as they are.
         public static string GetFeminineForm(string word) => IsEndsOnShortA(word) ? word + "ा" : word;
 
         public static string TakeOnlyDevanagari(string text) =>
             text == null ? null : new string(text.Where(i => i >= '\u0900' && i <= '\u097F').ToArray());
 
-        /// <summary>IAST letters to plain Latin ones, one for one, so indexes found in the result fit the text.</summary>
+        // One character for one, so indexes found in the result fit the original text.
         public static string ReplaceDiacritics(string text)
         {
             const string from = "āīūṛṝḷḹṅñṭḍṇśṣṃḥǹĀĪŪṚṜḶḸṄÑṬḌṆŚṢṂḤ", to = "aiurrllnntdnssmhnAIURRLLNNTDNSSMH";
@@ -131,7 +124,6 @@ namespace IxvaLia.Core.Services
 
         public static string NormilizeDiacritic(this string text) => DictionaryArticlesService.NormalizeDiacritic(text);
 
-        /// <summary>Drops HTML tags such as &lt;i&gt; and keeps their text.</summary>
         public static string MuteHtmlAttributes(string text) => text == null ? null : Regex.Replace(text, "<[^>]*>", "");
 
         public static bool StartsWithAny(string text, params string[] values) =>
@@ -139,10 +131,9 @@ namespace IxvaLia.Core.Services
 
         public static char GetFullVowel(char diacritic) => TextServices.GetFullVowel(diacritic);
 
-        /// <summary>Start of each match mapped to its end, as NorraZo's AllIndexesOf from index 0.</summary>
         public static Dictionary<int, int> AllIndexesOf(string text, params string[] values) => TextServices.AllIndexesOf(text, 0, values);
 
-        /// <summary>Expansion of an abbreviation marked as a tooltip in an article (" MBh.", "(C.", "Caus;" ...); null when unknown.</summary>
+        // The tooltip span may carry a leading space, "(", "-" or a trailing ";"; null when unknown.
         public static string GetTooltipText(string abbreviation)
         {
             var key = abbreviation?.Trim().Trim('(', ')', '-', ';', ':').Trim().Replace('Š', 'Ś').Replace('š', 'ś').Replace('ǹ', 'ṅ');
@@ -156,7 +147,7 @@ namespace IxvaLia.Core.Services
             NounGrammar = word.Grammar, Parts = word.Parts, Conjugations = word.Conjugations, IsCompound = word.IsCompound
         };
 
-        /// <summary>Articles split as NorraZo splits them (Stchoupak by paragraph, Monier undoubled); words that stay whole are the same objects.</summary>
+        // Words NorraZo keeps whole come back as the same objects; split Stchoupak paragraphs as new ones.
         public static ObservableCollection<Word> GetSimpleArticles(IEnumerable<Word> words)
         {
             if (words == null)
@@ -177,10 +168,7 @@ namespace IxvaLia.Core.Services
             }));
         }
 
-        /// <summary>
-        /// Copies of the articles as NorraZo formats them: the dictionary's own grammar and translation fields folded
-        /// into NounGrammar, Translation and Conjugations, diacritics and stress normalised. The words are not changed.
-        /// </summary>
+        // Copies (the words stay unchanged) with each dictionary's own grammar and translation fields folded in.
         public static ObservableCollection<ExtendedWord> ApplyCorrections(IEnumerable<Word> words)
         {
             var result = new ObservableCollection<ExtendedWord>();
@@ -198,14 +186,10 @@ namespace IxvaLia.Core.Services
 
         static string FirstFilled(params string[] values) => values.FirstOrDefault(i => !string.IsNullOrWhiteSpace(i));
 
-        /// <summary>The articles as one attributed text, in the preferred script, with grammar lines when ShowDictInfo is on.</summary>
         public static AttributedArticle GetAttributedTranslations(ObservableCollection<ExtendedWord> articles, string highlightedWord) =>
             DictionaryArticlesService.GetAttributedTranslations(articles, highlightedWord, Settings.ShowDictInfo, (NorraZo.Core.SanskritScript)(int)Settings.PreferableScript);
 
-        /// <summary>
-        /// One line of Latin grammar per analysis ("m, Nominative Sing.", "Caus. Present Active Third Pl.", "Infinitive"),
-        /// whose markers 002's colouring reads; an analysis with no known fields keeps its own description.
-        /// </summary>
+        // "m, Nominative Sing.", "Caus. Present Active Third Pl.", "Infinitive": the markers 002's colouring reads.
         static string FormatGrammar(Grammar grammar)
         {
             var number = Pair(grammar.Number, typeof(SanNumberLatin), typeof(SanNumber), typeof(SanNumberLatin))?.Replace("Singular", "Sing.").Replace("Plural", "Pl.");
@@ -231,7 +215,6 @@ namespace IxvaLia.Core.Services
 
         static string InPreferableScript(string word) => Settings.PreferableScript == SanskritScript.Latin ? TextServices.ToTranscription(word) : word;
 
-        /// <summary>The analyses as lines of grammar, repeated ones once; sorted by base word when asked.</summary>
         public static ObservableCollection<SimpleGrammar> GetFormattedBaseForms(IEnumerable<Grammar> grammarList, bool sort)
         {
             var forms = grammarList.Select(i => new SimpleGrammar
@@ -244,7 +227,7 @@ namespace IxvaLia.Core.Services
             return new ObservableCollection<SimpleGrammar>(sort ? forms.OrderBy(i => i.BaseWord, StringComparer.Ordinal) : forms);
         }
 
-        /// <summary>Origin forms of a word page: "grammar from √root" or "grammar of noun base", each ending its line, the base tappable last.</summary>
+        // Word page: "grammar from √root\n" or "grammar of noun base\n", the base last (it is the link).
         public static ObservableCollection<SimpleGrammar> GetFormattedBaseForms(WordsSet2 words)
         {
             var forms = GetFormattedBaseForms(words.SelectMany(i => i.GrammarList ?? new ObservableCollection<Grammar>())
@@ -254,10 +237,7 @@ namespace IxvaLia.Core.Services
             return forms;
         }
 
-        /// <summary>
-        /// Origin forms for the search list: "√root - grammar" or "base - grammar". A Latin request may match several
-        /// words, so each word's forms then follow a title row holding the word.
-        /// </summary>
+        // Search list: "√root - grammar"; a Latin request may match several words, so each gets a title row.
         public static IEnumerable<SimpleGrammar> GetFormattedBaseForms(string request, WordsSet2 words, bool sort)
         {
             var isLatinRequest = string.IsNullOrEmpty(request) || !devaChars.Contains(request[0]);
