@@ -4,13 +4,15 @@ namespace IxvaLia {
     /// </summary>
     public enum TranslationDirection {
         DevaEng,
-        EngDeva
+        EngDeva,
+        SanEng = DevaEng, EngSan = EngDeva
     }
 
     public enum SearchMode {
         Strict,
         NonStrict,
-        BaseForms
+        BaseForms,
+        WholeWord = Strict, PartOfWord = NonStrict, BetweenIx = BaseForms, Origin = BaseForms
     }
 
     public enum SanTheme {
@@ -24,7 +26,9 @@ namespace IxvaLia {
     public enum SanskritScript {
         Devanagari,
         Latin,
-        Combo
+        Combo,
+        Deva = Devanagari, devaNagari = Devanagari, Redensek = Devanagari,   // Redensek: words shown as stored (Devanagari)
+        Lat = Latin, transcription = Latin, IAST = Latin
     }
 
     /// <summary>
@@ -147,7 +151,10 @@ namespace IxvaLia {
     public enum SanVersionType {
         Standart,
         PRO,
-        iOS
+        iOS,
+        Children, San,   // other app variants; VersionManager returns neither
+        Pro = PRO, Ultimate = PRO,
+        Free = Standart, Gratis = Standart, FreeVersion = Standart, Lite = Standart
     }
     
     public enum SanShortcut {

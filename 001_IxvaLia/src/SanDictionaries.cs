@@ -14,7 +14,9 @@ namespace IxvaLia
         Kocherhina,
         Stchoupak,
         Wilson,
-        MacdonellUkr
+        MacdonellUkr,
+        MW = Monier, SpokenSanskrit = Spoken, Kochergina = Kocherhina, Sthoupak = Stchoupak,
+        OBR = Stchoupak   // its abbreviations (nt., moy., dés., iic.) are Stchoupak's French ones
     }
 
     /// <summary>

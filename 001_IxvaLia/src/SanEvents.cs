@@ -29,6 +29,14 @@ namespace IxvaLia
         FinishedWordQuiz,
         StoreVersionType,
         DeepLinkShared,
-        DeepLinkOpened
+        DeepLinkOpened,
+        SettingChanged,   // no counterpart above, so EventAnalyst drops it
+        ThemeChange = ThemeChanged, KeyboardAssist = UsingKeyAssist, DictionaryInfo = ShowingDictInfo,
+        FirstLaunch = StoreVersionType,   // both are tracked on first launch
+        Page_Open_History = ShownHistoryPage, Page_Open_My_Dict = ShownMyDictPage, SwitchPagePageShown = ShownAboutPage,
+        AddToMLD = AddedToOwnDict, Added_Word_To_Favorites = AddedToOwnDict, Aboutus_FBLink_Clicked = FBLinkClicked,
+        RandomWord = AnotherWordTriggered, RandomWordsView = AnotherWordTriggered, BaseFormSearch = BaseFormsSearch,
+        DeclensionsLoadComplete = OpenDeclensions, DynamicLinkFormed = DeepLinkShared, DeepLink = DeepLinkOpened,
+        practice_color = PlayingWordQuiz, practice_color_reversed = PlayingWordQuizReversed, practice_color_end = FinishedWordQuiz
     }
 }

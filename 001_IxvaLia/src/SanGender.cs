@@ -16,7 +16,8 @@ namespace IxvaLia
         Masculine,
         Feminine,
         Neuter,
-        Any
+        Any,
+        All = Any
     }
 
     /// <summary>
@@ -27,6 +28,7 @@ namespace IxvaLia
         m,
         f,
         n,
-        a
+        a,
+        Masculine = m
     }
 }

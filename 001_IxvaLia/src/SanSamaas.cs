@@ -20,6 +20,7 @@ namespace IxvaLia
         Normal,
         Causative,   // causative
         Desiderative,   // Desiderative
-        Intensive   // Intensive
+        Intensive,   // Intensive
+        FirstPresent = Normal, SecondPresent = Causative, BrahminicOptative = Desiderative, VernacularOptative = Intensive, Affirmative = Normal
     }
 }

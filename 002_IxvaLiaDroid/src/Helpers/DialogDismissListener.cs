@@ -1,6 +1,5 @@
 using System;
 using Android.Content;
-using IxvaLia.Droid.Base;
 
 namespace IxvaLia.Droid.Helpers
 {

@@ -7,6 +7,7 @@ using IxvaLia.Droid.Services;
 using NorraZo.Core.Interfaces.Services;
 using NorraZo.Core.Services;
 using static NorraZo.Core.Services.DependencyService;
+using IMessageExtension = IxvaLia.Core.Interfaces.IMessageExtension;
 
 namespace IxvaLia
 {

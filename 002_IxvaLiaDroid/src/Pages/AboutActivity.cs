@@ -44,7 +44,7 @@ namespace IxvaLia.Droid.Pages
         {
             base.OnStart();
 
-            IxvaLia.Core.Services.EventAnalyst.TrackEvent( Core.Models.SanEvents.SwitchPagePageShown, null );
+            IxvaLia.Core.Services.EventAnalyst.TrackEvent( SanEvents.SwitchPagePageShown, null );
 
             txtYears.Text = page.Years;
         }
@@ -56,7 +56,7 @@ namespace IxvaLia.Droid.Pages
             {
                 //Отваря линка (автоматично линкът ще отвори приложението, ако е инсталиранo)
                 OpenFBLink( page.SanClubLink );
-                IxvaLia.Core.Services.EventAnalyst.TrackEvent( Core.Models.SanEvents.Aboutus_FBLink_Clicked, null );
+                IxvaLia.Core.Services.EventAnalyst.TrackEvent( SanEvents.Aboutus_FBLink_Clicked, null );
             };
         }
 

@@ -9,6 +9,7 @@ using NorraZo.Core.Interfaces.Services;
 using NorraZo.Core.Services;
 using System;
 using Xamarin.Essentials;
+using DeviceInfo = Xamarin.Essentials.DeviceInfo;
 
 namespace IxvaLia.Droid.Pages {
 	/// <summary>

@@ -15,6 +15,9 @@ using IxvaLia.Core.Models;
 using IxvaLia.Core.Services;
 using IxvaLia.Droid.Services;
 using IxvaLia.Droid.Services.NotUsed;
+using WordsService = IxvaLia.Droid.Services.NotUsed.WordsService;
+using EventAnalyst = IxvaLia.Core.Services.EventAnalyst;
+using Panini = IxvaLia.Droid.Services.Panini;
 using IxvaLia.Droid.Templates;
 using NorraZo.Core.Services;
 using System;
@@ -323,7 +326,7 @@ namespace IxvaLia.Droid.Pages
             {
                 menu.FirstItem = new MenuItem()
                 {
-                    Icon = Core.Settings.Theme == SanTheme.Sunreaders ? Resource.Drawable.sort : Resource.Drawable.sort_dark,
+                    Icon = Core.Settings.Theme == SanTheme.Light ? Resource.Drawable.sort : Resource.Drawable.sort_dark,
                 };
                 menu.FirstItem.MenuItemClicked += (s, e) => ShowConjugationSubMenu();
             }
@@ -635,7 +638,7 @@ namespace IxvaLia.Droid.Pages
             catch (Exception e)
             {
                 FindViewById<TextView>(Resource.Id.no_results).Visibility = ViewStates.Visible;
-                EventAnalyst.TrackError(e);
+                Services.NotUsed.EventAnalyst.TrackError(e);
             }
             finally
             {
@@ -1219,7 +1222,7 @@ namespace IxvaLia.Droid.Pages
 
         private void SetLoadLineStyle()
         {
-            if (Core.Settings.Theme == SanTheme.Sunreaders)
+            if (Core.Settings.Theme == SanTheme.Light)
             {
                 int height = Services.Designer.Theme.GetLoadLineHeight(this);
                 var lineParams = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, height);

@@ -35,7 +35,7 @@ namespace IxvaLia.Droid.Pages
 			base.OnCreate(savedInstanceState);
 			IxvaLia.Droid.Services.Designer.SetTheme(this);
 			SetContentView(Resource.Layout.activity_history);
-			this.CreateActionBar();
+			this.CreateActionBar(this);
 			this.ActionBar.Title = "Recent words";
 			this.rclHistory = this.FindViewById<RecyclerView>(Resource.Id.rclItems);
 			this.listener = new TouchWithIconListener(0, 0);

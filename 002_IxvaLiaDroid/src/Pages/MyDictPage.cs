@@ -38,7 +38,7 @@ namespace IxvaLia.Droid.Pages
             {
 				state = savedInstanceState.GetParcelable("listState");
 			}
-			this.CreateActionBar();
+			this.CreateActionBar(this);
 			this.ActionBar.Title = "My dictionary";
 			this.CreateContextMenu(this.GetMenu());
 			this.rclMyDict = this.FindViewById<RecyclerView>(Resource.Id.rclItems);

@@ -20,7 +20,7 @@ using Plugin.Connectivity;
 using Java.Net;
 using System.Threading;
 using Newtonsoft.Json;
-using IxvaLia.Core.Helpers;
+using GameService = IxvaLia.Droid.Services.GameService;
 
 namespace IxvaLia.Droid.Pages
 {

@@ -1,8 +1,6 @@
 using Android.App;
 using Android.OS;
 using Firebase;
-using IxvaLia.Core.Helpers;
-using IxvaLia.Core.PICloud;
 using IxvaLia.Core.Services;
 using Xamarin.Essentials;
 
@@ -17,7 +15,7 @@ namespace IxvaLia.Droid.Pages
             // The OS type is set first, before anything else during launch can read it.
             VersionManager.OS = VersionManager.OSType.Android;
             // Xamarin.Essentials needs this activity before its APIs are used.
-            Platform.Init(this, savedInstanceState);
+            Xamarin.Essentials.Platform.Init(this, savedInstanceState);
             FirebaseApp.InitializeApp(this);
             LaunchApp();
         }

@@ -131,9 +131,9 @@ namespace IxvaLia.Droid.Pages {
 			// Linked words open a new screen on this same activity, with the name converted to
 			// Devanagari when that script is preferred.
 			Page.RedirectWordAction = (string word) => {
-				if(Core.Services.VersionManager.VersionType == Core.SanVersionType.Pro) {
+				if(Core.Services.VersionManager.VersionType == SanVersionType.Pro) {
 					Intent intent = new Intent(this, typeof(WordArticlesActivity));
-					if(Core.Settings.PreferableScript == Core.SanskritScript.Devanagari) {
+					if(Core.Settings.PreferableScript == SanskritScript.Devanagari) {
 						word = NorraZo.Core.Services.TextServices.ToDevanagari(word);
 					}
 					intent.PutExtra("name", word);
@@ -234,15 +234,15 @@ namespace IxvaLia.Droid.Pages {
 				.Replace("\n", "")
 				.Replace("√", "");
 			// do nothing if clicked on same word
-			if((Core.Settings.PreferableScript == Core.SanskritScript.IAST && name.Equals(Page.WordName))
-				|| (Core.Settings.PreferableScript == Core.SanskritScript.Devanagari && name.Equals(NorraZo.Core.Services.TextServices.ToTranscription(Page.WordName)))) {
+			if((Core.Settings.PreferableScript == SanskritScript.IAST && name.Equals(Page.WordName))
+				|| (Core.Settings.PreferableScript == SanskritScript.Devanagari && name.Equals(NorraZo.Core.Services.TextServices.ToTranscription(Page.WordName)))) {
 				// The clicked form may be written in either script, so it is compared with the
 				// current word in the preferred script before opening anything.
 				return;
 			}
 			// The extra is always sent in the preferred script: IAST unchanged, otherwise
 			// converted to Devanagari.
-			string s1 = Core.Settings.PreferableScript == Core.SanskritScript.IAST ? name : NorraZo.Core.Services.TextServices.ToDevanagari(name);
+			string s1 = Core.Settings.PreferableScript == SanskritScript.IAST ? name : NorraZo.Core.Services.TextServices.ToDevanagari(name);
 			Intent intent = new Intent(this, typeof(WordArticlesActivity));
 			intent.PutExtra("name", s1);
 			StartActivity(intent);

@@ -14,14 +14,12 @@ using Android.Text.Style;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using Coder;
+using NorraZo.Core.Services;
 using IxvaLia.Core;
 using IxvaLia.Core.Models;
 using IxvaLia.Core.Services;
-using IxvaLia.Core.Services.ServiceModels;
 using IxvaLia.Droid.Models;
 using IxvaLia.Droid.Services;
-using IxvaLia.Droid.Services.Designers;
 using Xamarin.Facebook;
 using Xamarin.Facebook.AppEvents;
 using Size = Android.Util.Size;
@@ -443,7 +441,7 @@ namespace IxvaLia.Droid.Pages
 
         void SetLoadLineStyle()
         {
-            if (Settings.Theme == SanTheme.day)
+            if (Settings.Theme == SanTheme.Light)
             {
                 var height = Designer.Theme.GetLoadLineHeight(this);
                 loadbar.LayoutParameters = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, height);

@@ -325,7 +325,7 @@ namespace IxvaLia.Droid.Pages
                 // covers scheduling the task.
                 Task.Run(async () =>
                 {
-                    await new WordsService().GetWordsList("", "Monier", 0, 30, "exact");
+                    await new WordsService().GetWordsList("", "Monier", 0, 30, "exact", default);
                     Intent.PutExtra("isStart", false);
                 });
             }
@@ -594,16 +594,16 @@ namespace IxvaLia.Droid.Pages
             var wordsAdapter = adapter as WordsSearchAdapter;
             if(wordsAdapter != null)
             {
-                // The second flag marks an initial failed load, as opposed to loading another
-                // page.
-                wordsAdapter.SetLoading(isLoading, Page.WordsLoadStatus == BasePage.LoadStatus.NotLoaded);
+                // The second flag is isLoadedSuccess: false after a failed load, so the reload
+                // button shows.
+                wordsAdapter.SetLoading(isLoading, Page.WordsLoadStatus == BasePage.LoadStatus.Finished);
                 return;
             }
 
             var grammarAdapter = adapter as OriginFormsAdapter;
             if (grammarAdapter != null)
             {
-                grammarAdapter.SetLoading(isLoading, Page.WordsLoadStatus == BasePage.LoadStatus.NotLoaded);
+                grammarAdapter.SetLoading(isLoading, Page.WordsLoadStatus == BasePage.LoadStatus.Finished);
             }
         }
 
@@ -633,7 +633,7 @@ namespace IxvaLia.Droid.Pages
             View panel = null;
 
             // Create panel considering different app types.
-            if (VersionManager.VersionType == Core.Models.SanVersionType.San)
+            if (VersionManager.VersionType == SanVersionType.San)
             {
                 panel = layoutInflater.Inflate(Resource.Layout.words_search_panel_try_sanskrit, null);
             }

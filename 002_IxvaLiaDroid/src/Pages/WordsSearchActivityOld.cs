@@ -33,6 +33,7 @@ using IxvaLia.Droid.Templates;
 using NorraZo.Core.Models;
 using NorraZo.Core.Services;
 
+using MessageService = IxvaLia.Core.Services.MessageService;
 namespace IxvaLia.Droid.Pages
 {
 	[Activity(MainLauncher = false)]

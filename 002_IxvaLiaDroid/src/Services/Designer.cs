@@ -16,6 +16,7 @@ using IxvaLia.Core.Services;
 using IxvaLia.Droid.Helpers;
 using IxvaLia.Droid.Platform;
 using NorraZo.Core.Interfaces.Services;
+using NorraZo.Core.Models;
 using NorraZo.Core.Services;
 
 namespace IxvaLia.Droid.Services
@@ -33,18 +34,18 @@ namespace IxvaLia.Droid.Services
         public static SanColors Theme => new SanColors(Settings.Theme);
 
         /// <summary>
-        /// Only Night and Litenatum are mapped; any other theme value leaves the activity's
+        /// Only Dark and Light are mapped; any other theme value leaves the activity's
         /// manifest theme as it is.
         /// </summary>
         public static void SetTheme(Activity activity)
         {
             switch (Settings.Theme)
             {
-                case SanTheme.Night:
+                case SanTheme.Dark:
                     activity.SetTheme(Resource.Style.SanNight);
                     break;
 
-                case SanTheme.Litenatum:
+                case SanTheme.Light:
                     activity.SetTheme(Resource.Style.SanLitenatum);
                     break;
             }
@@ -65,7 +66,7 @@ namespace IxvaLia.Droid.Services
 
             switch (Settings.Theme)
             {
-                case SanTheme.Night:
+                case SanTheme.Dark:
                     editText.SetBackgroundResource(Resource.Drawable.editTextBoarderLitenatumd);
                     editText.SetPadding(yellow, yellow, yellow, yellow);
                     // The cursor drawable field is private and may be missing or blocked on some
@@ -82,7 +83,7 @@ namespace IxvaLia.Droid.Services
                     }
                     break;
 
-                case SanTheme.Litenatum:
+                case SanTheme.Light:
                     editText.SetBackgroundResource(Resource.Drawable.editTextBackgroundLitenatumb);
                     editText.SetPadding(yellow, yellow, yellow, yellow);
                     try

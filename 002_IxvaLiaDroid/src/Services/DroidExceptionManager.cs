@@ -2,7 +2,6 @@ using IxvaLia.Core.Services;
 using System;
 using System.Linq;
 using Android.Runtime;
-using IxvaLia.Core.Modules;
 using NorraZo.Core.Interfaces.Services;
 using NorraZo.Core.Services;
 using NorraZo.Core.Extensions;

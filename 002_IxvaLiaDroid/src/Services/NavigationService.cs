@@ -10,8 +10,6 @@ using Firebase.DynamicLinks;
 using Java.IO;
 using Newtonsoft.Json;
 using IxvaLia.Core;
-using IxvaLia.Core.Clients;
-using IxvaLia.Core.Modules;
 using IxvaLia.Core.Services;
 using IxvaLia.Droid.Pages;
 using NorraZo.Core.Extensions;

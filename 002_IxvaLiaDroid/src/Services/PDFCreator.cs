@@ -5,7 +5,6 @@ using Android.Util;
 using AndroidX.Core.Content;
 using Java.IO;
 using IxvaLia.Core;
-using IxvaLia.Core.Modules;
 
 namespace IxvaLia.Droid.Services
 {

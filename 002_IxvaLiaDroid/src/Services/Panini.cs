@@ -31,5 +31,7 @@ namespace IxvaLia.Droid.Services
 
         }
 
+        ObservableCollection<DeclDevaList> GetFeminineDeclensions(string word) => new Core.Services.Panini().GetDeclensions(word, SanGenderLatin.Feminine).DeclDevaList;
+
     }
 }

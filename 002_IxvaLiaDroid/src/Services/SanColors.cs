@@ -7,7 +7,7 @@ using IxvaLia.Core;
 namespace IxvaLia.Droid.Services
 {
     /// <summary>
-    /// Colours and drawable ids for one theme; Litenatum selects the light set and every other
+    /// Colours and drawable ids for one theme; Light selects the light set and every other
     /// theme the dark set.
     /// </summary>
     public class SanColors
@@ -106,7 +106,7 @@ namespace IxvaLia.Droid.Services
         /// </summary>
         public SanColors(SanTheme theme)
         {
-            if (theme == SanTheme.Litenatum)
+            if (theme == SanTheme.Light)
             {
                 TooltipColor = tooltipLight;
                 LoadLineColor = loadLight;
@@ -157,7 +157,7 @@ namespace IxvaLia.Droid.Services
                 ConnectionReachedGreenColor = Color.ParseColor("#34c759");
 
                 MailIcon = Resource.Drawable.icoovalmailnight;
-                // Same drawable that the search field gets for the Night theme in
+                // Same drawable that the search field gets for the Dark theme in
                 // Designer.SetSearchfieldStyle.
                 SearchBackground = Resource.Drawable.editTextBoarderLitenatumd;
                 ButtonBackground = Resource.Drawable.navColorNight;

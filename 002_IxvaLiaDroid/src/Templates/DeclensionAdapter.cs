@@ -11,7 +11,7 @@ using Android.Widget;
 using IxvaLia.Core;
 using IxvaLia.Core.Models;
 using IxvaLia.Core.Services;
-using IxvaLia.Droid.Services.Designer;
+using static IxvaLia.Droid.Services.Designer;
 using NorraZo.Core.Services;
 using Object = Java.Lang.Object;
 

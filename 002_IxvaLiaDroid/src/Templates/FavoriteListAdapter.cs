@@ -6,10 +6,8 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using IxvaLia.Core;
-using IxvaLia.Droid.Activities;
-using IxvaLia.Droid.Activities.Income;
 using IxvaLia.Droid.Helpers;
-using IxvaLia.Droid.Services.Designer;
+using static IxvaLia.Droid.Services.Designer;
 using NorraZo.Core.Services;
 
 namespace IxvaLia.Droid.Templates

@@ -8,7 +8,7 @@ using IxvaLia.Droid.Helpers;
 using Android.Views;
 using IxvaLia.Core;
 using IxvaLia.Core.Models;
-using IxvaLia.Droid.Services.Designer;
+using static IxvaLia.Droid.Services.Designer;
 using NorraZo.Core.Services;
 
 namespace IxvaLia.Droid.Templates

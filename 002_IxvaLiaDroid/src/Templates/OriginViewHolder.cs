@@ -6,7 +6,7 @@ using AndroidX.RecyclerView.Widget;
 using IxvaLia.Core.Models;
 using IxvaLia.Droid.Helpers;
 using Android.Views;
-using IxvaLia.Droid.Services.Designer;
+using static IxvaLia.Droid.Services.Designer;
 
 namespace IxvaLia.Droid.Templates
 {

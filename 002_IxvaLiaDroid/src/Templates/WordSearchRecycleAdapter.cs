@@ -15,7 +15,7 @@ using IxvaLia.Core;
 using IxvaLia.Core.Models;
 using IxvaLia.Core.Services;
 using IxvaLia.Droid.Helpers;
-using IxvaLia.Droid.Services.Designer;
+using static IxvaLia.Droid.Services.Designer;
 using NorraZo.Core.Services;
 
 namespace IxvaLia.Droid.Templates

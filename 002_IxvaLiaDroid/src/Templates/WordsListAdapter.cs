@@ -10,8 +10,6 @@ using Android.Views;
 using Android.Widget;
 using IxvaLia.Core;
 using IxvaLia.Core.Services;
-using IxvaLia.Droid.Activities;
-using IxvaLia.Droid.Activities.Dialogs;
 using IxvaLia.Droid.Helpers;
 using NorraZo.Core.Services;
 

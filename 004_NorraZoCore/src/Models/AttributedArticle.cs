@@ -36,7 +36,10 @@ namespace NorraZo.Core.Models
             RedirectWord,
             MediumText,
             Italic,
-            Bold
+            Bold,
+            // Names the Android app's Designer reads for the parts above
+            BigBold = MediumText, BaseWord = DictionaryTitle, Searched = PaintedBackground, Link = Tooltip, BaseForm = RedirectWord,
+            Maskuline = GenderMasculine, Feminine = GenderFeminine, Neutre = GenderNeuter
         }
 
         public AttributedPart() { }

@@ -32,7 +32,8 @@ namespace IxvaLia.Core.Pages
         public enum LoadStatus
         {
             Finished,
-            Fail
+            Fail,
+            Loaded = Finished
         }
 
         public ObservableTokenSource RecreateTokenSource(ObservableTokenSource tokenSource, int timeout = defaultTimeout)

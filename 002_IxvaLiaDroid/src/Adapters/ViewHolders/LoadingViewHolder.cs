@@ -5,6 +5,7 @@ using Android.Widget;
 using AndroidX.Core.Content;
 using IxvaLia.Droid.Platform;
 using Xamarin.Essentials;
+using DeviceInfo = Xamarin.Essentials.DeviceInfo;
 
 namespace IxvaLia.Droid.Adapters.ViewHolders
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using IxvaLia.Core.Modules;
 using IxvaLia.Core.Services;
 using NorraZo.Core.Extensions;
 using Xamarin.Essentials;

@@ -14,7 +14,6 @@ using Newtonsoft.Json;
 using IxvaLia.Core.Models;
 using IxvaLia.Core.Services;
 using IxvaLia.Droid.Platform;
-using IxvaLia.Droid.Services.JSON;
 using NorraZo.Core;
 using NorraZo.Core.Models;
 using System;
@@ -30,7 +29,7 @@ namespace IxvaLia.Droid.Services.NotUsed
 {
     public class WordsService
     {
-        const string API = "http://203.0.113.10:8593/";
+        static readonly string API = System.Environment.GetEnvironmentVariable("IXVALIA_API") ?? "http://203.0.113.10:8593/";
         const string GetWordsMethod = "api/words/";
         const string GetWordsListMethod = "api/vocabulary/find";
         const string GetAnotherWordMethod = "api/words/random/translations";
@@ -76,7 +75,7 @@ namespace IxvaLia.Droid.Services.NotUsed
                         parameters.Add("translationSearch", "true");
 
                     var paramString = await new FormUrlEncodedContent(parameters).ReadAsStringAsync();
-                    var response = await client.GetAsync(new Uri($"http://203.0.113.10:8593/api/words/{request}?{paramString}"), cancellationToken);
+                    var response = await client.GetAsync(new System.Uri($"{API}api/words/{request}?{paramString}"), cancellationToken);
                     var content = await response.Content.ReadAsStringAsync();
 
                     var list = new WordsSet { Request = request };
@@ -114,7 +113,7 @@ namespace IxvaLia.Droid.Services.NotUsed
                     if (!string.IsNullOrWhiteSpace(dictionaries))
                         paramString += $"&origin={dictionaries}";
 
-                    var response = await client.GetAsync(new Uri($"http://203.0.113.10:8593/api/vocabulary/find{paramString}"), cancellationToken);
+                    var response = await client.GetAsync(new System.Uri($"{API}api/vocabulary/find{paramString}"), cancellationToken);
                     var content = await response.Content.ReadAsStringAsync();
 
                     WordsSet list = null;
@@ -149,7 +148,7 @@ namespace IxvaLia.Droid.Services.NotUsed
                     client.DefaultRequestHeaders.Add("application", VersionType);
                     client.DefaultRequestHeaders.Add("serialnumber", DeviceId);
                     client.DefaultRequestHeaders.Add("androidId", AndroidId);
-                    var response = await client.GetAsync(new Uri($"http://203.0.113.10:8593/api/grammar/{name}"), cancellationToken);
+                    var response = await client.GetAsync(new System.Uri($"{API}api/grammar/{name}"), cancellationToken);
 
                     var content = await response.Content.ReadAsStringAsync();
 
@@ -186,7 +185,7 @@ namespace IxvaLia.Droid.Services.NotUsed
                 client.DefaultRequestHeaders.Add("application", VersionType);
                 client.DefaultRequestHeaders.Add("serialnumber", DeviceId);
                 client.DefaultRequestHeaders.Add("androidId", AndroidId);
-                var response = await client.GetAsync(new Uri($"http://203.0.113.10:8593/noun-declension/{word}/{gender}"));
+                var response = await client.GetAsync(new System.Uri($"{API}noun-declension/{word}/{gender}"));
 
                 var content = await response.Content.ReadAsStringAsync();
 
@@ -203,7 +202,7 @@ namespace IxvaLia.Droid.Services.NotUsed
                 client.DefaultRequestHeaders.Add("application", VersionType);
                 client.DefaultRequestHeaders.Add("serialnumber", DeviceId);
                 client.DefaultRequestHeaders.Add("androidId", AndroidId);
-                var response = await client.GetAsync(new Uri($"http://203.0.113.10:8593/verb/{word}"));
+                var response = await client.GetAsync(new System.Uri($"{API}verb/{word}"));
 
                 var content = await response.Content.ReadAsStringAsync();
 
@@ -247,7 +246,7 @@ namespace IxvaLia.Droid.Services.NotUsed
                     client.DefaultRequestHeaders.Add("androidId", AndroidId);
 
                     var result = "?classes=" + group + "&conjugations=" + GetConjugationParameter(conjType);
-                    var response = await client.GetAsync(new Uri($"http://203.0.113.10:8593/verb/{word}" + result), tokenSource);
+                    var response = await client.GetAsync(new System.Uri($"{API}verb/{word}" + result), tokenSource);
                     var content = await response.Content.ReadAsStringAsync();
 
                     return JsonConvert.DeserializeObject<ObservableCollection<ConjugationList>>(content);
@@ -329,7 +328,7 @@ namespace IxvaLia.Droid.Services.NotUsed
                     paramString += "origin=" + originsString;
 
                 var wordSet = new WordsSet2();
-                var response = await client.GetAsync(new Uri($"http://203.0.113.10:8593/api/words/random/translations{paramString}"), cancellationToken);
+                var response = await client.GetAsync(new System.Uri($"{API}api/words/random/translations{paramString}"), cancellationToken);
                 var content = await response.Content.ReadAsStringAsync();
 
                 if (!content.Contains("timestamp"))
@@ -358,7 +357,7 @@ namespace IxvaLia.Droid.Services.NotUsed
                     parameters.Add("origin", originsString);
 
                 var paramString = await new FormUrlEncodedContent(parameters).ReadAsStringAsync();
-                var response = await client.GetAsync(new Uri($"http://203.0.113.10:8593/api/words/{idOrName}/translations?{paramString}"), cancellationToken);
+                var response = await client.GetAsync(new System.Uri($"{API}api/words/{idOrName}/translations?{paramString}"), cancellationToken);
 
                 var content = await response.Content.ReadAsStringAsync();
                 return JsonConvert.DeserializeObject<ObservableCollection<Word>>(content);
