@@ -64,7 +64,7 @@ namespace Android.App
                 Report?.Invoke("crash: " + e);
             }
         }
-        // Runs UI work until the queue is empty, no async handler, worker thread or HTTP request is busy, and nothing new arrives for a while.
+        // Runs UI work until the queue is empty, no async handler, worker thread or HTTP request is busy, and nothing new arrives for 400 ms (longer than the app's 200 ms search delay).
         public static bool WaitIdle(int timeoutMs = 30000)
         {
             var clock = Stopwatch.StartNew();
@@ -76,7 +76,7 @@ namespace Android.App
                 ThreadPool.GetMaxThreads(out var max, out _);
                 bool busy = asyncOps > 0 || http > 0 || max - free > 0 || ThreadPool.PendingWorkItemCount > 0;
                 if (signal.Wait(busy ? 10 : 50) || busy) { quiet = 0; continue; }
-                if (++quiet >= 3) return true;
+                if (++quiet >= 8) return true;
             }
             return false;
         }
