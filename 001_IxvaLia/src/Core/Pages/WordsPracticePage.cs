@@ -75,14 +75,13 @@ namespace IxvaLia.Core.Pages
             if (randomWords?.Count > 0)
             {
                 var service = new GameService();
-                // Offline is reported as Fail, but execution still falls through to the request
-                // below, so the load may later overwrite the status and raise QuestionsLoaded
-                // again.
+                // Offline is reported as Fail and no request is sent.
                 if (!BaseNetworkService.IsConnected)
                 {
                     MessageService.ShowNoConnection(this);
                     QuestionLoadStatus = LoadStatus.Fail;
                     QuestionsLoaded?.Invoke(this, EventArgs.Empty);
+                    return;
                 }
 
                 ObservableTokenSource activeToken = null;

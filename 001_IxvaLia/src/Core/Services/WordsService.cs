@@ -53,9 +53,9 @@ namespace IxvaLia.Core.Services
 
             var response = await RestService.GetAsync<WordsSet>(GetWordsListMethod, param, cancellationToken, true);
 
-            if (response?.Data != null)
+            if (response != null)
             {
-                response.Data.Request = request;
+                (response.Data = response.Data ?? new WordsSet()).Request = request;
             }
             return response;
         }
@@ -88,9 +88,9 @@ namespace IxvaLia.Core.Services
                 GetWordsMethod + request, param, cancellationToken, true
                 );
 
-            if (response?.Data != null)
+            if (response != null)
             {
-                response.Data.Request = request;
+                (response.Data = response.Data ?? new WordsSet()).Request = request;
             }
             return response;
         }
@@ -131,9 +131,9 @@ namespace IxvaLia.Core.Services
         public async Task<IResponse<WordsSet2>> GetGrammar(string name, CancellationToken cancellationToken)
         {
             var response = await RestService.GetAsync<WordsSet2>(GetBaseFormsMethod + name, cancellationToken, true);
-            if (response?.Data != null)
+            if (response != null)
             {
-                response.Data.Request = name;
+                (response.Data = response.Data ?? new WordsSet2()).Request = name;
                 response.Error = response?.Error;
                 return response;
             }
