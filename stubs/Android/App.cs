@@ -106,7 +106,8 @@ namespace Android.App
     {
         internal View content;
         internal bool cancelable = true;
-        public Dialog(Context context) { }
+        internal readonly Activity owner; // a dialog shows in its activity's window, under any activity started later
+        public Dialog(Context context) { owner = context as Activity; }
         public bool IsShowing { get; private set; }
         public event EventHandler CancelEvent;
         public bool RequestWindowFeature(int featureId) => true;
@@ -247,6 +248,7 @@ namespace Android.Content
         public Intent(string action) { Action = action; }
         public Intent(string action, Net.Uri uri) { Action = action; Data = uri; }
         public Intent(Context packageContext, Type type) { Component = type; }
+        public Intent(Intent o) : this(o.Action, o.Data) { MimeType = o.MimeType; Component = o.Component; Package = o.Package; foreach (var kv in o.Extras.All) Extras.Put(kv.Key, kv.Value); }
         public Net.Uri Data { get; private set; }
         public string Package { get; set; }
         public static Intent CreateChooser(Intent target, string title)

@@ -31,7 +31,7 @@ namespace Android.App
 
         public static IReadOnlyList<Activity> Activities => stack;
         public static Activity Top => stack.Count > 0 ? stack[stack.Count - 1] : null;
-        public static Dialog TopDialog => dialogs.LastOrDefault(d => d.IsShowing);
+        public static Dialog TopDialog => dialogs.LastOrDefault(d => d.IsShowing && (d.owner == null || d.owner == Top));
         public static View ContentOf(Activity activity) => activity.content;
         public static View ContentOf(Dialog dialog) => dialog.content;
 
@@ -84,7 +84,7 @@ namespace Android.App
         internal static void Start(Context from, Intent intent, int requestCode)
         {
             var type = intent.Component ?? Resolve(intent);
-            if (type != null) { Post(() => Launch(type, intent)); return; }
+            if (type != null) { var sent = new Intent(intent); Post(() => Launch(type, sent)); return; } // the activity gets a copy, as Android parcels it
             Report?.Invoke(Describe(intent));
             if (requestCode >= 0 && from is Activity a) Post(() => a.OnActivityResult(requestCode, 0, null));
         }
@@ -192,17 +192,24 @@ namespace Android.App
         public static void Scroll(View view)
         {
             if (view is RecyclerView rv) rv.ScrollToEnd();
-            else if (view is ScrollView || view is HorizontalScrollView) view.ScrollTo(view.ScrollX, view.Height * 100);
+            else if (view is HorizontalScrollView) view.Swipe(-view.Width / 2f); // a finger swipe to the left
+            else if (view is ScrollView) view.ScrollTo(view.ScrollX, view.Height * 100);
         }
         public static bool Drag(RecyclerView view, int from, int to) => view.Drag(from, to);
         public static string IdName(int id) => Res.NameOf("Id", id) ?? Res.synthetic.FirstOrDefault(kv => kv.Value == id).Key;
         public static int IdOf(string name) => Res.IdOf(name);
         public static string ResourceName(int id) => Res.NameOfAny(id);
         public static IList<string> Spans(TextView view) => view.ClickableSpans().Select(s => view.Text.Substring(s.start, s.end - s.start)).ToList();
+        // Runs of text a span draws in a colour of its own (the colour its UpdateDrawState sets), as "text" #aarrggbb (line breaks as \n).
+        public static IList<string> Colours(TextView view) => view.TextFormatted is Text.ISpanned s
+            ? s.GetSpans(0, s.Length(), null).OfType<Text.Style.CharacterStyle>().Select(o => { var p = new Text.TextPaint(); o.UpdateDrawState(p); return (o, p.Color); })
+                .Where(x => x.Color != default(Graphics.Color)).OrderBy(x => s.GetSpanStart(x.o)).Select(x => $"\"{view.Text.Substring(s.GetSpanStart(x.o), s.GetSpanEnd(x.o) - s.GetSpanStart(x.o)).Replace("\n", "\\n")}\" {x.Color}").ToList()
+            : new List<string>();
         public static bool ClickSpan(TextView view, int n)
         {
             var spans = view.ClickableSpans();
             if (!(view.MovementMethod is Text.Method.LinkMovementMethod) || n < 0 || n >= spans.Count) return false;
+            view.Select(spans[n].start, spans[n].end); // LinkMovementMethod selects the link on touch down, then clicks it
             spans[n].span.OnClick(view);
             return true;
         }

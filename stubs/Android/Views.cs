@@ -99,9 +99,18 @@ namespace Android.Views
             if (!consumed) PerformClick();
             return true;
         }
-        bool Dispatch(MotionEventActions action)
+        // A finger swipe across the view by dx pixels: down, move and up through its touch handlers, the content scrolling with the finger.
+        internal void Swipe(float dx)
         {
-            var e = new MotionEvent(action, Width / 2f, Height / 2f);
+            float x = dx < 0 ? Width * 3 / 4f : Width / 4f;
+            Dispatch(MotionEventActions.Down, x);
+            ScrollX = System.Math.Max(0, ScrollX - (int)dx);
+            Dispatch(MotionEventActions.Move, x + dx);
+            Dispatch(MotionEventActions.Up, x + dx);
+        }
+        bool Dispatch(MotionEventActions action, float? x = null)
+        {
+            var e = new MotionEvent(action, x ?? Width / 2f, Height / 2f);
             if (touchListener != null) return touchListener.OnTouch(this, e);
             if (Touch == null) return false;
             var args = new TouchEventArgs(true, e);
@@ -113,7 +122,7 @@ namespace Android.Views
             Click?.Invoke(this, EventArgs.Empty);
             clickListener?.OnClick(this);
         }
-        internal virtual string Describe() => GetType().Name + (Visibility == ViewStates.Visible ? "" : " (" + Visibility.ToString().ToLowerInvariant() + ")") + (Enabled ? "" : " (disabled)");
+        internal virtual string Describe() => GetType().Name + (Visibility == ViewStates.Visible ? "" : " (" + Visibility.ToString().ToLowerInvariant() + ")") + (Enabled ? "" : " (disabled)") + (Selected ? " (selected)" : "");
 
         sealed class Token : Java.Lang.Object, IBinder { }
         public interface IOnClickListener : Android.Runtime.IJavaObject { void OnClick(View v); }
@@ -209,6 +218,8 @@ namespace Android.Views
             }
             var view = Create(e, file);
             Apply(view, e);
+            // Every inflated view has layout params (Android requires layout_width/height; the layouts here may omit them).
+            view.LayoutParameters ??= new ViewGroup.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
             if (view is ViewGroup g)
                 foreach (var c in Children(e)) g.AddView(Build(c, file));
             return view;

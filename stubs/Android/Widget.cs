@@ -32,6 +32,7 @@ namespace Android.Widget
         public int SelectionStart { get; private protected set; } = -1;
         public int SelectionEnd { get; private protected set; } = -1;
         public bool HasSelection => SelectionStart >= 0 && SelectionStart != SelectionEnd;
+        internal void Select(int start, int end) { SelectionStart = start; SelectionEnd = end; }
         public int CompoundPaddingRight => PaddingRight;
         public GravityFlags Gravity { get; set; }
         public Android.Text.Layout Layout => new Android.Text.Layout(Text);
@@ -115,7 +116,8 @@ namespace Android.Widget
         public ImageView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context) { }
         public ImageView(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context) { }
         public void SetImageResource(int resId) => imageResource = resId;
-        internal override string Describe() => base.Describe() + (imageResource != 0 ? " @" + (Res.NameOfAny(imageResource) ?? imageResource.ToString()) : "");
+        internal override string Describe() => base.Describe() + (imageResource != 0 ? " @" + (Res.NameOfAny(imageResource) ?? imageResource.ToString()) : "")
+            + (imageResource == 0 && backgroundResource != 0 ? " background @" + (Res.NameOfAny(backgroundResource) ?? backgroundResource.ToString()) : "");
     }
     public class ImageButton : ImageView
     {

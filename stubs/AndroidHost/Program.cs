@@ -47,6 +47,17 @@ namespace AndroidHost
             return view ?? throw new ArgumentException("no view " + id + " on this screen");
         }
 
+        // <id> [item] [child-id]: a view, item `item` of a list (or child of a layout), or the view child-id inside that item.
+        static View Find(string[] words)
+        {
+            var view = Find(Arg(words, 1));
+            if (words.Length > 2)
+                view = ((ViewGroup)view).GetChildAt(int.Parse(words[2])) ?? throw new ArgumentException("no item " + words[2]);
+            if (words.Length > 3)
+                view = view.FindViewById(AppHost.IdOf(words[3])) ?? throw new ArgumentException("no view " + words[3] + " in item " + words[2]);
+            return view;
+        }
+
         static string Arg(string[] words, int i) => words.Length > i ? words[i] : throw new ArgumentException("missing argument");
 
         static bool Run(string[] words, string line)
@@ -59,11 +70,7 @@ namespace AndroidHost
                         Print(Root, "");
                     return true;
                 case "tap":
-                    var view = Find(Arg(words, 1));
-                    if (words.Length > 2)
-                        view = ((ViewGroup)view).GetChildAt(int.Parse(words[2])) ?? throw new ArgumentException("no item " + words[2]);
-                    if (words.Length > 3)
-                        view = view.FindViewById(AppHost.IdOf(words[3])) ?? throw new ArgumentException("no view " + words[3] + " in item " + words[2]);
+                    var view = Find(words);
                     if (!AppHost.Tap(view))
                         Console.WriteLine("not tappable: " + words[1]);
                     return true;
@@ -81,7 +88,7 @@ namespace AndroidHost
                         Console.WriteLine("no span " + words[2]);
                     return true;
                 case "scroll":
-                    AppHost.Scroll(Find(Arg(words, 1)));
+                    AppHost.Scroll(Find(words));
                     return true;
                 case "drag":
                     return AppHost.Drag((RecyclerView)Find(Arg(words, 1)), int.Parse(Arg(words, 2)), int.Parse(Arg(words, 3)));
@@ -104,10 +111,11 @@ namespace AndroidHost
             return false;
         }
 
-        // Each visible view on a line, indented by depth: its id name, then its type and state; clickable spans numbered.
+        // Each visible view on a line, indented by depth: its id name, then its type and state; clickable spans numbered, coloured runs listed, a text size other than 14sp shown.
         static void Print(View view, string indent)
         {
-            if (view.Visibility != ViewStates.Visible)
+            // A view collapsed to height 0 takes no room on screen, as on Android.
+            if (view.Visibility != ViewStates.Visible || view.LayoutParameters?.Height == 0)
                 return;
             var id = view.Id != -1 ? AppHost.IdName(view.Id) : null;
             Console.WriteLine(indent + (id != null ? id + ": " : "") + AppHost.Describe(view));
@@ -116,6 +124,12 @@ namespace AndroidHost
                 var spans = AppHost.Spans(tv);
                 for (int i = 0; i < spans.Count; i++)
                     Console.WriteLine(indent + "  [" + i + "] " + spans[i]);
+                var colours = AppHost.Colours(tv);
+                if (colours.Count > 0)
+                    Console.WriteLine(indent + "  colours: " + string.Join(", ", colours));
+                var sp = tv.Paint.TextSize / Android.Content.Res.Resources.System.DisplayMetrics.Density;
+                if (sp != 14) // a text size other than the default
+                    Console.WriteLine(indent + "  size: " + sp + "sp");
             }
             if (view is ViewGroup group)
                 for (int i = 0; i < group.ChildCount; i++)
