@@ -23,7 +23,7 @@ namespace IxvaLia.Droid.Pages
     [IntentFilter(new[] { Intent.ActionView },
         Categories = new[] { Intent.CategoryDefault, Intent.CategoryBrowsable },
         DataSchemes = new[] { "http", "https" },
-        DataHost = "dictionary-site.example",
+        DataHost = "dictionary.example",
         DataPathPrefixes = new[] { "/articles", "/declensions", "/conjugations" })]
     [IntentFilter(new[] { Intent.ActionView },
         Categories = new[] { Intent.CategoryDefault, Intent.CategoryBrowsable },
