@@ -33,6 +33,14 @@ namespace IxvaLia.Tests
             Assert.Equal(new[] { "अग्नि" }, Names(page));
             Type(page, "क्षम");
             Assert.Equal(new[] { "No words found" }, Names(page));
+            // 35 words start with अ: a full page of 30, then load-more asks for page 2 (30 / 30) and nothing further
+            Type(page, "अ");
+            Assert.Equal((30, 35), (page.WordsSet.WordsList.Count, page.WordsSet.TotalElements));
+            page.Search(page.SearchRequest, page.SelectedMode, page.SelectedDirection, true);
+            Until(() => page.WordsSet.WordsList.Count == 35 && !page.IsLoading);
+            Assert.Equal(35, page.WordsSet.WordsList.Select(i => i.Id).Distinct().Count());
+            page.Search(page.SearchRequest, page.SelectedMode, page.SelectedDirection, true);
+            Assert.Equal(LoadStatus.Finished, page.WordsLoadStatus); // a request would have reset it
         }
 
         [Fact]

@@ -23,7 +23,8 @@ namespace IxvaLia.Tests
         {
             var s = Screens(Device.Run("type search ग्नि", "wait", "screen", "tap togglebuttons_search_mode 1", "wait",
                 "scroll rcl_search_results", "wait", "screen", "tap rcl_search_results 2", "wait", "screen", "back", "wait",
-                "type search", "wait", "screen"));
+                "type search", "wait", "screen",
+                "type search अ", "wait", "screen", "scroll rcl_search_results", "wait", "scroll rcl_search_results", "wait", "screen"));
 
             Assert.Contains("Button (selected) \"Strict\"", s[0]);
             Assert.Contains("txtWord: TextView \"No words found\"", s[0]);
@@ -34,6 +35,10 @@ namespace IxvaLia.Tests
             Assert.StartsWith("WordArticlesActivity", s[2]);
             Assert.Contains("\"जाठराग्नि  ◦  IxvaLia\"", s[2]);
             Assert.Contains("rcl_search_results: RecyclerView 0 items", s[3]);
+            // Non-strict, 35 words hold अ: a page of 30, scrolling to the end loads page 2, scrolling again loads nothing
+            Assert.Contains("rcl_search_results: RecyclerView 30 items", s[4]);
+            Assert.Contains("rcl_search_results: RecyclerView 35 items", s[5]);
+            Assert.Contains("34.   txtWord: TextView \"अहि\"", s[5]);
         }
 
         [Fact]

@@ -234,8 +234,8 @@ namespace IxvaLia.Droid.Pages {
 				.Replace("\n", "")
 				.Replace("√", "");
 			// do nothing if clicked on same word
-			if((Core.Settings.PreferableScript == SanskritScript.IAST && name.Equals(Page.WordName))
-				|| (Core.Settings.PreferableScript == SanskritScript.Devanagari && name.Equals(NorraZo.Core.Services.TextServices.ToTranscription(Page.WordName)))) {
+			if((Core.Settings.PreferableScript == SanskritScript.IAST && name.Equals(NorraZo.Core.Services.TextServices.ToTranscription(Page.WordName)))
+				|| (Core.Settings.PreferableScript == SanskritScript.Devanagari && name.Equals(Page.WordName))) {
 				// The clicked form may be written in either script, so it is compared with the
 				// current word in the preferred script before opening anything.
 				return;

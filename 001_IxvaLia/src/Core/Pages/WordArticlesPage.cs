@@ -266,6 +266,7 @@ namespace IxvaLia.Core.Pages
                     {
                         LoadArticlesStatus = LoadStatus.Fail;
                         MessageService.ShowAndTrackError(result.Error, this);
+                        TranslationsLoaded?.Invoke(this, EventArgs.Empty);
                     }
                     else
                     {
