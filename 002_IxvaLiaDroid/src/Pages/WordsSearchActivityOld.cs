@@ -32,8 +32,8 @@ using IxvaLia.Droid.Services;
 using IxvaLia.Droid.Templates;
 using NorraZo.Core.Models;
 using NorraZo.Core.Services;
-
 using MessageService = IxvaLia.Core.Services.MessageService;
+
 namespace IxvaLia.Droid.Pages
 {
 	[Activity(MainLauncher = false)]
