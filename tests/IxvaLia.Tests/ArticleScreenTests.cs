@@ -7,7 +7,6 @@ namespace IxvaLia.Tests
         static string After(string output, string marker) => output.Substring(output.LastIndexOf(marker));
 
         // What the device printed up to each `screen`, and that screen: part n starts with the n-th screen.
-        static string[] Screens(string output) => output.Split("== ");
 
         static void InOrder(string text, params string[] parts)
         {
@@ -27,14 +26,14 @@ namespace IxvaLia.Tests
                 "tap settings_recyclerOrigins 5 chb_origin", "check settings_checkBoxBaseForms", "back", "wait",
                 "type search अग्नि", "wait", "tap rcl_search_results 0", "wait", "screen");
 
-            var first = Screens(output)[1];
+            var first = Device.Screens(output)[1];
             Assert.Contains("txtToolbarTitle: TextView \"देव  ◦  IxvaLia\"", first);
             InOrder(first, "txtOriginForms: TextView \"Origin forms:\n\nm, Vocative Sing. of noun देव\"", "textView1: TextView \"Monier\n\nmf(ई)n. heavenly",
                 "Macdonell\n\nm. god", "Spoken Sanskrit\n\nm. god", "Wilson\n\nm. (-वः)");
             Assert.Contains("colours: \"Monier\\n\\n\" #ff1d8488, \"mf\" #fff28722, \"n.\" #fff28722, \" m.\" #ffff4500, \" RV.\" #ffca8b3a", first);
 
             // Wilson dragged first, Kochergina switched on, origin forms off.
-            var second = Screens(output)[2];
+            var second = Device.Screens(output)[2];
             InOrder(second, "textView1: TextView \"Wilson\n\nm. (-ग्निः) 1. Fire.", "Monier", "Macdonell", "Apte", "Spoken Sanskrit", "Kochergina\n\nм. 1) огонь");
             Assert.Contains("\"Kochergina\\n\\n\" #ff1d8488, \"м.\" #ffff4500", second);
             Assert.DoesNotContain("Stchoupak", second);
@@ -61,7 +60,7 @@ namespace IxvaLia.Tests
             var output = Device.Run("type search देव", "wait", "offline", "tap rcl_search_results 0", "wait", "screen",
                 "online", "tap btnRetry", "wait", "screen", "open https://dictionary.example/articles?word=अग्नी", "wait", "screen");
 
-            var screens = Screens(output);
+            var screens = Device.Screens(output);
             Assert.Contains("toast: No Connection", screens[0]);
             Assert.Contains("btnRetry: Button \"Retry\"", screens[1]);
             Assert.Contains("textView1: TextView \"Monier\n\nmf(ई)n. heavenly", screens[2]);
@@ -96,7 +95,7 @@ namespace IxvaLia.Tests
                 "type search मन्", "wait", "tap rcl_search_results 0", "wait", "tap btn1", "wait", "screen",
                 "tap btnMasculineGenderConjugation", "wait", "screen", "back", "wait", "tap btnConjGroup8", "wait", "screen");
 
-            var screens = Screens(output);
+            var screens = Device.Screens(output);
             Assert.Contains("btnMasculineGenderConjugation: Button \"Masculine\"", screens[1]);
             Assert.DoesNotContain("btnConjGroup", screens[1]);
             // देव is marked "mf(ई)n.", so the feminine table is that of देवी.

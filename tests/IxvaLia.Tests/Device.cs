@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 
 namespace IxvaLia.Tests
@@ -15,16 +13,16 @@ namespace IxvaLia.Tests
     {
         static readonly Lazy<string> api = new Lazy<string>(() =>
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            var port = CorePagesFixture.FreePort();
             DictionaryServer.Server.Start(port);
             return $"http://127.0.0.1:{port}/";
         });
 
         /// <summary>A settings file of its own, so one run's history and settings reach the next run given the same file.</summary>
         public static string NewSettings() => Path.Combine(Path.GetTempPath(), "ixvalia-device-" + Guid.NewGuid().ToString("N") + ".json");
+
+        /// <summary>The output cut at each printed screen: [0] is what came before the first.</summary>
+        public static string[] Screens(string output) => output.Split("\n== ");
 
         public static string Run(params string[] commands) => RunWith(NewSettings(), commands);
 

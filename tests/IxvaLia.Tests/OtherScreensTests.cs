@@ -6,12 +6,11 @@ namespace IxvaLia.Tests
     public class OtherScreensTests
     {
         // The device's output cut at each printed screen ("== <activity>"); [0] is what came before the first.
-        static string[] Screens(string output) => output.Split("\n== ");
 
         [Fact]
         public void HistoryListsNewestFirstOpensRemovesAndClearsInTwoTaps()
         {
-            var screens = Screens(Device.Run(
+            var screens = Device.Screens(Device.Run(
                 "type search अग्नि", "wait",
                 "tap rcl_search_results 1", "wait", "back", "wait", // अग्निहोत्र, then अग्नि
                 "tap rcl_search_results 0", "wait", "back", "wait",
@@ -47,7 +46,7 @@ namespace IxvaLia.Tests
         [Fact]
         public void DictionariesOnOffOrderAndSelectAllReachSearchAndArticles()
         {
-            var screens = Screens(Device.Run(
+            var screens = Device.Screens(Device.Run(
                 "type search देव", "wait", "screen",
                 "tap imgBtn1", "wait", "tap btnSettings", "wait",
                 "tap settings_recyclerOrigins 0 chb_origin", // Monier off: देवी is only in Monier
@@ -74,7 +73,7 @@ namespace IxvaLia.Tests
         public void ScriptsModesAndOptionsChangeWhatTheAppDoesAndProControlsStayLocked()
         {
             var settings = Device.NewSettings();
-            var screens = Screens(Device.RunWith(settings,
+            var screens = Device.Screens(Device.RunWith(settings,
                 "type search देव", "wait",
                 "tap imgBtn1", "wait", "tap btnSettings", "wait",
                 "check settings_radioButtonPrefScriptLatin",
@@ -90,7 +89,7 @@ namespace IxvaLia.Tests
                 "type search ि", "wait", "screen", "type search देव", "wait",
                 "tap rcl_search_results 0", "wait", "screen",
                 "tap btn1", "wait", "tap btnMasculineGenderConjugation", "wait", "screen"));
-            var restarted = Screens(Device.RunWith(settings,
+            var restarted = Device.Screens(Device.RunWith(settings,
                 "type search अग्निना", "wait", "screen",
                 "tap imgBtn1", "wait", "screen", "tap btnSettings", "wait", "screen"));
 

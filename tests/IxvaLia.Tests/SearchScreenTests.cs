@@ -16,7 +16,7 @@ namespace IxvaLia.Tests
         }
 
         // The printed screens, one per "screen" command, in order.
-        static string[] Screens(string output) => output.Split("== ")[1..];
+        static string[] Screens(string output) => Device.Screens(output)[1..];
 
         [Fact]
         public void StrictAndNonStrictListMatchesAndTappingOneOpensItsArticle()
