@@ -75,6 +75,17 @@ namespace AndroidX.RecyclerView.Widget
             foreach (var l in scrollListeners.ToArray()) l.OnScrolled(this, 0, dy);
             ViewTreeObserver.ScrollChanged();
         }
+        // A moved row keeps its holder and view, as the user left them; nothing is created or bound.
+        internal void Move(int from, int to)
+        {
+            if (dirty || from < 0 || to < 0 || from >= holders.Count || to >= holders.Count) return;
+            var h = holders[from];
+            holders.RemoveAt(from);
+            holders.Insert(to, h);
+            for (int i = 0; i < holders.Count; i++) holders[i].position = i;
+            RemoveView(h.ItemView);
+            AddView(h.ItemView, to);
+        }
         internal bool Drag(int from, int to) => touchHelper != null && touchHelper.Drag(from, to);
         internal override string Describe() => base.Describe() + $" {ChildCount} items";
 
@@ -88,7 +99,7 @@ namespace AndroidX.RecyclerView.Widget
             public void NotifyDataSetChanged() { foreach (var v in views.ToArray()) v.Schedule(); }
             public void NotifyItemChanged(int position) => NotifyDataSetChanged();
             public void NotifyItemInserted(int position) => NotifyDataSetChanged();
-            public void NotifyItemMoved(int fromPosition, int toPosition) => NotifyDataSetChanged();
+            public void NotifyItemMoved(int fromPosition, int toPosition) { foreach (var v in views.ToArray()) v.Move(fromPosition, toPosition); }
             public void NotifyItemRemoved(int position) => NotifyDataSetChanged();
         }
         public abstract class ViewHolder : Java.Lang.Object
@@ -148,7 +159,7 @@ namespace AndroidX.RecyclerView.Widget
             callback.OnSelectedChanged(viewHolder, ActionStateDrag);
             AppHost.Post(() => { callback.OnSelectedChanged(null, ActionStateIdle); callback.ClearView(view, viewHolder); });
         }
-        // Moves the item one place at a time, as a finger dragging it would.
+        // Moves the item one place at a time, as a finger dragging it would; the adapter's move notification moves its row.
         internal bool Drag(int from, int to)
         {
             var hs = view.holders;
@@ -157,14 +168,8 @@ namespace AndroidX.RecyclerView.Widget
             int step = Math.Sign(to - from);
             if (((callback.GetMovementFlags(view, h) >> 16) & (step > 0 ? Down : Up)) == 0) return false;
             callback.OnSelectedChanged(h, ActionStateDrag);
-            for (int p = from; p != to; p += step)
-            {
-                var t = hs[p + step];
-                if (!callback.OnMove(view, h, t)) break;
-                (h.position, t.position) = (t.position, h.position);
-                hs[h.position] = h;
-                hs[t.position] = t;
-            }
+            for (int p = from; p != to; p = h.position)
+                if (!callback.OnMove(view, h, hs[p + step]) || h.position == p) break;
             callback.OnSelectedChanged(null, ActionStateIdle);
             callback.ClearView(view, h);
             return true;

@@ -50,23 +50,25 @@ namespace IxvaLia.Tests
                 "type search देव", "wait", "screen",
                 "tap imgBtn1", "wait", "tap btnSettings", "wait",
                 "tap settings_recyclerOrigins 0 chb_origin", // Monier off: देवी is only in Monier
-                "drag settings_recyclerOrigins 6 0",         // Wilson to the top
+                "drag settings_recyclerOrigins 6 0", "wait", "screen", // Wilson to the top; Monier's row keeps its mark
                 "back", "wait", "screen",
                 "tap rcl_search_results 0", "wait", "screen", "back", "wait",
                 "tap imgBtn1", "wait", "tap btnSettings", "wait", "check settings_checkBoxAll", "screen", "back", "wait", "screen",
                 "tap imgBtn1", "wait", "tap btnSettings", "wait", "check settings_checkBoxAll", "back", "wait"));
 
             Assert.Contains("txtWord: TextView \"देवी\"", screens[1]);
-            Assert.Contains("rcl_search_results: RecyclerView 1 items", screens[2]); // searched again on leaving Settings
-            Assert.DoesNotContain("देवी", screens[2]);
-            Assert.Contains("textView1: TextView \"Wilson", screens[3]);
-            Assert.DoesNotContain("heavenly", screens[3]); // Monier's article
-            Assert.Contains("0.   chb_origin: CheckBox \"Wilson\" [x]", screens[4]);
-            Assert.Contains("1.   chb_origin: CheckBox \"Monier\" [x]", screens[4]);
-            Assert.Contains("6.   chb_origin: CheckBox \"Stchoupak\" [x]", screens[4]);
-            Assert.Contains("settings_checkBoxAll: CheckBox \"All dictionaries\" [x]", screens[4]);
-            Assert.Contains("txtWord: TextView \"देवी\"", screens[5]);
-            Assert.Contains("toast: You need to select at least one dictionary in the settings", screens[5]); // after all were cleared
+            Assert.Contains("0.   chb_origin: CheckBox \"Wilson\" [x]", screens[2]);
+            Assert.Contains("1.   chb_origin: CheckBox \"Monier\" [ ]", screens[2]);
+            Assert.Contains("rcl_search_results: RecyclerView 1 items", screens[3]); // searched again on leaving Settings
+            Assert.DoesNotContain("देवी", screens[3]);
+            Assert.Contains("textView1: TextView \"Wilson", screens[4]);
+            Assert.DoesNotContain("heavenly", screens[4]); // Monier's article
+            Assert.Contains("0.   chb_origin: CheckBox \"Wilson\" [x]", screens[5]);
+            Assert.Contains("1.   chb_origin: CheckBox \"Monier\" [x]", screens[5]);
+            Assert.Contains("6.   chb_origin: CheckBox \"Stchoupak\" [x]", screens[5]);
+            Assert.Contains("settings_checkBoxAll: CheckBox \"All dictionaries\" [x]", screens[5]);
+            Assert.Contains("txtWord: TextView \"देवी\"", screens[6]);
+            Assert.Contains("toast: You need to select at least one dictionary in the settings", screens[6]); // after all were cleared
         }
 
         [Fact]
