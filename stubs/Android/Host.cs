@@ -181,6 +181,13 @@ namespace Android.App
             if (d != null) { if (d.cancelable) d.Cancel(); }
             else Top?.OnBackPressed();
         }
+        // An explicit intent from the top activity to the app's activity of that class name.
+        public static bool StartActivity(string name)
+        {
+            var type = Res.Types.FirstOrDefault(t => t.IsSubclassOf(typeof(Activity)) && t.Name == name);
+            if (type != null) Start(Top, new Intent(Top, type), -1);
+            return type != null;
+        }
         public static void Open(string uri) => Start(Application.Context, new Intent(Intent.ActionView, Net.Uri.Parse(uri)), -1);
         public static bool Tap(View view) => view.Tap();
         public static void Type(TextView view, string text)

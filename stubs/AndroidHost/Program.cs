@@ -95,6 +95,10 @@ namespace AndroidHost
                 case "back":
                     AppHost.Back();
                     return true;
+                case "start":
+                    if (!AppHost.StartActivity(Arg(words, 1)))
+                        Console.WriteLine("no activity " + words[1]);
+                    return true;
                 case "open":
                     AppHost.Open(Arg(words, 1));
                     return true;

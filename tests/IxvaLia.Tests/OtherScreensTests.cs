@@ -1,3 +1,6 @@
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace IxvaLia.Tests
@@ -41,6 +44,58 @@ namespace IxvaLia.Tests
 
             Assert.Contains("toast: Available only in Pro version", output);
             Assert.Contains("== dialog", output); // the menu stays; no screen opens
+        }
+
+        // A settings file that already holds these favourites ("id|word;" each), as the app writes them.
+        static string WithFavourites(string words)
+        {
+            var settings = Device.NewSettings();
+            File.WriteAllText(settings, "{\"FavoriteWordsHidden\":\"" + words + "\"}");
+            return settings;
+        }
+
+        [Fact]
+        public void MyDictionaryStartedDirectlyReordersRemovesOpensPracticesAndClears()
+        {
+            var screens = Device.Screens(Device.RunWith(WithFavourites("1|अग्नि;4|देव;6|नदी;7|फल;8|वन;42|अश्व;"),
+                "start MyDictPage", "wait", "screen",
+                "drag rclItems 0 2", "wait", "screen",
+                "tap rclItems 1 img_delete", "wait", "screen",
+                "tap rclItems 0", "wait", "screen", "back", "wait",
+                "tap Menu1Icon", "wait", "screen", "back", "wait",
+                "tap btnClear", "tap btnClear", "wait", "screen",
+                "back", "wait", "start MyDictPage", "wait", "screen"));
+
+            Assert.StartsWith("MyDictPage", screens[1]);
+            Assert.Contains("rclItems: RecyclerView 6 items", screens[1]);
+            Assert.Contains("0.   search_word_text: TextView \"देव\"", screens[2]);
+            Assert.Contains("2.   search_word_text: TextView \"अग्नि\"", screens[2]);
+            Assert.Contains("rclItems: RecyclerView 5 items", screens[3]);
+            Assert.DoesNotContain("नदी", screens[3]);
+            Assert.Contains("txtToolbarTitle: TextView \"देव  ◦  IxvaLia\"", screens[4]);
+            Assert.StartsWith("PracticeWordsPage", screens[5]);
+            Assert.Contains("lblEmpty: TextView \"No words in My dictionary\"", screens[6]);
+            Assert.Contains("lblEmpty: TextView \"No words in My dictionary\"", screens[7]); // leaving did not write the list back
+        }
+
+        [Fact]
+        public void PracticeAsksFiveQuestionsFromFavouritesAndScoresThemOrSaysThereAreTooFew()
+        {
+            var words = new[] { "अग्नि", "देव", "फल", "वन", "अश्व" }; // each has a short translation in the default dictionaries
+            var screens = Device.Screens(Device.RunWith(WithFavourites("1|अग्नि;4|देव;7|फल;8|वन;42|अश्व;"),
+                "start PracticeWordsPage", "wait", "tap btnStartQuiz", "wait", "screen",
+                "tap btnFirstAnswer", "wait", "tap btnSecondAnswer", "wait", "tap btnThirdAnswer", "wait",
+                "tap btnFourthAnswer", "wait", "tap btnFirstAnswer", "wait", "screen"));
+            var tooFew = Device.RunWith(WithFavourites("1|अग्नि;4|देव;"), "start PracticeWordsPage", "wait", "screen");
+
+            var question = Regex.Match(screens[1], "txtQuestion: TextView \"(.+)\"").Groups[1].Value;
+            var answers = Regex.Matches(screens[1], "Answer: AnswerButton \"(.+)\"").Select(m => m.Groups[1].Value).ToList();
+            Assert.Contains(question, words);
+            Assert.Equal(4, answers.Distinct().Count());
+            Assert.Matches("notEnoughFavorites: TextView \"Your score: [0-5] / 5\"", screens[2]);
+            Assert.Contains("btnStartQuiz: AnswerButton \"Start\"", screens[2]);
+            Assert.Contains("notEnoughFavorites: TextView \"Add at least 5 words to My dictionary to practise\"", tooFew);
+            Assert.DoesNotContain("btnStartQuiz", tooFew);
         }
 
         [Fact]

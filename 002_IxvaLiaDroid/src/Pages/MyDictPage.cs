@@ -116,9 +116,9 @@ namespace IxvaLia.Droid.Pages
 			}
 			else
 			{
-				// Only storage is cleared, and Words keeps its items. A later OnPause would write
-				// them back through SaveWordsToSettings.
+				// Words is dropped with the storage, so OnPause has nothing to write back.
 				Settings.ClearFavoriteWords(Settings.FavoriteWords);
+				this.Words = null;
 				this.rclMyDict.SetAdapter(null);
 				rclMyDict.Visibility = ViewStates.Gone;
 				this.FindViewById<Button>(Resource.Id.btnClear).Visibility = ViewStates.Gone;
