@@ -66,14 +66,10 @@ namespace Android.Text
         }
     }
 
-    public abstract class SpannableStringInternal : Java.Lang.Object
+    // Here the base of both SpannableString and SpannableStringBuilder: the span members they share.
+    public abstract class SpannableStringInternal : Java.Lang.Object, ISpannable
     {
         internal SpanText T;
-    }
-    public class SpannableString : SpannableStringInternal, ISpannable
-    {
-        public SpannableString(string source) { T = new SpanText(source); }
-        public SpannableString(ICharSequence source) { T = new SpanText(source); }
         public int Length() => T.Text.Length;
         public void SetSpan(Java.Lang.Object what, int start, int end, SpanTypes flags) => T.Set(what, start, end, flags);
         public void RemoveSpan(Java.Lang.Object what) => T.Remove(what);
@@ -84,24 +80,19 @@ namespace Android.Text
         public IEnumerator<char> GetEnumerator() => ToString().GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
-    public class SpannableStringBuilder : Java.Lang.Object, ISpannable
+    public class SpannableString : SpannableStringInternal
     {
-        readonly SpanText T;
+        public SpannableString(string source) { T = new SpanText(source); }
+        public SpannableString(ICharSequence source) { T = new SpanText(source); }
+    }
+    public class SpannableStringBuilder : SpannableStringInternal
+    {
         public SpannableStringBuilder() { T = new SpanText(""); }
         public SpannableStringBuilder(string text) { T = new SpanText(text); }
         public SpannableStringBuilder(ICharSequence text) { T = new SpanText(text); }
         public SpannableStringBuilder Append(string text) { T.Text.Append(text); return this; }
         public SpannableStringBuilder Append(ICharSequence text) { T.Append(text); return this; }
         public SpannableStringBuilder Delete(int start, int end) { T.Delete(start, end); return this; }
-        public int Length() => T.Text.Length;
-        public void SetSpan(Java.Lang.Object what, int start, int end, SpanTypes flags) => T.Set(what, start, end, flags);
-        public void RemoveSpan(Java.Lang.Object what) => T.Remove(what);
-        public Java.Lang.Object[] GetSpans(int start, int end, Class type) => T.Get(start, end, type);
-        public int GetSpanStart(Java.Lang.Object tag) => T.Start(tag);
-        public int GetSpanEnd(Java.Lang.Object tag) => T.End(tag);
-        public override string ToString() => T.Text.ToString();
-        public IEnumerator<char> GetEnumerator() => ToString().GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     public class Layout : Java.Lang.Object
