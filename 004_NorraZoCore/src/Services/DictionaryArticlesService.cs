@@ -120,7 +120,7 @@ namespace NorraZo.Core.Services
 								}
 								AppendAttributedPart(ref text, partsText + newLine, attributes, AttributedPart.ColorizableParts.None);
 								added_synonims = true;
-								prep_parts = partsText;
+								prep_parts = byGrammarGroup.First().Parts;
 								// A root sign in the spelling marks the entry as a verb, which
 								// enables the "With prefixes:" split for Wilson and Macdonell
 								// further down.
@@ -436,9 +436,8 @@ namespace NorraZo.Core.Services
 				string afterPrefix = text.Remove(0, startIndex);
 				foreach (var verb_see in text.AllIndexesOf(startIndex, " n. ", " int.", " pass.", " ifc.", " iic.", " moy.", " act."))
 				{
-					// Dictionary.Add throws on a duplicate key, so a start already found by the
-					// general list would raise here.
-					abbrInds.Add(verb_see.Key, verb_see.Value);
+					// A start already found by the general list (" int.") keeps its first match.
+					abbrInds.TryAdd(verb_see.Key, verb_see.Value);
 				}
 				// Abbreviations at the very start of the translation have no leading space and are
 				// matched separately, with their own lengths, e.g. "caus." gives 5.
@@ -701,8 +700,8 @@ namespace NorraZo.Core.Services
 						foreach (var dualInd in text.AllIndexesOf(startIndex, "\nmn.", " mn."))
 						{
 							// Neuter takes the "n" of "mn.": start plus 2 skips the leading
-							// separator and "m", and end minus 2 stops before the dot.
-							customColored.Add(dualInd.Key + 2, dualInd.Value - 2);
+							// separator and "m", and end minus 1 stops before the dot.
+							customColored.Add(dualInd.Key + 2, dualInd.Value - 1);
 						}
 					}
 					break;
