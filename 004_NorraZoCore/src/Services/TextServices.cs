@@ -239,9 +239,9 @@ namespace NorraZo.Core.Services
         public static string FromLineTranscriptionToIAST(this string text)
         {
             string[] longs = {
-                "aa","ii","uu",".r",".rr",".l",".ll","f",".t",".d",".n","~n",".m",".s","z",".h"
+                "aa","ii","uu",".rr",".r",".ll",".l","f",".t",".d",".n","~n",".m",".s","z",".h"
             };
-            string[] long_replace = { "ā","ī","ū","ṛ","ṝ","ḷ","ḹ","ǹ","ṭ","ḍ","ṇ","ñ","ṃ","ṣ","ś","ḥ" };
+            string[] long_replace = { "ā","ī","ū","ṝ","ṛ","ḹ","ḷ","ṅ","ṭ","ḍ","ṇ","ñ","ṃ","ṣ","ś","ḥ" };
 
             string str2 = text;
             for (int i = 0; i < longs.Length; i++)
@@ -520,7 +520,7 @@ namespace NorraZo.Core.Services
                     if (showDevaVerse)
                         ret += ApplyCssStyle(pTag, secondaryStyle) + t + end;
                     if (showIastVerse)
-                        ret += pTag + t.ToTranscription() + newLine;
+                        ret += ApplyCssStyle(pTag) + t.ToTranscription() + end;
                     if (verse.Translations?.Count() > 0)
                     {
                         var flag = false;
