@@ -46,97 +46,104 @@ namespace NorraZo.Core.Services
 		
 			Task.Factory.StartNew(async () =>
 			                {
-				// A cookie handler is used only when the array has at least one cookie. The
-				// cookies are bound to baseUrl, not to the API path.
-				using (var handler = (cookies?.Length > 0) ? GetCokieHandler(cookies, baseUrl) : GetNewClientHandler())	
-				using (var client = AddHeaders(new HttpClient(handler), method, "POST"))
+				try
 				{
-					HttpResponseMessage response;
-					try
+					// A cookie handler is used only when the array has at least one cookie. The
+					// cookies are bound to baseUrl, not to the API path.
+					using (var handler = (cookies?.Length > 0) ? GetCokieHandler(cookies, baseUrl) : GetNewClientHandler())	
+					using (var client = AddHeaders(new HttpClient(handler), method, "POST"))
 					{
-	                    if (customHeaders != null)
-	                    {
-	                        foreach (var keyValue in customHeaders)
-	                        {
-	                            // Custom headers are added after AddHeaders has run, so a name
-	                            // that AddHeaders already set gets a second value rather than
-	                            // being replaced.
-	                            client.DefaultRequestHeaders.Add(keyValue.Key, keyValue.Value);
-	                        }
-	                    }
-                        
-	                    var requestParameters = GetParametersStr(parameters);
-						var requestBody = GetBody(body, contentType);
-	                    // The body is read back as text only for the log. With the default limit
-	                    // of 400, a 1000-character body is logged as its first 400 characters
-	                    // followed by "...\n".
-	                    var requestBodyString = await requestBody.ReadAsStringAsync();
-					    if (requestBodyString?.Length > MaxLengthOfRequestBodyInLog)
-					        requestBodyString = requestBodyString.Remove(MaxLengthOfRequestBodyInLog) + "...\n";
-						
-						Logger.Info($"POST {GetPath(method)}{requestParameters}\nBody {requestBodyString}");
-						response = await client.PostAsync(new Uri(GetPath(method) + requestParameters), requestBody, cancellationToken);
-						// Retries at most once, and only when OnUnauthorized returns true. A
-						// second 401 is returned as a normal failed result. The retry reuses the
-						// same content object.
-						if (response.StatusCode == HttpStatusCode.Unauthorized)
+						HttpResponseMessage response;
+						try
 						{
-							if (await OnUnauthorized(client, method))
+		                    if (customHeaders != null)
+		                    {
+		                        foreach (var keyValue in customHeaders)
+		                        {
+		                            // Custom headers are added after AddHeaders has run, so a name
+		                            // that AddHeaders already set gets a second value rather than
+		                            // being replaced.
+		                            client.DefaultRequestHeaders.Add(keyValue.Key, keyValue.Value);
+		                        }
+		                    }
+                        
+		                    var requestParameters = GetParametersStr(parameters);
+							var requestBody = GetBody(body, contentType);
+		                    // The body is read back as text only for the log. With the default limit
+		                    // of 400, a 1000-character body is logged as its first 400 characters
+		                    // followed by "...\n".
+		                    var requestBodyString = await requestBody.ReadAsStringAsync();
+						    if (requestBodyString?.Length > MaxLengthOfRequestBodyInLog)
+						        requestBodyString = requestBodyString.Remove(MaxLengthOfRequestBodyInLog) + "...\n";
+						
+							Logger.Info($"POST {GetPath(method)}{requestParameters}\nBody {requestBodyString}");
+							response = await client.PostAsync(new Uri(GetPath(method) + requestParameters), requestBody, cancellationToken);
+							// Retries at most once, and only when OnUnauthorized returns true. A
+							// second 401 is returned as a normal failed result. The retry builds the
+							// content again, since a sent content may have been disposed.
+							if (reauthorize && response.StatusCode == HttpStatusCode.Unauthorized)
 							{
-								response = await client.PostAsync(new Uri(GetPath(method) + requestParameters), requestBody, cancellationToken);
+								if (await OnUnauthorized(client, method))
+								{
+									response = await client.PostAsync(new Uri(GetPath(method) + requestParameters), GetBody(body, contentType), cancellationToken);
+								}
 							}
 						}
-					}
-					catch (Exception ex)
-					{
-						// Transport errors and cancellation fault the returned task instead of
-						// producing a result object.
-						tcs.SetException(ex);
-						return;
-					}
+						catch (Exception ex)
+						{
+							// Transport errors and cancellation fault the returned task instead of
+							// producing a result object.
+							tcs.SetException(ex);
+							return;
+						}
 					
-					// Code, success flag and raw text are set before parsing, so DataRaw survives
-					// even if parsing fails below.
-					var content = await response.Content.ReadAsStringAsync();
-					var result = new BaseResponse<TData>();
-					result.Code = response.StatusCode;
-					result.IsSuccess = response.IsSuccessStatusCode;
-					result.DataRaw = content;
+						// Code, success flag and raw text are set before parsing, so DataRaw survives
+						// even if parsing fails below.
+						var content = await response.Content.ReadAsStringAsync();
+						var result = new BaseResponse<TData>();
+						result.Code = response.StatusCode;
+						result.IsSuccess = response.IsSuccessStatusCode;
+						result.DataRaw = content;
 					        
-					try
-					{
-					    if (response.IsSuccessStatusCode)
-					    {
-					        // With the default limit of 200, a 500-character reply is logged as
-					        // 200 characters plus "...\n". Null or empty content is logged as is.
-					        var dataToLog = (!String.IsNullOrEmpty(content) && content.Length > MaxLengthOfResponseBodyInLog) ? content.Remove(MaxLengthOfResponseBodyInLog) + "...\n" : content;
-					        Logger.Info($"Response {response.StatusCode}\nData {dataToLog}");
-					        result.Data = JsonConvert.DeserializeObject<TData>(content);
-					    }
-					    else
-					    {
-					        Logger.Error($"Response {response.StatusCode}\nError {content}");
-					        // An empty error body deserializes to null, leaving Error null.
-					        // Otherwise Status is overwritten with the HTTP code.
-					        var errorResult = JsonConvert.DeserializeObject<Error>(content);
-					        result.Error = errorResult;
-					        if (result.Error != null)
-					        {
-					            result.Error.Status = (int)response.StatusCode;
-					        }
-					    }
+						try
+						{
+						    if (response.IsSuccessStatusCode)
+						    {
+						        // With the default limit of 200, a 500-character reply is logged as
+						        // 200 characters plus "...\n". Null or empty content is logged as is.
+						        var dataToLog = (!String.IsNullOrEmpty(content) && content.Length > MaxLengthOfResponseBodyInLog) ? content.Remove(MaxLengthOfResponseBodyInLog) + "...\n" : content;
+						        Logger.Info($"Response {response.StatusCode}\nData {dataToLog}");
+						        result.Data = JsonConvert.DeserializeObject<TData>(content);
+						    }
+						    else
+						    {
+						        Logger.Error($"Response {response.StatusCode}\nError {content}");
+						        // An empty error body deserializes to null, leaving Error null.
+						        // Otherwise Status is overwritten with the HTTP code.
+						        var errorResult = JsonConvert.DeserializeObject<Error>(content);
+						        result.Error = errorResult;
+						        if (result.Error != null)
+						        {
+						            result.Error.Status = (int)response.StatusCode;
+						        }
+						    }
 
-					}
-					catch (Exception ex)
-					{
-					    // Any parse failure marks the result unsuccessful, even when the HTTP
-					    // status was 2xx.
-					    Logger.Error($"Response {response.StatusCode}\nError reading response {ex.ToExtendedString()}");
-					    result.IsSuccess = false;
-					    result.Error = new Error() { ErrorType = "Json Exception", Message = ex.ToExtendedString() };
-					}
+						}
+						catch (Exception ex)
+						{
+						    // Any parse failure marks the result unsuccessful, even when the HTTP
+						    // status was 2xx.
+						    Logger.Error($"Response {response.StatusCode}\nError reading response {ex.ToExtendedString()}");
+						    result.IsSuccess = false;
+						    result.Error = new Error() { ErrorType = "Json Exception", Message = ex.ToExtendedString() };
+						}
 					
-					tcs.SetResult(result);
+						tcs.SetResult(result);
+					}
+				}
+				catch (Exception ex)
+				{
+					tcs.SetException(ex);
 				}
 			});
 			
@@ -247,7 +254,7 @@ namespace NorraZo.Core.Services
 	                            var requestParameters = GetParametersStr(parameters);
 							    Logger.Info($"GET {GetPath(method)}{requestParameters}");
 	                            response = await client.GetAsync(new Uri(GetPath(method) + requestParameters), cancellationToken);
-	                            if (response.StatusCode == HttpStatusCode.Unauthorized)
+	                            if (reauthorize && response.StatusCode == HttpStatusCode.Unauthorized)
 	                            {
 	                                if (await OnUnauthorized(client, method))
 	                                {
@@ -314,69 +321,76 @@ namespace NorraZo.Core.Services
 
             Task.Factory.StartNew(async () =>
             {
-                using (var handler = GetNewClientHandler())
-                using (var client = AddHeaders(new HttpClient(handler), method, "PUT"))
+                try
                 {
-                    HttpResponseMessage response;
-                    try
+                    using (var handler = GetNewClientHandler())
+                    using (var client = AddHeaders(new HttpClient(handler), method, "PUT"))
                     {
-                        var requestParameters = GetParametersStr(parameters);
-                        var requestBody = GetBody(body, ContentType.JSON);
-
-                        var requestBodyString = await requestBody.ReadAsStringAsync();
-                        if (requestBodyString?.Length > MaxLengthOfRequestBodyInLog)
-                            requestBodyString = requestBodyString.Remove(MaxLengthOfRequestBodyInLog) + "...\n";
-
-                        Logger.Info($"PUT {GetPath(method)}{requestParameters}\nBody {requestBodyString}");
-                        response = await client.PutAsync(new Uri(GetPath(method) + requestParameters), requestBody, cancellationToken);
-                        if (response.StatusCode == HttpStatusCode.Unauthorized)
+                        HttpResponseMessage response;
+                        try
                         {
-                            if (await OnUnauthorized(client, method))
+                            var requestParameters = GetParametersStr(parameters);
+                            var requestBody = GetBody(body, ContentType.JSON);
+
+                            var requestBodyString = await requestBody.ReadAsStringAsync();
+                            if (requestBodyString?.Length > MaxLengthOfRequestBodyInLog)
+                                requestBodyString = requestBodyString.Remove(MaxLengthOfRequestBodyInLog) + "...\n";
+
+                            Logger.Info($"PUT {GetPath(method)}{requestParameters}\nBody {requestBodyString}");
+                            response = await client.PutAsync(new Uri(GetPath(method) + requestParameters), requestBody, cancellationToken);
+                            if (response.StatusCode == HttpStatusCode.Unauthorized)
                             {
-                                response = await client.PutAsync(new Uri(GetPath(method) + requestParameters), requestBody, cancellationToken);
+                                if (await OnUnauthorized(client, method))
+                                {
+                                    response = await client.PutAsync(new Uri(GetPath(method) + requestParameters), GetBody(body, ContentType.JSON), cancellationToken);
+                                }
                             }
                         }
-                    }
-                    catch (Exception ex)
-                    {
-                        tcs.SetException(ex);
-                        return;
-                    }
-
-                    var content = await response.Content.ReadAsStringAsync();
-                    var result = new BaseResponse<TData>();
-                    result.Code = response.StatusCode;
-                    result.IsSuccess = response.IsSuccessStatusCode;
-                    result.DataRaw = content;
-
-                    try
-                    {
-                        if (response.IsSuccessStatusCode)
+                        catch (Exception ex)
                         {
-                            var dataToLog = (!String.IsNullOrEmpty(content) && content.Length > MaxLengthOfResponseBodyInLog) ? content.Remove(MaxLengthOfResponseBodyInLog) + "...\n" : content;
-                            Logger.Info($"Response {response.StatusCode}\nData {dataToLog}");
-                            result.Data = JsonConvert.DeserializeObject<TData>(content);
+                            tcs.SetException(ex);
+                            return;
                         }
-                        else
+
+                        var content = await response.Content.ReadAsStringAsync();
+                        var result = new BaseResponse<TData>();
+                        result.Code = response.StatusCode;
+                        result.IsSuccess = response.IsSuccessStatusCode;
+                        result.DataRaw = content;
+
+                        try
                         {
-                            Logger.Error($"Response {response.StatusCode}\nError {content}");
-                            var errorResult = JsonConvert.DeserializeObject<Error>(content);
-                            result.Error = errorResult;
-                            if (result.Error != null)
+                            if (response.IsSuccessStatusCode)
                             {
-                                result.Error.Status = (int)response.StatusCode;
+                                var dataToLog = (!String.IsNullOrEmpty(content) && content.Length > MaxLengthOfResponseBodyInLog) ? content.Remove(MaxLengthOfResponseBodyInLog) + "...\n" : content;
+                                Logger.Info($"Response {response.StatusCode}\nData {dataToLog}");
+                                result.Data = JsonConvert.DeserializeObject<TData>(content);
                             }
+                            else
+                            {
+                                Logger.Error($"Response {response.StatusCode}\nError {content}");
+                                var errorResult = JsonConvert.DeserializeObject<Error>(content);
+                                result.Error = errorResult;
+                                if (result.Error != null)
+                                {
+                                    result.Error.Status = (int)response.StatusCode;
+                                }
+                            }
+
+                        }
+                        catch (Exception ex)
+                        {
+                            Logger.Error($"Response {response.StatusCode}\nError reading response {ex.ToExtendedString()}");
+                            result.IsSuccess = false;
+                            result.Error = new Error() { ErrorType = "Json Exception", Message = ex.ToExtendedString() };
                         }
 
+                        tcs.SetResult(result);
                     }
-                    catch (Exception ex)
-                    {
-                        Logger.Error($"Response {response.StatusCode}\nError reading response {ex.ToExtendedString()}");
-                        result.IsSuccess = false;
-                        result.Error = new Error() { ErrorType = "Json Exception", Message = ex.ToExtendedString() };
-                    }
-
-                    tcs.SetResult(result);
+                }
+                catch (Exception ex)
+                {
+                    tcs.SetException(ex);
                 }
             });
 
@@ -397,63 +411,70 @@ namespace NorraZo.Core.Services
 
             Task.Factory.StartNew(async () =>
             {
-                using (var handler = GetNewClientHandler())
-                using (var client = AddHeaders(new HttpClient(handler), method, "DELETE"))
+                try
                 {
-                    HttpResponseMessage response;
-                    try
+                    using (var handler = GetNewClientHandler())
+                    using (var client = AddHeaders(new HttpClient(handler), method, "DELETE"))
                     {
-                        var requestParameters = GetParametersStr(parameters);
-                        Logger.Info($"DELETE {GetPath(method)}{requestParameters}");
-                        response = await client.DeleteAsync(new Uri(GetPath(method) + requestParameters), cancellationToken);
-                        if (response.StatusCode == HttpStatusCode.Unauthorized)
+                        HttpResponseMessage response;
+                        try
                         {
-                            if (await OnUnauthorized(client, method))
+                            var requestParameters = GetParametersStr(parameters);
+                            Logger.Info($"DELETE {GetPath(method)}{requestParameters}");
+                            response = await client.DeleteAsync(new Uri(GetPath(method) + requestParameters), cancellationToken);
+                            if (response.StatusCode == HttpStatusCode.Unauthorized)
                             {
-                                response = await client.DeleteAsync(new Uri(GetPath(method) + requestParameters), cancellationToken);
+                                if (await OnUnauthorized(client, method))
+                                {
+                                    response = await client.DeleteAsync(new Uri(GetPath(method) + requestParameters), cancellationToken);
+                                }
                             }
                         }
-                    }
-                    catch (Exception ex)
-                    {
-                        tcs.SetException(ex);
-                        return;
-                    }
-
-                    var content = await response.Content.ReadAsStringAsync();
-                    var result = new BaseResponse<TData>();
-                    result.Code = response.StatusCode;
-                    result.IsSuccess = response.IsSuccessStatusCode;
-                    result.DataRaw = content;
-
-                    try
-                    {
-                        if (response.IsSuccessStatusCode)
+                        catch (Exception ex)
                         {
-                            var dataToLog = (!String.IsNullOrEmpty(content) && content.Length > MaxLengthOfResponseBodyInLog) ? content.Remove(MaxLengthOfResponseBodyInLog) + "...\n" : content;
-                            Logger.Info($"Response {response.StatusCode}\nData {dataToLog}");
-                            result.Data = JsonConvert.DeserializeObject<TData>(content);
+                            tcs.SetException(ex);
+                            return;
                         }
-                        else
+
+                        var content = await response.Content.ReadAsStringAsync();
+                        var result = new BaseResponse<TData>();
+                        result.Code = response.StatusCode;
+                        result.IsSuccess = response.IsSuccessStatusCode;
+                        result.DataRaw = content;
+
+                        try
                         {
-                            Logger.Error($"Response {response.StatusCode}\nError {content}");
-                            var errorResult = JsonConvert.DeserializeObject<Error>(content);
-                            result.Error = errorResult;
-                            if (result.Error != null)
+                            if (response.IsSuccessStatusCode)
                             {
-                                result.Error.Status = (int)response.StatusCode;
+                                var dataToLog = (!String.IsNullOrEmpty(content) && content.Length > MaxLengthOfResponseBodyInLog) ? content.Remove(MaxLengthOfResponseBodyInLog) + "...\n" : content;
+                                Logger.Info($"Response {response.StatusCode}\nData {dataToLog}");
+                                result.Data = JsonConvert.DeserializeObject<TData>(content);
                             }
+                            else
+                            {
+                                Logger.Error($"Response {response.StatusCode}\nError {content}");
+                                var errorResult = JsonConvert.DeserializeObject<Error>(content);
+                                result.Error = errorResult;
+                                if (result.Error != null)
+                                {
+                                    result.Error.Status = (int)response.StatusCode;
+                                }
+                            }
+
+                        }
+                        catch (Exception ex)
+                        {
+                            Logger.Error($"Response {response.StatusCode}\nError reading response {ex.ToExtendedString()}");
+                            result.IsSuccess = false;
+                            result.Error = new Error() { ErrorType = "Json Exception", Message = ex.ToExtendedString() };
                         }
 
+                        tcs.SetResult(result);
                     }
-                    catch (Exception ex)
-                    {
-                        Logger.Error($"Response {response.StatusCode}\nError reading response {ex.ToExtendedString()}");
-                        result.IsSuccess = false;
-                        result.Error = new Error() { ErrorType = "Json Exception", Message = ex.ToExtendedString() };
-                    }
-
-                    tcs.SetResult(result);
+                }
+                catch (Exception ex)
+                {
+                    tcs.SetException(ex);
                 }
             });
 
@@ -525,78 +546,85 @@ namespace NorraZo.Core.Services
 
             Task.Factory.StartNew(async () =>
             {
-                using (var handler = GetNewClientHandler())
-                using (var client = AddHeaders(new HttpClient(handler), method, "PATCH"))
+                try
                 {
-                    HttpResponseMessage response;
-                    try
+                    using (var handler = GetNewClientHandler())
+                    using (var client = AddHeaders(new HttpClient(handler), method, "PATCH"))
                     {
-                        var requestParameters = GetParametersStr(parameters);
-                        var requestBody = GetBody(body, ContentType.JSON);
-
-                        var requestBodyString = await requestBody.ReadAsStringAsync();
-                        if (requestBodyString?.Length > MaxLengthOfRequestBodyInLog)
-                            requestBodyString = requestBodyString.Remove(MaxLengthOfRequestBodyInLog) + "...\n";
-
-                        Logger.Info($"PATCH {GetPath(method)}{requestParameters}\nBody {requestBodyString}");
-
-                        // PATCH goes through SendAsync with an explicit HttpMethod because
-                        // HttpClient has no PatchAsync on .NET Standard 2.0.
-                        var restRequest = new HttpRequestMessage(new HttpMethod("PATCH"), GetPath(method) + requestParameters);
-                        restRequest.Content = requestBody;
-                        response = await client.SendAsync(restRequest, cancellationToken);
-                        if (response.StatusCode == HttpStatusCode.Unauthorized)
+                        HttpResponseMessage response;
+                        try
                         {
-                            if (await OnUnauthorized(client, method))
+                            var requestParameters = GetParametersStr(parameters);
+                            var requestBody = GetBody(body, ContentType.JSON);
+
+                            var requestBodyString = await requestBody.ReadAsStringAsync();
+                            if (requestBodyString?.Length > MaxLengthOfRequestBodyInLog)
+                                requestBodyString = requestBodyString.Remove(MaxLengthOfRequestBodyInLog) + "...\n";
+
+                            Logger.Info($"PATCH {GetPath(method)}{requestParameters}\nBody {requestBodyString}");
+
+                            // PATCH goes through SendAsync with an explicit HttpMethod because
+                            // HttpClient has no PatchAsync on .NET Standard 2.0.
+                            var restRequest = new HttpRequestMessage(new HttpMethod("PATCH"), GetPath(method) + requestParameters);
+                            restRequest.Content = requestBody;
+                            response = await client.SendAsync(restRequest, cancellationToken);
+                            if (response.StatusCode == HttpStatusCode.Unauthorized)
                             {
-                                // An HttpRequestMessage can be sent only once, so the retry builds
-                                // a new message.
-                                restRequest = new HttpRequestMessage(new HttpMethod("PATCH"), GetPath(method) + requestParameters);
-                                restRequest.Content = requestBody;
-                                response = await client.SendAsync(restRequest, cancellationToken);
+                                if (await OnUnauthorized(client, method))
+                                {
+                                    // An HttpRequestMessage can be sent only once, so the retry builds
+                                    // a new message, with new content.
+                                    restRequest = new HttpRequestMessage(new HttpMethod("PATCH"), GetPath(method) + requestParameters);
+                                    restRequest.Content = GetBody(body, ContentType.JSON);
+                                    response = await client.SendAsync(restRequest, cancellationToken);
+                                }
                             }
                         }
-                    }
-                    catch (Exception ex)
-                    {
-                        tcs.SetException(ex);
-                        return;
-                    }
-
-                    var content = await response.Content.ReadAsStringAsync();
-                    var result = new BaseResponse<TData>();
-                    result.Code = response.StatusCode;
-                    result.IsSuccess = response.IsSuccessStatusCode;
-                    result.DataRaw = content;
-
-                    try
-                    {
-                        if (response.IsSuccessStatusCode)
+                        catch (Exception ex)
                         {
-                            var dataToLog = (!String.IsNullOrEmpty(content) && content.Length > MaxLengthOfResponseBodyInLog) ? content.Remove(MaxLengthOfResponseBodyInLog) + "...\n" : content;
-                            Logger.Info($"Response {response.StatusCode}\nData {dataToLog}");
-                            result.Data = JsonConvert.DeserializeObject<TData>(content);
+                            tcs.SetException(ex);
+                            return;
                         }
-                        else
+
+                        var content = await response.Content.ReadAsStringAsync();
+                        var result = new BaseResponse<TData>();
+                        result.Code = response.StatusCode;
+                        result.IsSuccess = response.IsSuccessStatusCode;
+                        result.DataRaw = content;
+
+                        try
                         {
-                            Logger.Error($"Response {response.StatusCode}\nError {content}");
-                            var errorResult = JsonConvert.DeserializeObject<Error>(content);
-                            result.Error = errorResult;
-                            if (result.Error != null)
+                            if (response.IsSuccessStatusCode)
                             {
-                                result.Error.Status = (int)response.StatusCode;
+                                var dataToLog = (!String.IsNullOrEmpty(content) && content.Length > MaxLengthOfResponseBodyInLog) ? content.Remove(MaxLengthOfResponseBodyInLog) + "...\n" : content;
+                                Logger.Info($"Response {response.StatusCode}\nData {dataToLog}");
+                                result.Data = JsonConvert.DeserializeObject<TData>(content);
                             }
+                            else
+                            {
+                                Logger.Error($"Response {response.StatusCode}\nError {content}");
+                                var errorResult = JsonConvert.DeserializeObject<Error>(content);
+                                result.Error = errorResult;
+                                if (result.Error != null)
+                                {
+                                    result.Error.Status = (int)response.StatusCode;
+                                }
+                            }
+
+                        }
+                        catch (Exception ex)
+                        {
+                            Logger.Error($"Response {response.StatusCode}\nError reading response {ex.ToExtendedString()}");
+                            result.IsSuccess = false;
+                            result.Error = new Error() { ErrorType = "Json Exception", Message = ex.ToExtendedString() };
                         }
 
+                        tcs.SetResult(result);
                     }
-                    catch (Exception ex)
-                    {
-                        Logger.Error($"Response {response.StatusCode}\nError reading response {ex.ToExtendedString()}");
-                        result.IsSuccess = false;
-                        result.Error = new Error() { ErrorType = "Json Exception", Message = ex.ToExtendedString() };
-                    }
-
-                    tcs.SetResult(result);
+                }
+                catch (Exception ex)
+                {
+                    tcs.SetException(ex);
                 }
             });
 
