@@ -42,7 +42,7 @@ namespace IxvaLia.LocalDB
                     for (int i = 0; i < origins.Length; i++)
                     {
                         if (i == 0)
-                            cq += " AND (origin like ?";
+                            cq += (args.Count == 0 ? " WHERE" : " AND") + " (origin like ?";
                         else
                             cq += " OR origin like ?";
                         // Origins are passed as bound parameters rather than pasted into the SQL,
@@ -150,7 +150,7 @@ namespace IxvaLia.LocalDB
                     for (int i = 0; i < origins.Length; i++)
                     {
                         if (i == 0)
-                            cq += " AND (origin like ?";
+                            cq += (args.Count == 0 ? " WHERE" : " AND") + " (origin like ?";
                         else
                             cq += " OR origin like ?";
                         args.Add(origins[i]);

@@ -31,12 +31,12 @@ namespace NorraZo.Core.Extensions
         }
 
         /// <summary>
-        /// Name comparisons use the full type name, so only types declared without a namespace can
-        /// match those string literals.
+        /// Name comparisons use the type name without its namespace, so platform types such as
+        /// UnknownHostException match those string literals.
         /// </summary>
         static bool IsNetworkException(this Exception exception)
         {
-            var exceptionName = exception.GetType().FullName;
+            var exceptionName = exception.GetType().Name;
             // NotSupportedException and any IOException are treated as network failures too, so
             // non-network errors of those types also return true.
             if (exception is WebException ||

@@ -19,7 +19,7 @@ namespace NorraZo.Core.Services
         {
             if (!typeof(T).IsInterface) throw new Exception("Wrong type exception");
             typeBindings[typeof(T)] = typeof(T2);
-            return new RegisterTypeResult { InterfaceName = typeof(T).Name, InstanceType = typeof(T2) };
+            return new RegisterTypeResult { InterfaceName = typeof(T).FullName, InstanceType = typeof(T2) };
         }
         public static IRegisterTypeResult RegisterType<T>(object registerObject) where T : class
         {
@@ -30,15 +30,14 @@ namespace NorraZo.Core.Services
             // Only the object's runtime type is bound; the object itself is reused only if
             // SingleInstance is called on the returned result.
             typeBindings[typeof(T)] = registerObject.GetType();
-            return new RegisterTypeResult { InterfaceName = typeof(T).Name, InstanceType = registerObject.GetType(), ActiveInstance = registerObject };
+            return new RegisterTypeResult { InterfaceName = typeof(T).FullName, InstanceType = registerObject.GetType(), ActiveInstance = registerObject };
         }
 
         public static T Resolve<T>()
         {
-            // Single-instance lookup is keyed by the short type name, so two interfaces with the
-            // same Name in different namespaces share one entry.
+            // Single-instance lookup is keyed by the full type name, namespace included.
             if (DependencyExtensions.IsSingleInstance(typeof(T)))
-                return (T)DependencyExtensions.ResolveSingleInstance(typeof(T).Name);
+                return (T)DependencyExtensions.ResolveSingleInstance(typeof(T).FullName);
             if (typeBindings.Any(i => typeof(T).Equals(i.Key)))
             {
                 var resolveType = typeBindings.First(i => typeof(T).Equals(i.Key)).Value;
@@ -53,7 +52,7 @@ namespace NorraZo.Core.Services
         public static object Resolve(Type type)
         {
             if (DependencyExtensions.IsSingleInstance(type))
-                return DependencyExtensions.ResolveSingleInstance(type.Name);
+                return DependencyExtensions.ResolveSingleInstance(type.FullName);
             if (typeBindings.Any(i => type.Equals(i.Key)))
             {
                 var resolveType = typeBindings.First(i => type.Equals(i.Key)).Value;
@@ -101,7 +100,7 @@ namespace NorraZo.Core.Services
 
         public static void SingleInstance(this DependencyService.IRegisterTypeResult result)
         {
-            // Keyed by interface Name, matching the lookup in IsSingleInstance.
+            // Keyed by interface FullName, matching the lookup in IsSingleInstance.
             registeredInstances[result.InterfaceName] = result.InstanceType;
             // Without a ready-made object, the first ResolveSingleInstance call creates one and
             // caches it.
@@ -128,7 +127,7 @@ namespace NorraZo.Core.Services
 
         public static bool IsSingleInstance(Type type)
         {
-            if (registeredInstances.Any(i => i.Key.Equals(type.Name)))
+            if (registeredInstances.Any(i => i.Key.Equals(type.FullName)))
                 return true;
             return false;
         }
