@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Reflection;
 using System.Text;
 using System.Threading;
@@ -26,6 +27,12 @@ namespace IxvaLia.Tests
         }
 
         [Fact]
+        public void LineTranscriptionVelarNasalBecomesDevanagari()
+        {
+            Assert.Equal("अङ्ग", "afga".ToDevanagari());
+        }
+
+        [Fact]
         public void AttributedTranslationsTitleEachDictionaryAndHighlightTheWord()
         {
             var words = new ObservableCollection<ExtendedWord>
@@ -41,6 +48,40 @@ namespace IxvaLia.Tests
             Assert.Contains(article.Attributes, a => a.Type == AttributedPart.ColorizableParts.DictionaryTitle);
             Assert.Contains(article.Attributes, a => a.Type == AttributedPart.ColorizableParts.PaintedBackground
                 && article.Text.Substring(a.StartInd, a.Length) == "fire");
+        }
+
+        static string Span(AttributedArticle article, AttributedPart.ColorizableParts type)
+            => article.Attributes.Where(a => a.Type == type).Select(a => article.Text.Substring(a.StartInd, a.Length)).FirstOrDefault();
+
+        static ObservableCollection<ExtendedWord> Words(string origin, params string[] translations)
+            => new ObservableCollection<ExtendedWord>(translations.Select(t => new ExtendedWord { DevaWord = "भू", Origin = origin, Translation = t }));
+
+        [Fact]
+        public void StchoupakIntensiveAbbreviationGetsOneTooltip()
+        {
+            var article = DictionaryArticlesService.GetAttributedTranslations(Words("Stchoupak", "être; int. bobhavīti"), null, false, NorraZo.Core.SanskritScript.Devanagari);
+            Assert.Equal(" int.", Span(article, AttributedPart.ColorizableParts.Tooltip));
+        }
+
+        [Fact]
+        public void MasculineNeuterMarkerColoursTheN()
+        {
+            var article = DictionaryArticlesService.GetAttributedTranslations(Words("Apte", "god mn. deity"), null, false, NorraZo.Core.SanskritScript.Devanagari);
+            Assert.Equal("n", Span(article, AttributedPart.ColorizableParts.GenderNeuter));
+        }
+
+        [Fact]
+        public void LatinSpellingIsShownOnceForGroupsSharingIt()
+        {
+            var words = Words("Apte", "being", "becoming");
+            words[0].Conjugations = "भवति";
+            words[1].Conjugations = "भवते";
+            foreach (var word in words)
+                word.Parts = "भू-";
+            var article = DictionaryArticlesService.GetAttributedTranslations(words, null, true, NorraZo.Core.SanskritScript.Latin);
+            Assert.Single(article.Text.Split("bhū-").Skip(1));
+            Assert.Contains("bhavati", article.Text);
+            Assert.Contains("bhavate", article.Text);
         }
 
         public interface IGreeter { string Name { get; } }
@@ -81,6 +122,32 @@ namespace IxvaLia.Tests
 
         class Item { public string Name { get; set; } }
 
+        // Answers 401 to the first request and 200 to the next, reading and then disposing each
+        // request's content as runtimes that dispose sent content do.
+        class UnauthorizedOnceHandler : HttpClientHandler
+        {
+            public int Requests;
+            protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+            {
+                Assert.Equal("{\"Name\":\"agni\"}", await request.Content.ReadAsStringAsync());
+                request.Content.Dispose();
+                return Requests++ == 0 ? new HttpResponseMessage(HttpStatusCode.Unauthorized) { Content = new StringContent("") }
+                    : new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent("{\"name\":\"deva\"}") };
+            }
+        }
+
+        class ReauthorizingRestService : LoopbackRestService
+        {
+            public readonly UnauthorizedOnceHandler Handler = new UnauthorizedOnceHandler();
+            public int Reauthorizations;
+            protected override HttpClientHandler GetNewClientHandler() => Handler;
+            protected override Task<bool> OnUnauthorized(HttpClient client, string path)
+            {
+                Reauthorizations++;
+                return Task.FromResult(true);
+            }
+        }
+
         static async Task<IResponse<Item>> GetFromListener(int status, string body)
         {
             var port = 20000 + Random.Shared.Next(20000);
@@ -118,6 +185,31 @@ namespace IxvaLia.Tests
             var broken = await GetFromListener(200, "<html>");
             Assert.False(broken.IsSuccess);
             Assert.Equal("Json Exception", broken.Error.ErrorType);
+        }
+
+        [Fact]
+        public async Task PostReauthorizesOnlyWhenAskedAndResendsItsBody()
+        {
+            var service = new ReauthorizingRestService { Address = "http://127.0.0.1:9/" };
+            var retried = await service.PostAsync<Item>("api/item", null, new Item { Name = "agni" }, null, CancellationToken.None);
+            Assert.True(retried.IsSuccess);
+            Assert.Equal("deva", retried.Data.Name);
+            Assert.Equal(1, service.Reauthorizations);
+
+            service = new ReauthorizingRestService { Address = "http://127.0.0.1:9/" };
+            var refused = await service.PostAsync<Item>("api/item", null, new Item { Name = "agni" }, null, CancellationToken.None, reauthorize: false);
+            Assert.Equal(HttpStatusCode.Unauthorized, refused.Code);
+            Assert.Equal(0, service.Reauthorizations);
+            Assert.Equal(1, service.Handler.Requests);
+        }
+
+        [Fact]
+        public async Task PostThatFailsBeforeSendingFaultsItsTask()
+        {
+            var service = new LoopbackRestService { Address = "http://127.0.0.1:9/" };
+            var post = service.PostAsync<Item>("api/item", null, new Item { Name = "agni" }, new[] { new Cookie("session", "1", "/", "example.com") }, CancellationToken.None);
+            Assert.Same(post, await Task.WhenAny(post, Task.Delay(10000)));
+            await Assert.ThrowsAsync<CookieException>(() => post);
         }
     }
 }
