@@ -321,6 +321,7 @@ namespace IxvaLia.Tests
             Assert.All(page.ActiveQuestions, i => Assert.Equal(4, i.Answers.Count));
 
             Assert.True(page.SelectAnswer(page.GetRightAnswerInd()));
+            Assert.False(page.SelectAnswer(page.GetRightAnswerInd())); // a second tap in the pause is not counted
             Assert.Equal(1, page.CorrectQuestions);
             Until(() => page.Round == 1);
             Assert.Equal(WordsPracticePage.GameStatus.InGame, page.QuizStatus);

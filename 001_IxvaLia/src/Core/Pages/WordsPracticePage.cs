@@ -150,9 +150,6 @@ namespace IxvaLia.Core.Pages
                 {
                     QuestionLoadStatus = LoadStatus.Fail;
                     MessageService.ShowAndTrackError(ex, this);
-                    // Together with the finally block, this raises QuestionsLoaded twice for a
-                    // general failure.
-                    QuestionsLoaded?.Invoke(this, EventArgs.Empty);
                 }
                 finally
                 {
@@ -203,6 +200,9 @@ namespace IxvaLia.Core.Pages
         /// </summary>
         public bool SelectAnswer(int answerInd)
         {
+            // A second tap during the pause is not counted and does not move Round again.
+            if (roundFinished)
+                return false;
             // Read the right index before the delayed task moves Round forward and replaces
             // CurrentQuestion.
             roundFinished = true;
@@ -212,6 +212,9 @@ namespace IxvaLia.Core.Pages
                 // The 1.6 s pause leaves the answer feedback on screen before the next question
                 // replaces it.
                 await Task.Delay(1600);
+                // A game canceled during the pause stays canceled.
+                if (QuizStatus == GameStatus.Canceled)
+                    return;
                 // Increments Round and passes the new value, so a game of 5 questions ends after
                 // Round reaches 5.
                 int temp = Round += 1;
