@@ -3,6 +3,7 @@ using IxvaLia.Core;
 using IxvaLia.Core.Pages;
 using Plugin.Connectivity;
 using Xunit;
+using Enigma = IxvaLia.Core.Services.Enigma;
 using static IxvaLia.Core.Pages.BasePage;
 using static IxvaLia.Tests.CorePagesFixture;
 
@@ -125,6 +126,17 @@ namespace IxvaLia.Tests
             Assert.Equal(LoadStatus.Fail, practice.QuestionLoadStatus);
             Assert.Null(practice.ActiveQuestions);
             Assert.Equal(1, loaded);
+        }
+
+        [Fact]
+        public void AnAppVersionOutsideTheKeysFourTwoDigitPartsIsAWrongVersion()
+        {
+            Assert.True(Enigma.CheckCode("1.4.2.0", Enigma.GenerateAccessCode("1.4.2.0")));
+            foreach (var version in new[] { "1.4.2.345", "1.4.2.0.5" })
+            {
+                Assert.Equal("wrong version", Assert.Throws<ArgumentException>(() => Enigma.GenerateAccessCode(version)).Message);
+                Assert.Throws<ArgumentException>(() => Enigma.CheckCode(version, new string('a', 512)));
+            }
         }
 
         [Fact]

@@ -44,7 +44,7 @@ namespace IxvaLia.Core.Services
 
         public static string GenerateAccessCode(string version)
         {
-               if (version == null || !Regex.IsMatch(version, @"\d{1,2}.\d{1,2}.\d{1,2}.\d{1,2}"))
+               if (version == null || !Regex.IsMatch(version, @"^\d{1,2}\.\d{1,2}\.\d{1,2}\.\d{1,2}$"))
             {
                 throw new ArgumentException("wrong version");
             }
@@ -73,7 +73,7 @@ namespace IxvaLia.Core.Services
 
         public static bool CheckCode(string version, string code)
         {
-             if (version == null || !Regex.IsMatch(version, @"\d{1,2}.\d{1,2}.\d{1,2}.\d{1,2}") || code == null || code.Length < 512)
+             if (version == null || !Regex.IsMatch(version, @"^\d{1,2}\.\d{1,2}\.\d{1,2}\.\d{1,2}$") || code == null || code.Length < 512)
             {
                 throw new ArgumentException("wrong params");
             }
