@@ -133,7 +133,8 @@ namespace IxvaLia.Core
         {
             get
             {
-                return IsMonier || IsMcDonell || IsApte || IsKocherhina || IsSpokenSanskrit || IsStchoupak || IsWilson;
+                return IsMonier || IsMcDonell || IsApte || IsKocherhina || IsSpokenSanskrit || IsStchoupak || IsWilson
+                    || Services.VersionManager.UseLocalDB && IsMacdonellUkr;
             }
         }
 
