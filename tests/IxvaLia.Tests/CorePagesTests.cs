@@ -1,4 +1,7 @@
+using System;
+using System.Collections.ObjectModel;
 using System.Linq;
+using System.Net.Http;
 using IxvaLia.Core;
 using IxvaLia.Core.Models;
 using IxvaLia.Core.Pages;
@@ -127,6 +130,13 @@ namespace IxvaLia.Tests
             Assert.False(string.IsNullOrEmpty(page.WordName));
             Assert.All(page.Translations, i => Assert.Equal(page.WordName, i.Name));
             Assert.Equal(page.WordName, Settings.WordsHistory.First()[1]);
+
+            // the feminine form is taken from the random word's own name
+            var deva = new HttpClient().GetStringAsync(app.Api + "api/words/4/translations?origin=Monier").Result;
+            using var server = Failing(200, deva, out var address);
+            Environment.SetEnvironmentVariable("IXVALIA_API", address);
+            page = Open(new WordArticlesPage(true));
+            Assert.Equal(("देव", "देवी"), (page.WordName, page.FeminineForm));
         }
 
         [Fact]

@@ -186,7 +186,7 @@ namespace IxvaLia.Core.Pages
                 }
                 else
                 {
-                    if (LoadOriginFormsStatus != LoadStatus.Finished)
+                    if (LoadArticlesStatus != LoadStatus.Finished || NeedToLoadForms && LoadOriginFormsStatus != LoadStatus.Finished)
                         GetTranslations(wordParameter, NeedToLoadForms);
                 }
             }
@@ -228,8 +228,12 @@ namespace IxvaLia.Core.Pages
 
             // When the database returns articles, the name of the first one replaces the name
             // passed in, and that name is what history records.
+            // isRandomWord is cleared as well, so a later call loads this word again, not another one.
             if (articles.Count() > 0)
+            {
                 WordName = articles[0].Name;
+                isRandomWord = false;
+            }
 
             if (Settings.StoreHistory && !string.IsNullOrEmpty(WordName))
             {
@@ -359,10 +363,10 @@ namespace IxvaLia.Core.Pages
                             WordsService.GetSorteredWord(Translations, Settings.DictionariesOrder));
                         AttributedTranslations = TextService.GetAttributedTranslations(translations, HighlightedWord);
 
-                        FeminineForm = GetSpecialFeminineForm(AttributedTranslations.Text, WordName);
-
                         Word firstWordWithName = Translations.FirstOrDefault(i => !string.IsNullOrEmpty(i.Name));
                         WordName = firstWordWithName.Name;
+
+                        FeminineForm = GetSpecialFeminineForm(AttributedTranslations.Text, WordName);
 
                         isRandomWord = false;
                         LoadArticlesStatus = LoadStatus.Finished;
@@ -371,7 +375,7 @@ namespace IxvaLia.Core.Pages
                             Settings.AddWordToHistory(Settings.WordsHistory, WordId.ToString(), WordName);
                         }
 
-                        if (Settings.ShowBaseForms)
+                        if (NeedToLoadForms)
                         {
                             GetOriginForms(WordName);
                         }
@@ -577,6 +581,7 @@ namespace IxvaLia.Core.Pages
                 catch (Exception ex)
                 {
                     MessageService.ShowAndTrackError(ex);
+                    completion?.Invoke();
                 }
             }
         }
