@@ -201,6 +201,10 @@ namespace IxvaLia.Tests
             Assert.Equal(LoadStatus.Finished, feminine.DeclensionLoadStatus);
             Assert.True(feminine.Declensions?.Count > 1);
             Assert.True(app.Said("Formed by IxvaLia"));
+
+            // n becomes ṇ after r also across a vowel sign, or a virama, and the allowed consonants
+            foreach (var (word, genitive) in new[] { ("प्रिया", "प्रियाणाम्"), ("अर्का", "अर्काणाम्") })
+                Assert.Equal(genitive, new Panini().GetDeclensions(word, SanGenderLatin.Feminine).DeclDevaList[5].Plural);
         }
 
         [Fact]

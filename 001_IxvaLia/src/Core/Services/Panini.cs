@@ -48,13 +48,14 @@ namespace IxvaLia.Core.Services
 			ObservableCollection<DeclDevaList> collection = new ObservableCollection<DeclDevaList>();
 			// The letters listed here trigger the retroflex ending in the genitive plural.
 			char[] retroflexes = { 'ष', 'र', 'ऋ', 'ृ', 'ॠ', 'ॄ' };
-			// These consonants may stand between a retroflex trigger and the ending without
-			// blocking the retroflex form.
+			// These consonants, vowel signs and the virama may stand between a retroflex trigger
+			// and the ending without blocking the retroflex form.
 			char[] retroNoIntercept =
 				{
 					'क', 'ख', 'ग', 'घ', 'ङ',
 					'प', 'फ', 'ब', 'भ', 'म',
 					'य', 'र', 'व', 'ह',
+					'ा', 'ि', 'ी', 'ु', 'ू', 'ृ', 'ॄ', 'े', 'ै', 'ो', 'ौ', '्',
 				};
 
 			string[][] aCase = {
