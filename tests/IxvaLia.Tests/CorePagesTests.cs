@@ -226,6 +226,18 @@ namespace IxvaLia.Tests
         }
 
         [Fact]
+        public void TheConjugationShareTextSkipsAParticipleWithoutForms()
+        {
+            var participles = new ObservableCollection<ConjugationParticiple>
+            {
+                new ConjugationParticiple { ParticipleType = SanParticipleLatin.Present_Middle_Participle },
+                new ConjugationParticiple { ParticipleType = SanParticipleLatin.Present_Active_Participle,
+                    Forms = new ObservableCollection<ConjugationParticipleForm> { new ConjugationParticipleForm { MasculineNeuter = "नयत्", Feminine = "नयन्ती" } } },
+            };
+            Assert.Equal("Present Active Participle\nनयत् | नयन्ती", LinkService.GetConjugationDescription(new SimpleConjugations { Participles = participles }));
+        }
+
+        [Fact]
         public void AClassTheVerbLacksListsTheClassesItHas()
         {
             var page = Conjugate("नी", 2);

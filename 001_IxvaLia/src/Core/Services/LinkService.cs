@@ -181,9 +181,7 @@ namespace IxvaLia.Core.Services
                         result += $"{participle.ParticipleType.ToString().Replace("_", " ")}\n";
                     }
 
-                    // Forms is read here without the null check used above, so a participle with
-                    // null Forms throws.
-                    for (int pf = 0; pf < participle.Forms.Count(); pf++)
+                    for (int pf = 0; pf < participle.Forms?.Count(); pf++)
                     {
                         ConjugationParticipleForm participleForm = participle.Forms[pf];
                         if (participleForm != null && !string.IsNullOrEmpty(participleForm.MasculineNeuter) && !string.IsNullOrEmpty(participleForm.Feminine))
