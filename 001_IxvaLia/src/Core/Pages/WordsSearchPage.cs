@@ -311,6 +311,8 @@ namespace IxvaLia.Core.Pages
             }
             int volume = (direction == TranslationDirection.DevaEng) ? pageHighVolume : pageLowVolume;
             int page = extraRange ? GetWordsPage(volume) : 0;
+            if (page == MAX_WORDS)
+                return;
 
             bool reverse = direction == TranslationDirection.EngDeva;
             // Local results are synchronous and need no connection or token; the request is passed
@@ -392,7 +394,7 @@ namespace IxvaLia.Core.Pages
                             }
                             AddWordsToSet(resp.Data, WordsSet);
 
-                            WordsLoaded?.Invoke(this, false);
+                            WordsLoaded?.Invoke(this, extraRange);
                         }
                         IsLoading = false;
                     }
