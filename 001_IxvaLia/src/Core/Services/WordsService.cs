@@ -115,7 +115,7 @@ namespace IxvaLia.Core.Services
             if (includeUnlisted && Settings.IsTestDictionaries)
             {
                 var unlistedWords = unsortedWords.Where
-                        (i => !order.Contains(i.Origin)).ToList();
+                        (i => !ret.Contains(i)).ToList();
                 var unlistedDictionaries = unlistedWords.Select(i => i.Origin).Distinct().ToArray();
                 for (int index = 0; index < unlistedDictionaries.Length; index++)
                 {
