@@ -1,4 +1,7 @@
+using System;
+using System.Collections.ObjectModel;
 using System.Linq;
+using System.Net.Http;
 using IxvaLia.Core;
 using IxvaLia.Core.Models;
 using IxvaLia.Core.Pages;
@@ -127,6 +130,13 @@ namespace IxvaLia.Tests
             Assert.False(string.IsNullOrEmpty(page.WordName));
             Assert.All(page.Translations, i => Assert.Equal(page.WordName, i.Name));
             Assert.Equal(page.WordName, Settings.WordsHistory.First()[1]);
+
+            // the feminine form is taken from the random word's own name
+            var deva = new HttpClient().GetStringAsync(app.Api + "api/words/4/translations?origin=Monier").Result;
+            using var server = Failing(200, deva, out var address);
+            Environment.SetEnvironmentVariable("IXVALIA_API", address);
+            page = Open(new WordArticlesPage(true));
+            Assert.Equal(("देव", "देवी"), (page.WordName, page.FeminineForm));
         }
 
         [Fact]
@@ -191,6 +201,10 @@ namespace IxvaLia.Tests
             Assert.Equal(LoadStatus.Finished, feminine.DeclensionLoadStatus);
             Assert.True(feminine.Declensions?.Count > 1);
             Assert.True(app.Said("Formed by IxvaLia"));
+
+            // n becomes ṇ after r also across a vowel sign, or a virama, and the allowed consonants
+            foreach (var (word, genitive) in new[] { ("प्रिया", "प्रियाणाम्"), ("अर्का", "अर्काणाम्") })
+                Assert.Equal(genitive, new Panini().GetDeclensions(word, SanGenderLatin.Feminine).DeclDevaList[5].Plural);
         }
 
         [Fact]
@@ -209,6 +223,18 @@ namespace IxvaLia.Tests
             Assert.Equal(5, page.Conjugations.ConjugationsList.Count);
             Assert.Equal("नाययति", page.Conjugations.ConjugationsList.First(i => i.Tense == SanTenseLatin.Present).Active.ThirdPerson.Singular);
             Assert.Contains(page.Conjugations.Indeclinables, i => i.Type == SanVerbIndeclinable.लिट्);
+        }
+
+        [Fact]
+        public void TheConjugationShareTextSkipsAParticipleWithoutForms()
+        {
+            var participles = new ObservableCollection<ConjugationParticiple>
+            {
+                new ConjugationParticiple { ParticipleType = SanParticipleLatin.Present_Middle_Participle },
+                new ConjugationParticiple { ParticipleType = SanParticipleLatin.Present_Active_Participle,
+                    Forms = new ObservableCollection<ConjugationParticipleForm> { new ConjugationParticipleForm { MasculineNeuter = "नयत्", Feminine = "नयन्ती" } } },
+            };
+            Assert.Equal("Present Active Participle\nनयत् | नयन्ती", LinkService.GetConjugationDescription(new SimpleConjugations { Participles = participles }));
         }
 
         [Fact]
@@ -321,6 +347,7 @@ namespace IxvaLia.Tests
             Assert.All(page.ActiveQuestions, i => Assert.Equal(4, i.Answers.Count));
 
             Assert.True(page.SelectAnswer(page.GetRightAnswerInd()));
+            Assert.False(page.SelectAnswer(page.GetRightAnswerInd())); // a second tap in the pause is not counted
             Assert.Equal(1, page.CorrectQuestions);
             Until(() => page.Round == 1);
             Assert.Equal(WordsPracticePage.GameStatus.InGame, page.QuizStatus);
