@@ -1,10 +1,20 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
+using Android.Content;
+using Android.Text;
+using Android.Widget;
+using IxvaLia.Core;
 using IxvaLia.Core.Models;
 using IxvaLia.Core.Services;
+using IxvaLia.Droid.Helpers;
+using IxvaLia.Droid.Pages;
+using IxvaLia.Droid.Templates;
 using NorraZo.Core.Models;
+using Plugin.CurrentActivity;
 using Xunit;
+using Designer = IxvaLia.Droid.Services.Designer;
+using TextServiceAndroid = IxvaLia.Droid.Services.TextServiceAndroid;
 
 namespace IxvaLia.Tests
 {
@@ -88,6 +98,32 @@ namespace IxvaLia.Tests
             Assert.Equal(new[] { "feu.", "le dieu Agni." }, simple.Skip(1).Select(i => i.Translation));
             Assert.Equal("m.", simple[1].Grammar);
             Assert.Equal("id. fire", TextService.MuteHtmlAttributes("<i>id.</i> fire"));
+        }
+
+        static (int, int)[] Spans(ISpanned text) => text.GetSpans(0, text.Length(), null).Select(i => (text.GetSpanStart(i), text.GetSpanEnd(i))).ToArray();
+
+        // The app's colouring of forms and articles: a form of one word is its base word as a whole, from
+        // either end, and an abbreviation both tip lists hold gets one tip.
+        [Fact]
+        public void AndroidSpansCoverOneWordFormsAndSharedAbbreviations()
+        {
+            AppSetup.Setup();
+            Assert.Equal(new[] { (0, 5) }, Spans(Designer.GetStyledOriginForm("अग्नि")));
+
+            var forms = new BaseFormsRecyclerAdapter(new ObservableCollection<SimpleGrammar> { new SimpleGrammar { FormattedGrammar = "अग्नि" } }, null);
+            var row = (BaseFormsItemViewHolder)forms.OnCreateViewHolder(new LinearLayout(new ContextWrapper()), forms.GetItemViewType(0));
+            forms.OnBindViewHolder(row, 0);
+            Assert.Equal(new[] { (0, 5) }, Spans((ISpanned)row.txtBaseForm.TextFormatted));
+
+            var page = new WordPageOld();
+            CrossCurrentActivity.Current.Activity ??= page; // the origin header's string comes through it
+            var origin = Designer.GetStyledOriginForms(new ObservableCollection<SimpleGrammar>
+                { new SimpleGrammar { BaseWord = "अग्नि", FormattedGrammar = "अग्नि\n", Parts = new ObservableCollection<string>() } }, null);
+            var link = origin.GetSpans(0, origin.Length(), null).OfType<SanClickableSpan>().Single();
+            Assert.Equal((origin.Length() - 5, origin.Length()), (origin.GetSpanStart(link), origin.GetSpanEnd(link)));
+
+            var article = TextServiceAndroid.SetClickableSpans(new SpannableString("mener, int. conduire"), page, SanDictionaries.OBR);
+            Assert.Equal(new[] { (6, 11) }, Spans(article));
         }
     }
 }

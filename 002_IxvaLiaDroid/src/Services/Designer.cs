@@ -198,16 +198,16 @@ namespace IxvaLia.Droid.Services
             CharacterStyle styleSpan;
             if (baseWordFirst)
             {
-                // With no space, IndexOf returns -1 and SetSpan is given a negative end.
+                // With no space, the whole form is the base word.
                 int index = cleanFromAccent.IndexOf(' ');
                 styleSpan = new ForegroundColorSpan(Theme.BaseFormsLinkColor);
-                styled.SetSpan(styleSpan, 0, index, SpanTypes.ExclusiveExclusive);
+                styled.SetSpan(styleSpan, 0, index == -1 ? cleanFromAccent.Length : index, SpanTypes.ExclusiveExclusive);
             }
             else
             {
                 int index = cleanFromAccent.LastIndexOf(' ');
                 styleSpan = new ForegroundColorSpan(Theme.BaseFormsLinkColor);
-                styled.SetSpan(styleSpan, index, cleanFromAccent.Length, SpanTypes.ExclusiveExclusive);
+                styled.SetSpan(styleSpan, Math.Max(index, 0), cleanFromAccent.Length, SpanTypes.ExclusiveExclusive);
             }
 
 

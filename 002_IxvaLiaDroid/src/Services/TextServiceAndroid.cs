@@ -20,17 +20,17 @@ namespace IxvaLia.Droid.Services
             var formNoAccent = form.Replace("ǹ", "n");
             var spannableString = new SpannableStringBuilder(form);
             // When the base word comes first, it is the part before the first space; otherwise it
-            // is the part after the last space, from that space to the end. If there is no space,
-            // IndexOf returns -1.
+            // is the part after the last space, from that space to the end. A form with no space
+            // is the base word as a whole.
             if (baseWordFirst)
             {
                 var spaceIndex = formNoAccent.IndexOf(' ');
-                spannableString.SetSpan(new ForegroundColorSpan(Designer.Theme.BaseFormsLinkColor), 0, spaceIndex, SpanTypes.ExclusiveExclusive);
+                spannableString.SetSpan(new ForegroundColorSpan(Designer.Theme.BaseFormsLinkColor), 0, spaceIndex == -1 ? formNoAccent.Length : spaceIndex, SpanTypes.ExclusiveExclusive);
             }
             else
             {
                 var spaceIndex = formNoAccent.LastIndexOf(' ');
-                spannableString.SetSpan(new ForegroundColorSpan(Designer.Theme.BaseFormsLinkColor), spaceIndex, formNoAccent.Length, SpanTypes.ExclusiveExclusive);
+                spannableString.SetSpan(new ForegroundColorSpan(Designer.Theme.BaseFormsLinkColor), Math.Max(spaceIndex, 0), formNoAccent.Length, SpanTypes.ExclusiveExclusive);
             }
             //Adjective
             var adjIndexes = AllIndexesOf(formNoAccent, " a,", " a ");
@@ -333,11 +333,13 @@ namespace IxvaLia.Droid.Services
             if (dictionary == SanDictionaries.OBR)
             {
                 // These OBR grammatical abbreviations keep their leading space inside the tip
-                // span, unlike the MW ones below.
+                // span, unlike the MW ones below. " int." is in the list above too, and keeps the
+                // span found there.
                 var caraIndexes = AllIndexesOf(originalString, " n. ", " int.", " pass.", " ifc.", " iic.", " moy.", " act.");
                 foreach (var pos in caraIndexes)
                 {
-                    artIndexes.Add(pos.Key, pos.Value);
+                    if (!artIndexes.ContainsKey(pos.Key))
+                        artIndexes.Add(pos.Key, pos.Value);
                 }
                 if (Core.Services.TextService.StartsWithAny(originalString, "caus.", "pass."))
                     artIndexes.Add(0, 5);
