@@ -52,7 +52,7 @@ namespace IxvaLia.Tests
         }
 
         [Fact]
-        public void SharedLinksResolvedThroughFirebaseLeadBackToTheSameWordGenderAndClass()
+        public void SharedLinksResolvedThroughFirebaseLeadBackToTheSameWordGenderClassAndType()
         {
             // The short links the app shares (articles through LinkService, declensions and conjugations as ConjugationPage
             // forms them), then what Firebase hands back for each, as the pending dynamic-link path reads it.
@@ -74,6 +74,7 @@ namespace IxvaLia.Tests
             Assert.Contains("txtToolbarTitle: TextView \"अग्नि  ◦  IxvaLia\"", output);
             Assert.Contains("txtToolbarTitle: TextView \"देवा  ◦  f  ◦  IxvaLia\"", output);
             Assert.Contains("txtToolbarTitle: TextView \"नी  ◦  cl.1  ◦  IxvaLia\"", output);
+            Assert.Contains("textViewActiveSingular: TextView \"नाययति\"", output); // the causative the link names
         }
     }
 }

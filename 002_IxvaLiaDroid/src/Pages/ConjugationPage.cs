@@ -223,7 +223,9 @@ namespace IxvaLia.Droid.Pages
                 CancellationToken ct = GetNewCancellationToken();
                 if (savedInstanceState == null)
                 {
-                    Task.Run(() => LoadConjugation(name, group, 0, ct));
+                    // A conjugation link may name the type; without one it stays the first.
+                    Enum.TryParse(Intent.GetStringExtra("type"), out loadedConjType);
+                    Task.Run(() => LoadConjugation(name, group, loadedConjType, ct));
                 }
                 else
                 {

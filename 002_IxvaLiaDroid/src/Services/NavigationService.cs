@@ -122,6 +122,7 @@ namespace IxvaLia.Droid.Services
                             intent = new Intent(context, typeof(ConjugationPage));
                             intent.PutExtra("name", word);
                             intent.PutExtra("group", verbGroup.ToString());
+                            intent.PutExtra("type", verbConjugation.ToString());
                         }
                         break;
                 }
