@@ -28,7 +28,7 @@ namespace IxvaLia.Droid.Helpers
 
             var p = new Paint();
             p.SetStyle(Paint.Style.Fill);
-            p.SetShadowLayer(cornerRadiusValue, 0, 0, Android.App.Application.Context.Resources.GetColor(0));
+            p.SetShadowLayer(cornerRadiusValue, 0, 0, new Color(shadowColorValue));
 
             var padding = new Rect();
             padding.Left = offsetDpValue;
@@ -60,8 +60,8 @@ namespace IxvaLia.Droid.Helpers
 
             ShapeDrawable shapeDrawable = new ShapeDrawable();
             shapeDrawable.SetPadding(padding);
-            shapeDrawable.Paint.Color = Android.App.Application.Context.Resources.GetColor(backgroundColorValue);
-            shapeDrawable.Paint.SetShadowLayer(cornerRadiusValue / 3, 0f, offsetY, Android.App.Application.Context.Resources.GetColor(shadowColorValue));
+            shapeDrawable.Paint.Color = new Color(backgroundColorValue);
+            shapeDrawable.Paint.SetShadowLayer(cornerRadiusValue / 3, 0f, offsetY, new Color(shadowColorValue));
 
             // Shadow layers on shapes are drawn only in software on older API levels, so the view
             // is switched to a software layer.
