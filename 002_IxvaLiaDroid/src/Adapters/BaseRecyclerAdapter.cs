@@ -111,6 +111,7 @@ namespace IxvaLia.Droid.Adapters
                     if(loadViewHolderCount == 0)
                     {
                         loadViewHolderCount = 1;
+                        loadHolderPosition = collection.Count;
                         NotifyDataSetChanged();
                     }
                     else if(loadViewHolderCount == 1 && loadHolderPosition <= collection.Count)

@@ -29,7 +29,9 @@ namespace IxvaLia.Droid.Platform
             int[] attributes = new[] { resourceId };
             var item = context.ObtainStyledAttributes(attributes);
 
-            return item.GetResourceId(0, 0);
+            int id = item.GetResourceId(0, 0);
+            item.Recycle();
+            return id;
         }
     }
 }

@@ -70,10 +70,9 @@ namespace IxvaLia.Droid.Templates
 			}
 			else if (e.Action == MotionEventActions.Up)
 			{
-				// The click is fired on touch up and the event is consumed.
+				// The view itself fires the click on touch up, unless a long press took it.
 				v.Selected = false;
-				OnClick(v);
-				return true;
+				return false;
 			}
 
 			return false;

@@ -118,7 +118,8 @@ namespace IxvaLia.Droid.Templates
                 // same strings so the measured widths match.
                 var plText = TextService.MakeComplexDeclensionForm(i.Plural, i.Plural2, null);
 
-                if (Settings.PreferableScript == SanskritScript.Latin)
+                // The header row is shown as it is, so it is measured untransliterated too.
+                if (Settings.PreferableScript == SanskritScript.Latin && i.DeclNum != -1)
                 {
                     singText = singText.ToTranscription();
                     dualText = dualText.ToTranscription();

@@ -63,7 +63,8 @@ namespace IxvaLia.Droid.Templates
             float bot = top + viewHolder.ItemView.Height;
             if (top < 0)
             {
-                dY = 0;
+                // Puts the row's top edge exactly at the list's top.
+                dY = -viewHolder.ItemView.Top;
             }
             else if (bot > recyclerView.Height)
             {

@@ -91,6 +91,9 @@ namespace IxvaLia.Droid.Templates
 						var animListener = new AnimationListener();
 						animListener.AnimationEnd += (sender, ev) =>
 						{
+							// A second tap's animation ends on a row already removed.
+							if (view.Visibility == ViewStates.Gone)
+								return;
 							view.LayoutParameters = new AbsListView.LayoutParams(ViewGroup.LayoutParams.MatchParent, 1);
 							view.Visibility = ViewStates.Gone;
 							RemoveItemAt(position);

@@ -43,22 +43,22 @@ namespace IxvaLia.Droid.Templates
             oholder.Checked = origin.Selected;
             oholder.Text = origin.Title;
             oholder.txtLang.Text = origin.Language;
-
-            // A handler is added on every bind; a recycled holder keeps its earlier handlers too.
-            // Pressing down on the handle starts a drag with no long press.
-            oholder.imgDrag.Touch += (s,e) =>
-            {
-                if(e.Event.Action == MotionEventActions.Down)
-                {
-                    dragListener.OnStartDrag(holder);
-                }
-            };
         }
 
         public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
         {
             View view = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.item_origin, parent, false);
             OriginViewHolder oholder = new OriginViewHolder(view, checkListener);
+
+            // The handler is added once per holder, so a recycled holder does not gather more.
+            // Pressing down on the handle starts a drag with no long press.
+            oholder.imgDrag.Touch += (s,e) =>
+            {
+                if(e.Event.Action == MotionEventActions.Down)
+                {
+                    dragListener.OnStartDrag(oholder);
+                }
+            };
 
             return oholder;
         }

@@ -55,9 +55,10 @@ namespace IxvaLia.Droid.Templates
 			int[] attrs = new int[] { 16843655 };
 			TypedArray ta = context.Theme.ObtainStyledAttributes(16973829, attrs);
 			int dividerHeighDp = ta.GetDimensionPixelOffset(0, -1);
+			ta.Recycle();
 
-			// The pixel value is divided by density, so a 2 px value at density 2.0 becomes 1.
-			dividerHeight = (int)(dividerHeighDp / metrics.Density);
+			// The value is already in pixels, as the layout parameters take it.
+			dividerHeight = dividerHeighDp;
 		}
 
 		public override int Count

@@ -61,8 +61,7 @@ namespace IxvaLia.Droid.Adapters.ViewHolders
         }
 
         /// <summary>
-        /// Drives the selected state by hand and raises the click on finger up, so the row reacts
-        /// even when the click listener does not fire.
+        /// Drives the selected state by hand; the click listener raises the click on finger up.
         /// </summary>
         public bool OnTouch(View v, MotionEvent e)
         {
@@ -84,10 +83,9 @@ namespace IxvaLia.Droid.Adapters.ViewHolders
             if (e.Action == MotionEventActions.Up)
             {
                 v.Selected = false;
-                OnClick(v);
-                // Returning true consumes the up event, so the click listener does not raise the
-                // action a second time.
-                return true;
+                // Returning false leaves the up event to the view, which clicks unless a long
+                // press consumed it.
+                return false;
             }
 
             return false;
