@@ -7,6 +7,7 @@ using NorraZo.Core.Services;
 using NorraZo.Core.Extensions;
 using System.Collections.Generic;
 using System.IO;
+using Microsoft.AppCenter.Crashes;
 
 
 namespace IxvaLia.Droid.Services
@@ -60,6 +61,7 @@ namespace IxvaLia.Droid.Services
                     catatory[item.Key] = item.Value;
                 }
             }
+            Crashes.TrackError(exception, catatory);
         }
         /// <summary>
         /// Returns the path of the latest log, or of the one before it when requested.

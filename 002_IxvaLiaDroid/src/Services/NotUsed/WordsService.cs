@@ -109,14 +109,14 @@ namespace IxvaLia.Droid.Services.NotUsed
                     client.DefaultRequestHeaders.Add("serialnumber", DeviceId);
                     client.DefaultRequestHeaders.Add("androidId", AndroidId);
 
-                    var paramString = $"?word={request}&pnum={page}&psize={30}&mode={mode}";
+                    var paramString = $"?word={System.Uri.EscapeDataString(request)}&pnum={page}&psize={30}&mode={mode}";
                     if (!string.IsNullOrWhiteSpace(dictionaries))
-                        paramString += $"&origin={dictionaries}";
+                        paramString += $"&origin={System.Uri.EscapeDataString(dictionaries)}";
 
                     var response = await client.GetAsync(new System.Uri($"{API}api/vocabulary/find{paramString}"), cancellationToken);
                     var content = await response.Content.ReadAsStringAsync();
 
-                    WordsSet list = null;
+                    WordsSet list = new WordsSet();
 
                     if (!content.Contains("timestamp"))
                         list = JsonConvert.DeserializeObject<WordsSet>(content);
@@ -309,7 +309,8 @@ namespace IxvaLia.Droid.Services.NotUsed
                 Core.Settings.IsMcDonell == true ||
                 Core.Settings.IsApte == true ||
                 Core.Settings.IsSpokenSanskrit == true ||
-                Core.Settings.IsKocherhina == true);
+                Core.Settings.IsKocherhina == true ||
+                Core.Settings.IsStchoupak == true);
 
         internal async Task<WordsSet2> GetAnotherWord(string dictionaries, CancellationToken cancellationToken)
         {
@@ -338,7 +339,7 @@ namespace IxvaLia.Droid.Services.NotUsed
         }
 
         public bool IsAllDictionaries =>
-                (Core.Settings.IsMonier == true && Core.Settings.IsMcDonell == true && Core.Settings.IsApte == true && Core.Settings.IsSpokenSanskrit == true && Core.Settings.IsKocherhina == true);
+                (Core.Settings.IsMonier == true && Core.Settings.IsMcDonell == true && Core.Settings.IsApte == true && Core.Settings.IsSpokenSanskrit == true && Core.Settings.IsKocherhina == true && Core.Settings.IsStchoupak == true);
 
         internal async Task<ObservableCollection<Word>> GetWord(string idOrName, string dictionaries, CancellationToken cancellationToken)
         {
