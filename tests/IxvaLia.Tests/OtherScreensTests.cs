@@ -35,6 +35,21 @@ namespace IxvaLia.Tests
             Assert.DoesNotContain("rclItems", screens[5]);
         }
 
+        [Fact]
+        public void HistoryEmptiedThenAWordOpenedFromALinkIsListedOnReturn()
+        {
+            var screens = Device.Screens(Device.Run(
+                "type search अग्नि", "wait", "tap rcl_search_results 0", "wait", "back", "wait",
+                "tap imgBtn1", "wait", "tap btnHistory", "wait",
+                "tap btnClear", "tap btnClear", "wait",
+                "open https://dictionary.example/articles?word=देव", "wait", "back", "wait", "screen"));
+
+            Assert.StartsWith("HistoryPage", screens[1]);
+            Assert.Contains("rclItems: RecyclerView 1 items", screens[1]);
+            Assert.Contains("search_word_text: TextView \"देव\"", screens[1]);
+            Assert.DoesNotContain("lblEmpty", screens[1]);
+        }
+
         [Theory]
         [InlineData("btnCollections")]
         [InlineData("btnPractice")]

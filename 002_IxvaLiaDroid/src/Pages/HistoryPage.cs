@@ -152,7 +152,9 @@ namespace IxvaLia.Droid.Pages
 				this.layoutManager = new LinearLayoutManager(this);
 				this.rclHistory.SetLayoutManager(this.layoutManager);
 				this.rclHistory.SetAdapter(this.rclAdapter);
+				rclHistory.Visibility = ViewStates.Visible;
 				this.FindViewById<Button>(Resource.Id.btnClear).Visibility = ViewStates.Visible;
+				this.FindViewById<TextView>(Resource.Id.lblEmpty).Visibility = ViewStates.Gone;
 			}
             else
             {
