@@ -122,7 +122,7 @@ namespace IxvaLia.Droid.Pages
                     if (!string.IsNullOrEmpty(searchedWord))
                         ShowSearchedWordArrows();
                 }
-                else if (!needToLoad)
+                else if (!savedInstanceState.GetBoolean("needToLoad", true))
                 {
                     label.Visibility = ViewStates.Gone;
                     txtViewNoTranslations.Visibility = ViewStates.Visible;
@@ -229,10 +229,11 @@ namespace IxvaLia.Droid.Pages
                     if (baseFormsTS != null)
                         baseFormsTS.Cancel();
                     baseFormsTS = new CancellationTokenSource();
+                    CancellationToken baseFormsToken = baseFormsTS.Token;
 
-                    // The lambda reads baseFormsTS when it runs; if the field has been replaced by
-                    // then, this task uses the newer token.
-                    Task.Run(() => LoadBaseForms(baseFormsTS.Token));
+                    // The lambda captures the local token, so a later replacement of baseFormsTS
+                    // does not change this task's token.
+                    Task.Run(() => LoadBaseForms(baseFormsToken));
                 }
 
                 System.Console.WriteLine("OnStart finished in thread: " + Thread.CurrentThread.ManagedThreadId.ToString());
@@ -308,8 +309,9 @@ namespace IxvaLia.Droid.Pages
                 if (baseFormsTS != null)
                     baseFormsTS.Cancel();
                 baseFormsTS = new CancellationTokenSource();
+                CancellationToken baseFormsToken = baseFormsTS.Token;
 
-                Task.Run(() => LoadBaseForms(baseFormsTS.Token));
+                Task.Run(() => LoadBaseForms(baseFormsToken));
             }
 
             if (translationTS != null)
@@ -476,8 +478,11 @@ namespace IxvaLia.Droid.Pages
                 // view is shown and nothing is fetched.
                 if (string.IsNullOrEmpty((new WordsService()).GetOriginParameter(false)))
                 {
-                    txtViewNoTranslations.Visibility = ViewStates.Visible;
-                    label.Visibility = ViewStates.Gone;
+                    RunOnUiThread(() =>
+                    {
+                        txtViewNoTranslations.Visibility = ViewStates.Visible;
+                        label.Visibility = ViewStates.Gone;
+                    });
                     IsTranslationLoading = false;
                     if (!IsBaseFormsLoading)
                         IsLoading = false;
@@ -532,6 +537,12 @@ namespace IxvaLia.Droid.Pages
             catch (Exception e)
             {
                 ExceptionManager.HandleException(e, null);
+            }
+            finally
+            {
+                IsTranslationLoading = false;
+                if (!IsBaseFormsLoading)
+                    IsLoading = false;
             }
         }
 
@@ -717,7 +728,8 @@ namespace IxvaLia.Droid.Pages
             if (translationTS != null)
                 translationTS.Cancel();
             translationTS = new CancellationTokenSource();
-            Task.Run(() => ShowBaseFormTranslation(name, translationTS.Token));
+            CancellationToken translToken = translationTS.Token;
+            Task.Run(() => ShowBaseFormTranslation(name, translToken));
         }
 
         #region GrammarTip
@@ -804,6 +816,7 @@ namespace IxvaLia.Droid.Pages
                 var result = await _wordsServiceOld.GetWordOld(name, origin, cancellationToken);
                 if (result != null)
                 {
+                    SetTranslation(TextService.GetSimpleArticles(result.Data));
                     var rightScriptName = Settings.PreferableScript == SanskritScript.devaNagari ? Name : NorraZo.Core.Services.TextServices.ToTranscription(Name);
                     RunOnUiThread(() => ActionBar.Title = $"{rightScriptName}  ◦  {Resources.GetString(Resource.String.app_name)}");
 
