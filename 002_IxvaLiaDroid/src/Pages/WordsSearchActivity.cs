@@ -326,7 +326,7 @@ namespace IxvaLia.Droid.Pages
                 Task.Run(async () =>
                 {
                     await new WordsService().GetWordsList("", "Monier", 0, 30, "exact", default);
-                    Intent.PutExtra("isStart", false);
+                    RunOnUiThread(() => Intent.PutExtra("isStart", false));
                 });
             }
             catch { }

@@ -70,6 +70,7 @@ namespace IxvaLia.Droid.Pages
 	    }
 	    IParcelable state;
 	    InfiniteScrollListener infiniteListener;
+	    IRecyclerInfiniteScrollListener scrollListener;
 	    ObservableCollection<SimpleGrammar> baseForms;
 	    ObservableCollection<SimpleGrammar> BaseForms
 	    {
@@ -678,7 +679,7 @@ namespace IxvaLia.Droid.Pages
                 Task.Run(async () =>
                 {
                     await wordsService.GetWordsList("", "Monier", 0, 30, "exact", cancellationTokenSource.Token);
-                    Intent.PutExtra("isStart", false);
+                    RunOnUiThread(() => Intent.PutExtra("isStart", false));
                 });
             }
             catch (Exception)
@@ -1271,12 +1272,13 @@ namespace IxvaLia.Droid.Pages
             listener.LoadMore += OnLoadMore;
 
             rclWords.SetLayoutManager(null);
-            rclWords.RemoveOnScrollListener(listener);
+            rclWords.RemoveOnScrollListener(scrollListener);
             rclWords.SetAdapter(null);
 
             if (words != null)
             {
                 recyclerAdapter = new WordSearchRecyclerAdapter(words, this);
+                scrollListener = listener;
                 rclWords.AddOnScrollListener(listener);
             }
             else if (grammarList != null)
@@ -1323,7 +1325,7 @@ namespace IxvaLia.Droid.Pages
 
                         cancellationTokenSource = new CancellationTokenSource();
                         var token = cancellationTokenSource.Token;
-                        bool isStrict = this.mode == SearchMode.Strict;
+                        bool isStrict = instantSearch && this.mode == SearchMode.Strict;
                         var result = await GetWordsAsync(searchField.Text, isStrict, page, token);
                         IsLoading = false;
                         if (result != null)
@@ -1413,8 +1415,7 @@ namespace IxvaLia.Droid.Pages
         }
 
         /// <summary>
-        /// Called from the pool thread, yet the early offline branch touches views directly. Later
-        /// UI work goes through RunOnUiThread.
+        /// Called from the pool thread, so UI work goes through RunOnUiThread.
         /// </summary>
         async Task GetBaseFormsAsync(string searchRequest, CancellationToken cancellationToken)
         {
@@ -1422,9 +1423,13 @@ namespace IxvaLia.Droid.Pages
             {
                 if(!ConnectionService.IsConnected)
                 {
-                    ClearWordsList();
-                    if (!ShownNoConnection)
-                        SetConnectionStatusMessage(true);
+                    RunOnUiThread(() =>
+                    {
+                        ClearWordsList();
+                        IsLoading = false;
+                        if (!ShownNoConnection)
+                            SetConnectionStatusMessage(true);
+                    });
                     return;
                 }
                 IResponse<WordsSet2> result = await WordsService.GetGrammar(searchRequest, cancellationToken);
@@ -1450,15 +1455,14 @@ namespace IxvaLia.Droid.Pages
 
                 RunOnUiThread(() =>
                 {
-                    var isLatin = IsLatinRequest(searchRequest);
-                    BaseForms = GetFormattedBaseForms(isLatin, grammarList);
-
-                    Words.Clear();
-
                     // The list is replaced only if the field, mode and direction still match this
                     // request, so a slow reply cannot overwrite newer results.
                     if (searchRequest.Equals(searchField.Text) && mode == SearchMode.BaseForms && direction == TranslationDirection.DevaEng)
                     {
+                        var isLatin = IsLatinRequest(searchRequest);
+                        BaseForms = GetFormattedBaseForms(isLatin, grammarList);
+
+                        Words.Clear();
                         SetRecyclerAdapter(null, BaseForms);
                     }
                     else
@@ -1472,13 +1476,21 @@ namespace IxvaLia.Droid.Pages
             }
 			catch (UnknownHostException)
 			{
-				if (!ShownNoConnection)
-					SetConnectionStatusMessage(true);
+				RunOnUiThread(() =>
+				{
+					IsLoading = false;
+					if (!ShownNoConnection)
+						SetConnectionStatusMessage(true);
+				});
 			}
 			catch (ConnectException)
 			{
-				if (!ShownNoConnection)
-                    SetConnectionStatusMessage(true);
+				RunOnUiThread(() =>
+				{
+					IsLoading = false;
+					if (!ShownNoConnection)
+						SetConnectionStatusMessage(true);
+				});
 			}
 			catch (SocketException)
 			{}
