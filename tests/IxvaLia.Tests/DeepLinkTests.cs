@@ -76,4 +76,22 @@ namespace IxvaLia.Tests
             Assert.Contains("txtToolbarTitle: TextView \"नी  ◦  cl.1  ◦  IxvaLia\"", output);
         }
     }
+
+    /// <summary>DeepLinkActivity as Firebase calls it back; with the core pages' test doubles, since the message goes through MessageService.</summary>
+    [Collection("CorePages")]
+    public class DeepLinkResolutionTests
+    {
+        public DeepLinkResolutionTests(CorePagesFixture app) => app.Reset();
+
+        [Fact]
+        public void AFailedDynamicLinkResolutionStillFinishesTheLinkScreen()
+        {
+            // Firebase reports a link it cannot resolve, for example with no network, through OnFailure.
+            var activity = new IxvaLia.Droid.Pages.DeepLinkActivity();
+
+            activity.OnFailure(new Java.Lang.Exception("Network is unreachable"));
+
+            Assert.True(activity.IsFinishing);
+        }
+    }
 }

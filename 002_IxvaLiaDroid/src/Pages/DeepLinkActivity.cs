@@ -53,8 +53,7 @@ namespace IxvaLia.Droid.Pages
                     
                     if (VersionManager.VersionType == SanVersionType.Children)
                     {
-                        // Resolution is asynchronous, so Finish is left to OnSuccess. On failure
-                        // this activity is not finished.
+                        // Resolution is asynchronous, so Finish is left to OnSuccess and OnFailure.
                         FirebaseDynamicLinks.Instance.GetDynamicLink(Intent)
                             .AddOnSuccessListener(this)
                             .AddOnFailureListener(this);
@@ -89,9 +88,8 @@ namespace IxvaLia.Droid.Pages
         protected override void OnNewIntent(Intent intent)
         {
             base.OnNewIntent(intent);
-            // This reads the Intent property, not the intent parameter. Base OnNewIntent does not
-            // replace Intent, so the link that launched the activity is resolved again.
-            FirebaseDynamicLinks.Instance.GetDynamicLink(Intent)
+            // Base OnNewIntent does not replace Intent, so the new link is read from the parameter.
+            FirebaseDynamicLinks.Instance.GetDynamicLink(intent)
                  .AddOnSuccessListener(this)
                  .AddOnFailureListener(this);
         }
@@ -130,10 +128,11 @@ namespace IxvaLia.Droid.Pages
             return false;
         }
 
-        // Reports the error only. Finish is not called here.
+        // Reports the error, then finishes as OnSuccess does.
         public void OnFailure(Java.Lang.Exception ex)
         {
             MessageService.ShowAndTrackError(ex, null);
+            Finish();
         }
 
         
