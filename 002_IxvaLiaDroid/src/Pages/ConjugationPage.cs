@@ -339,14 +339,14 @@ namespace IxvaLia.Droid.Pages
         }
 
         /// <summary>
-        /// Picker for the four tense/mood tables. Any dialog already open is hidden first, so there
-        /// is only one at a time.
+        /// Picker for the four tense/mood tables. Any dialog already open is dismissed first, so
+        /// there is only one at a time.
         /// </summary>
         private void ShowConjugationSubMenu()
         {
             if (dialog != null)
             {
-                dialog.Hide();
+                dialog.Dismiss();
             }
             dialog = new Dialog(this);
             dialog.RequestWindowFeature((int)WindowFeatures.NoTitle);
@@ -441,6 +441,16 @@ namespace IxvaLia.Droid.Pages
             base.OnPause();
         }
 
+        protected override void OnDestroy()
+        {
+            // The picker is rebuilt from the saved state, so this window must not outlive the activity.
+            if (dialog != null)
+            {
+                dialog.Dismiss();
+            }
+            base.OnDestroy();
+        }
+
         protected override void OnSaveInstanceState(Bundle outState)
         {
             // Empty collections are not saved. On restore they read back as missing, and the
@@ -482,6 +492,7 @@ namespace IxvaLia.Droid.Pages
             {
                 outState.PutBoolean("dialogShown", true);
             }
+            base.OnSaveInstanceState(outState);
         }
 
 
@@ -683,6 +694,8 @@ namespace IxvaLia.Droid.Pages
 
                 ObservableCollection<ConjugationList> conjugations =
                     await wordService.GetCompleteConjugation(TextService.ToProperVerbForm(name), group, conjType, cancellationToken);
+                // A newer choice cancels this run; its result is then dropped, not stored.
+                cancellationToken.ThrowIfCancellationRequested();
                 // Uses the Group field, not the group argument. This is the data behind the share
                 // description.
                 SimpleConjugations = GetSimpleConjugations(conjugations, name, Group);
@@ -746,6 +759,7 @@ namespace IxvaLia.Droid.Pages
                         conjugation.IndeclinableDevaList.Where(i => i.Clas.Equals(groupNumber))
                         .GroupBy(i => TextService.GetIndeclVerbFormLatin(i.Form)).Select(i => i.ToList()).ToList();
 
+                    cancellationToken.ThrowIfCancellationRequested();
                     Conjugations = groupedConjugation;
                     Participles = participles;
                     Indeclinables = indeclinables;
@@ -772,7 +786,14 @@ namespace IxvaLia.Droid.Pages
                     Task.Run(() => LoadConjugation(name, group, conjType, cancellationToken));
                 });
             }
-            catch (Java.Net.SocketException) { }
+            catch (Java.Net.SocketException e)
+            {
+                AddNoConnectionView(() =>
+                {
+                    isLoaded = false;
+                    Task.Run(() => LoadConjugation(name, group, conjType, cancellationToken));
+                });
+            }
             catch (Exception e)
             {
                 RunOnUiThread(() => FindViewById<TextView>(Resource.Id.no_results).Visibility = ViewStates.Visible);
