@@ -27,6 +27,7 @@ namespace IxvaLia.Droid.Pages {
 		ScrollView scrlView { get; set; }
 		Button btnRetry;
 		Android.App.Dialog dialog;
+		EventHandler verbGroupsLoaded;
 		public WordArticlesActivity() : base() {
 			ViewResourceId = Resource.Layout.WordArticles;
 		}
@@ -325,12 +326,17 @@ namespace IxvaLia.Droid.Pages {
 					HideUnusedConjugations(view, Page.VerbGroups);
 				}
 			}
-			// Subscribed anew every time the menu opens.
-			Page.VerbGroupsLoaded += (s, e) => {
-				if(Page.VerbGroups?.Length > 0) {
-					HideUnusedConjugations(view, Page.VerbGroups);
-				}
+			// Subscribed anew every time the menu opens, in place of the earlier menu's handler. The
+			// event arrives off the UI thread.
+			Page.VerbGroupsLoaded -= verbGroupsLoaded;
+			verbGroupsLoaded = (s, e) => {
+				RunOnUiThread(() => {
+					if(Page.VerbGroups?.Length > 0) {
+						HideUnusedConjugations(view, Page.VerbGroups);
+					}
+				});
 			};
+			Page.VerbGroupsLoaded += verbGroupsLoaded;
 			dialog.SetContentView(view);
 			dialog.Show();
 		}
