@@ -404,6 +404,10 @@ namespace IxvaLia.Droid.Pages
                 btnStartQuiz.Visibility = ViewStates.Visible;
                 btnStartQuizReversed.Visibility = ViewStates.Visible;
             }
+            finally
+            {
+                IsLoading = false;
+            }
         }
 
         /// <summary>
@@ -579,6 +583,13 @@ namespace IxvaLia.Droid.Pages
                 btnStartQuiz.Visibility = ViewStates.Visible;
                 btnStartQuizReversed.Visibility = ViewStates.Visible;
             }
+            catch (UnknownHostException uhExc)
+            {
+                ShowToast(Messager.NoConnectionMessage);
+                notEnoughWords.Visibility = ViewStates.Gone;
+                btnStartQuiz.Visibility = ViewStates.Visible;
+                btnStartQuizReversed.Visibility = ViewStates.Visible;
+            }
             catch (ConnectException unExc)
             {
                 ShowToast(Messager.NoConnectionMessage);
@@ -605,7 +616,10 @@ namespace IxvaLia.Droid.Pages
                 btnStartQuiz.Visibility = ViewStates.Visible;
                 btnStartQuizReversed.Visibility = ViewStates.Visible;
             }
-
+            finally
+            {
+                IsLoading = false;
+            }
         }
 
         private void UnsetAnswerButtonEvents()
