@@ -77,4 +77,22 @@ namespace IxvaLia.Tests
             Assert.Contains("textViewActiveSingular: TextView \"नाययति\"", output); // the causative the link names
         }
     }
+
+    /// <summary>DeepLinkActivity as Firebase calls it back; with the core pages' test doubles, since the message goes through MessageService.</summary>
+    [Collection("CorePages")]
+    public class DeepLinkResolutionTests
+    {
+        public DeepLinkResolutionTests(CorePagesFixture app) => app.Reset();
+
+        [Fact]
+        public void AFailedDynamicLinkResolutionStillFinishesTheLinkScreen()
+        {
+            // Firebase reports a link it cannot resolve, for example with no network, through OnFailure.
+            var activity = new IxvaLia.Droid.Pages.DeepLinkActivity();
+
+            activity.OnFailure(new Java.Lang.Exception("Network is unreachable"));
+
+            Assert.True(activity.IsFinishing);
+        }
+    }
 }
