@@ -42,6 +42,8 @@ namespace IxvaLia.Tests
             DependencyService.RegisterType<IDeviceInfo, TestDevice>();
             DependencyService.RegisterType<IMessageExtension>(new TestMessages(Messages)).SingleInstance();
             DependencyService.RegisterType<IExceptionService>(new TestExceptions()).SingleInstance();
+            // LinkService takes its link extension once, when first used; the app's own, as SanApp registers it.
+            DependencyService.RegisterType<IDeepLinkExtension, IxvaLia.Droid.Platform.DeepLinkExtension>();
         }
 
         /// <summary>Fresh settings file, the server address, online, no toasts yet.</summary>
