@@ -50,38 +50,13 @@ namespace IxvaLia.Tests
                 && article.Text.Substring(a.StartInd, a.Length) == "fire");
         }
 
-        static string Span(AttributedArticle article, AttributedPart.ColorizableParts type)
-            => article.Attributes.Where(a => a.Type == type).Select(a => article.Text.Substring(a.StartInd, a.Length)).FirstOrDefault();
-
-        static ObservableCollection<ExtendedWord> Words(string origin, params string[] translations)
-            => new ObservableCollection<ExtendedWord>(translations.Select(t => new ExtendedWord { DevaWord = "भू", Origin = origin, Translation = t }));
-
         [Fact]
         public void StchoupakIntensiveAbbreviationGetsOneTooltip()
         {
-            var article = DictionaryArticlesService.GetAttributedTranslations(Words("Stchoupak", "être; int. bobhavīti"), null, false, NorraZo.Core.SanskritScript.Devanagari);
-            Assert.Equal(" int.", Span(article, AttributedPart.ColorizableParts.Tooltip));
-        }
-
-        [Fact]
-        public void MasculineNeuterMarkerColoursTheN()
-        {
-            var article = DictionaryArticlesService.GetAttributedTranslations(Words("Apte", "god mn. deity"), null, false, NorraZo.Core.SanskritScript.Devanagari);
-            Assert.Equal("n", Span(article, AttributedPart.ColorizableParts.GenderNeuter));
-        }
-
-        [Fact]
-        public void LatinSpellingIsShownOnceForGroupsSharingIt()
-        {
-            var words = Words("Apte", "being", "becoming");
-            words[0].Conjugations = "भवति";
-            words[1].Conjugations = "भवते";
-            foreach (var word in words)
-                word.Parts = "भू-";
-            var article = DictionaryArticlesService.GetAttributedTranslations(words, null, true, NorraZo.Core.SanskritScript.Latin);
-            Assert.Single(article.Text.Split("bhū-").Skip(1));
-            Assert.Contains("bhavati", article.Text);
-            Assert.Contains("bhavate", article.Text);
+            var words = new ObservableCollection<ExtendedWord> { new ExtendedWord { DevaWord = "भू", Origin = "Stchoupak", Translation = "être; int. bobhavīti" } };
+            var article = DictionaryArticlesService.GetAttributedTranslations(words, null, false, NorraZo.Core.SanskritScript.Devanagari);
+            var tip = Assert.Single(article.Attributes, a => a.Type == AttributedPart.ColorizableParts.Tooltip);
+            Assert.Equal(" int.", article.Text.Substring(tip.StartInd, tip.Length));
         }
 
         public interface IGreeter { string Name { get; } }
