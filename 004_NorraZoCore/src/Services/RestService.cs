@@ -50,7 +50,7 @@ namespace NorraZo.Core.Services
 				{
 					// A cookie handler is used only when the array has at least one cookie. The
 					// cookies are bound to baseUrl, not to the API path.
-					using (var handler = (cookies?.Length > 0) ? GetCokieHandler(cookies, baseUrl) : GetNewClientHandler())	
+					using (var handler = (cookies?.Length > 0) ? GetCookieHandler(cookies, baseUrl) : GetNewClientHandler())	
 					using (var client = AddHeaders(new HttpClient(handler), method, "POST"))
 					{
 						HttpResponseMessage response;
@@ -120,8 +120,7 @@ namespace NorraZo.Core.Services
 						        Logger.Error($"Response {response.StatusCode}\nError {content}");
 						        // An empty error body deserializes to null, leaving Error null.
 						        // Otherwise Status is overwritten with the HTTP code.
-						        var errorResult = JsonConvert.DeserializeObject<Error>(content);
-						        result.Error = errorResult;
+						        result.Error = JsonConvert.DeserializeObject<Error>(content);
 						        if (result.Error != null)
 						        {
 						            result.Error.Status = (int)response.StatusCode;
@@ -180,17 +179,17 @@ namespace NorraZo.Core.Services
 					{
 						// Values containing "{" are treated as JSON parts. All other values are
 						// tagged multipart/form-data.
-						StringContent stringConntent = item.Value.Contains("{") ?
+						StringContent stringContent = item.Value.Contains("{") ?
 							new StringContent(item.Value, Encoding.UTF8, "multipart/form-data") :
 							new StringContent(item.Value);
 						if (item.Value.Contains("{"))
 						{
-							stringConntent.Headers.ContentType = new MediaTypeHeaderValue("application/json");
+							stringContent.Headers.ContentType = new MediaTypeHeaderValue("application/json");
 						}
 						else {
-							stringConntent.Headers.ContentType = new MediaTypeHeaderValue("multipart/form-data");	
+							stringContent.Headers.ContentType = new MediaTypeHeaderValue("multipart/form-data");	
 						}
-						formData.Add(stringConntent, item.Key);
+						formData.Add(stringContent, item.Key);
 					}
 					
 					result = formData;
@@ -222,9 +221,7 @@ namespace NorraZo.Core.Services
 
 		public Task<IResponse<TData>> GetAsync<TData>(string method, CancellationToken cancellationToken, bool reauthorize = true) where TData : class
 		{
-			// The cast picks the overload that takes customHeaders, avoiding ambiguity with the
-			// null arguments.
-			return this.GetAsync<TData>(method, null, null, cancellationToken, reauthorize, (Dictionary<string, string>)null);
+			return this.GetAsync<TData>(method, null, null, cancellationToken, reauthorize, null);
 		}
 		
 		public Task<IResponse<TData>> GetAsync<TData>(string method, Dictionary<string, string> parameters, Cookie[] cookies, CancellationToken cancellationToken, bool reauthorize = true, Dictionary<string, string> customHeaders = null) where TData : class
@@ -237,7 +234,7 @@ namespace NorraZo.Core.Services
 			    	// those fault the task too.
 			    	try
 			        {
-	                    using (var handler = (cookies?.Length > 0) ? GetCokieHandler(cookies, baseUrl) : GetNewClientHandler())		
+	                    using (var handler = (cookies?.Length > 0) ? GetCookieHandler(cookies, baseUrl) : GetNewClientHandler())		
 	                    using (var client = AddHeaders(new HttpClient(handler), method, "GET"))
 	                    {
 	                        HttpResponseMessage response;
@@ -285,8 +282,7 @@ namespace NorraZo.Core.Services
 	                            else
 	                            {
 	                                Logger.Error($"Response {response.StatusCode}\nError {content}");
-	                                var errorResult = JsonConvert.DeserializeObject<Error>(content);
-	                                result.Error = errorResult;
+	                                result.Error = JsonConvert.DeserializeObject<Error>(content);
 	                                if (result.Error != null)
 	                                {
 	                                    result.Error.Status = (int)response.StatusCode;
@@ -369,8 +365,7 @@ namespace NorraZo.Core.Services
                             else
                             {
                                 Logger.Error($"Response {response.StatusCode}\nError {content}");
-                                var errorResult = JsonConvert.DeserializeObject<Error>(content);
-                                result.Error = errorResult;
+                                result.Error = JsonConvert.DeserializeObject<Error>(content);
                                 if (result.Error != null)
                                 {
                                     result.Error.Status = (int)response.StatusCode;
@@ -453,8 +448,7 @@ namespace NorraZo.Core.Services
                             else
                             {
                                 Logger.Error($"Response {response.StatusCode}\nError {content}");
-                                var errorResult = JsonConvert.DeserializeObject<Error>(content);
-                                result.Error = errorResult;
+                                result.Error = JsonConvert.DeserializeObject<Error>(content);
                                 if (result.Error != null)
                                 {
                                     result.Error.Status = (int)response.StatusCode;
@@ -513,7 +507,7 @@ namespace NorraZo.Core.Services
 		/// Each cookie is registered for baseUrl. The Uri constructor throws if baseUrl is not an
 		/// absolute URI.
 		/// </summary>
-		protected HttpClientHandler GetCokieHandler(Cookie[] cookies, string baseUrl)
+		protected HttpClientHandler GetCookieHandler(Cookie[] cookies, string baseUrl)
 		{
 			var cookieContainer = new CookieContainer();
 			foreach(var cookie in cookies) {
@@ -603,8 +597,7 @@ namespace NorraZo.Core.Services
                             else
                             {
                                 Logger.Error($"Response {response.StatusCode}\nError {content}");
-                                var errorResult = JsonConvert.DeserializeObject<Error>(content);
-                                result.Error = errorResult;
+                                result.Error = JsonConvert.DeserializeObject<Error>(content);
                                 if (result.Error != null)
                                 {
                                     result.Error.Status = (int)response.StatusCode;
