@@ -57,7 +57,7 @@ namespace NorraZo.Core.Services
             {
                 var resolveType = typeBindings.First(i => type.Equals(i.Key)).Value;
                 var parameters = DependencyExtensions.GetParameters(resolveType.GetConstructors().FirstOrDefault().GetParameters());
-                return (object)Convert.ChangeType(Activator.CreateInstance(resolveType, parameters), resolveType);
+                return Convert.ChangeType(Activator.CreateInstance(resolveType, parameters), resolveType);
             }
             return null;
         }
