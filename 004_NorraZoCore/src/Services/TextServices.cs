@@ -59,9 +59,9 @@ namespace NorraZo.Core.Services
                 "ू","े","ै","ो","ौ",
                 "ृ","ॄ","ॢ","ॣ"
             };
-            string avagraha = "ः";
-            string udatta = "॒";
-            string anudatta = "॑";
+            string visarga = "ः";
+            string udatta = "॑";
+            string anudatta = "॒";
             string anuswara = "ं";
 
             // Consonants carry their inherent "a". A following vowel sign or virama strips that
@@ -84,7 +84,7 @@ namespace NorraZo.Core.Services
                     "ṛ","ṝ","ḷ","ḹ"
             };
 
-            string aven = "ḥ";
+            string visargaIast = "ḥ";
             string uden = "´";
             string anusv = "ṃ";
 
@@ -96,8 +96,7 @@ namespace NorraZo.Core.Services
                 if (fvowels.Contains(cur))
                 {
                     int j = Array.IndexOf(fvowels, cur);
-                    string val2 = vowels.ElementAt(j);
-                    ret += val2;
+                    ret += vowels.ElementAt(j);
                 }
                 else if (dvowels.Contains(cur))
                 {
@@ -108,11 +107,10 @@ namespace NorraZo.Core.Services
                         ret = ret.Substring(0, ret.Length - 1);
 
                     int j = Array.IndexOf(dvowels, cur);
-                    string val2 = dvowelsI.ElementAt(j);
-                    ret += val2;
+                    ret += dvowelsI.ElementAt(j);
                 }
-                else if (cur.Equals(avagraha))
-                    ret += aven;
+                else if (cur.Equals(visarga))
+                    ret += visargaIast;
                 else if (cur.Equals(anuswara))
                     ret += anusv;
                 else if (cur.Equals(udatta) || cur.Equals(anudatta))
@@ -182,7 +180,6 @@ namespace NorraZo.Core.Services
                 if (vowels.Contains(cur))
                 {
                     int j = Array.IndexOf(vowels, cur);
-                    string val;
                     // Lookahead of one char for the diphthongs "ai" and "au". It consumes the
                     // extra char by advancing i.
                     if (cur.Equals("a") && tmpString.Length > i + 1)
@@ -205,8 +202,7 @@ namespace NorraZo.Core.Services
                     }
                     // The index is looked up again because cur may now be a two-char digraph.
                     j = Array.IndexOf(vowels, cur);
-                    val = fvowels.ElementAt(j);
-                    ret += val;
+                    ret += fvowels.ElementAt(j);
                 }
                 else if (cur.Equals(uden))
                     ret += anudatta;
@@ -243,11 +239,10 @@ namespace NorraZo.Core.Services
             };
             string[] long_replace = { "ā","ī","ū","ṝ","ṛ","ḹ","ḷ","ṅ","ṭ","ḍ","ṇ","ñ","ṃ","ṣ","ś","ḥ" };
 
-            string str2 = text;
             for (int i = 0; i < longs.Length; i++)
-                str2 = str2.Replace(longs[i], long_replace[i]);
+                text = text.Replace(longs[i], long_replace[i]);
 
-            return str2;
+            return text;
         }
 
         /// <summary>
@@ -263,8 +258,8 @@ namespace NorraZo.Core.Services
             int tNumber = num;
             // Holds how many times each symbol is used. It is filled in the first pass and emitted
             // in descending order in the second.
-            int[] tNumbers = new int[13];
-            for (int i = 12; i >= 0; i--)
+            int[] tNumbers = new int[numbers.Length];
+            for (int i = numbers.Length - 1; i >= 0; i--)
             {
                 if (tNumber / numbers[i] > 0)
                 {
@@ -273,7 +268,7 @@ namespace NorraZo.Core.Services
                 }
             }
 
-            for (int i = 12; i >= 0; i--)
+            for (int i = numbers.Length - 1; i >= 0; i--)
             {
                 for (int j = 0; j < tNumbers[i]; j++)
                     returnValue = returnValue + romanNumbers[i];
@@ -445,11 +440,11 @@ namespace NorraZo.Core.Services
                     string[] t = verse.Text.Split(new[] { "\n" }, StringSplitOptions.RemoveEmptyEntries);
                     for (int j = 0; j < t.Length; j++)
                     {
-                        string s2 = t[j];
+                        string line = t[j];
                         if (showDevaVerse)
-                            AppendAttributedPart(ref retText, s2 + newLine, attr, AttributedPart.ColorizableParts.Bold);
+                            AppendAttributedPart(ref retText, line + newLine, attr, AttributedPart.ColorizableParts.Bold);
                         if (showIastVerse)
-                            AppendAttributedPart(ref retText, s2.ToTranscription() + newLine, attr, AttributedPart.ColorizableParts.None);
+                            AppendAttributedPart(ref retText, line.ToTranscription() + newLine, attr, AttributedPart.ColorizableParts.None);
 
                         if (verse.Translations?.Count() > 0)
                         {
@@ -472,11 +467,11 @@ namespace NorraZo.Core.Services
                             verse.Words.Select(
                                 word =>
                                 {
-                                    string s2 = word.WordFormName ?? "";
-                                    if (!String.IsNullOrEmpty(s2))
-                                        s2 += " > ";
-                                    s2 += word.WordTitleName;
-                                    return s2;
+                                    string s = word.WordFormName ?? "";
+                                    if (!String.IsNullOrEmpty(s))
+                                        s += " > ";
+                                    s += word.WordTitleName;
+                                    return s;
                                 }
                                 ));
                         AppendAttributedPart(ref retText, words + newLine, attr, AttributedPart.ColorizableParts.None);
@@ -523,25 +518,25 @@ namespace NorraZo.Core.Services
                         ret += ApplyCssStyle(pTag) + t.ToTranscription() + end;
                     if (verse.Translations?.Count() > 0)
                     {
-                        var flag = false;
+                        var isTranslationAdded = false;
                         foreach (TextVerseTranslation tvs in verse.Translations)
                         {
-                            TextTranslationStyling ts2 = selectedTranslations != null && selectedTranslations.ContainsKey(tvs.TranslationId) ? selectedTranslations[tvs.TranslationId] : null;
+                            TextTranslationStyling styling = selectedTranslations != null && selectedTranslations.ContainsKey(tvs.TranslationId) ? selectedTranslations[tvs.TranslationId] : null;
                             var tr = tvs.Translation.Split(new[] { "\n" }, StringSplitOptions.None);
                             if (tr.Length > i)
                             {
                                 var s = tr[i].Replace("<br>", br);
-                                var style = !string.IsNullOrEmpty(ts2?.TextColor) ? GetTextColorStyle(ts2.TextColor) : "";
+                                var style = !string.IsNullOrEmpty(styling?.TextColor) ? GetTextColorStyle(styling.TextColor) : "";
                                 if (!String.IsNullOrEmpty(s))
                                 {
                                     ret += ApplyCssStyle(pTag, style) + s + end;
-                                    flag = true;
+                                    isTranslationAdded = true;
                                 }
                             }
                         }
                         // The extra break is added only when at least one translation line was
                         // written for this verse line.
-                        if (flag)
+                        if (isTranslationAdded)
                             ret += br;
                     }
                 }
@@ -581,8 +576,7 @@ namespace NorraZo.Core.Services
         /// </summary>
         private string ApplyCssStyle(string text, params string[] styles)
         {
-            var s2 = String.Join("", styles);
-            return String.Format(text, s2);
+            return String.Format(text, String.Join("", styles));
         }
 
         private string GetTextColorStyle(string hexColor) => String.Format("color: {0};", hexColor);
