@@ -102,7 +102,7 @@ namespace NorraZo.Core.Services
 					}
 					//Grammar grouping
 					bool added_with_prefixes = false;
-					bool skipped_by_length = false;
+					bool is_verb = false;
 					foreach (var byGrammarGroup in groupedByGrammar)
 					{
 						//Spelling
@@ -126,7 +126,7 @@ namespace NorraZo.Core.Services
 								// further down.
 								if (partsText.Contains("√"))
 								{
-									skipped_by_length = true;
+									is_verb = true;
 								}
 								partsAppended = true;
 							}
@@ -139,7 +139,7 @@ namespace NorraZo.Core.Services
 							// root, with the same effect as the root sign.
 							if (byGrammarGroup.Any(i => i.Translation.StartsWith("r. ") || i.Translation.Contains(" r. ")))
 							{
-								skipped_by_length = true;
+								is_verb = true;
 							}
 						}
 
@@ -151,7 +151,7 @@ namespace NorraZo.Core.Services
 						}
 
 						//Translation numbering
-						int i_ = 1;
+						int number = 1;
 						string shownWord = null;
 						int byGrammarCount = byGrammarGroup.Count();
 						for (int ii = 0; ii < byGrammarCount; ii++)
@@ -176,7 +176,7 @@ namespace NorraZo.Core.Services
 								shouldNumerate = false;
 								// The etymology line takes no number, so the counter is stepped
 								// back to leave the sequence unbroken after the increment below.
-								i_--;
+								number--;
 							}
 
 							//checking for prefixes
@@ -185,22 +185,22 @@ namespace NorraZo.Core.Services
 							// are plain bools. The header is inserted once, before the first
 							// translation that starts with a Sanskrit prefix, and numbering
 							// restarts at 1.
-							if (dictionary == SanDictionaries.Wilson & skipped_by_length && !added_with_prefixes)
+							if (dictionary == SanDictionaries.Wilson & is_verb && !added_with_prefixes)
 							{
-								if (SanPrefixes.Any(prfx => translation.StartsWith(prfx)) && i_ < byGrammarCount)
+								if (SanPrefixes.Any(prfx => translation.StartsWith(prfx)) && number < byGrammarCount)
 								{
 									AppendAttributedPart(ref text, "With prefixes:" + newLine, attributes, AttributedPart.ColorizableParts.DictionaryTitle);
 									added_with_prefixes = true;
-									i_ = 1;
+									number = 1;
 								}
 							}
 
 							//Appending Number
 							if (shouldNumerate)
 							{
-								AppendAttributedPart(ref text, i_.ToString() + "   ", attributes, AttributedPart.ColorizableParts.DictionaryTitle);
+								AppendAttributedPart(ref text, number.ToString() + "   ", attributes, AttributedPart.ColorizableParts.DictionaryTitle);
 							}
-							i_++;
+							number++;
 
 							//Word
 							if (!string.IsNullOrEmpty(definition.ArticleWord) && definition.DevaWord != definition.ArticleWord)
@@ -244,13 +244,13 @@ namespace NorraZo.Core.Services
 							}
 
 							//falling back to grammar prefixes 
-							if (dictionary == SanDictionaries.Macdonell & skipped_by_length && text.EndsWith("." + newLine) && !added_with_prefixes)
+							if (dictionary == SanDictionaries.Macdonell & is_verb && text.EndsWith("." + newLine) && !added_with_prefixes)
 							{
-								if (i_ < byGrammarCount)
+								if (number < byGrammarCount)
 								{
 									AppendAttributedPart(ref text, "With prefixes:" + newLine, attributes, AttributedPart.ColorizableParts.DictionaryTitle);
 									added_with_prefixes = true;
-									i_ = 1;
+									number = 1;
 								}
 							}
 						}
@@ -288,9 +288,9 @@ namespace NorraZo.Core.Services
 
 		private static void AddRedirectAttributes(string text, int startInd, SanDictionaries dictionary, ObservableCollection<AttributedPart> attr)
 		{
-			// lowerText is the suffix from startInd, so local positions are added back to startInd
+			// translationText is the suffix from startInd, so local positions are added back to startInd
 			// when spans are recorded.
-			string lowerText = text.Remove(0, startInd);
+			string translationText = text.Remove(0, startInd);
 			switch (dictionary)
 			{
 				case SanDictionaries.Kocherhina:
@@ -300,15 +300,15 @@ namespace NorraZo.Core.Services
 					foreach (string seePref in see_prefixes_kocherhina)
 					{
 						int lastSeeInd = 0;
-						while (lowerText.Remove(0, lastSeeInd).Contains(seePref))
+						while (translationText.Remove(0, lastSeeInd).Contains(seePref))
 						{
-							int tempInd = lowerText.IndexOf(seePref, lastSeeInd);
+							int tempInd = translationText.IndexOf(seePref, lastSeeInd);
 							// A "см." inside a word is skipped; only the start of the suffix or a
 							// preceding space counts as a cross-reference.
-							if (tempInd == 0 || lowerText.Remove(0, tempInd - 1).StartsWith(' '))
+							if (tempInd == 0 || translationText.Remove(0, tempInd - 1).StartsWith(' '))
 							{
 								int startPosition = tempInd + seePref.Length;
-								string afterPrefix = lowerText.Remove(0, startPosition);
+								string afterPrefix = translationText.Remove(0, startPosition);
 								// Leading separators after the marker are consumed first; the
 								// redirect then runs up to the next separator, and a following
 								// comma continues with another target.
@@ -340,7 +340,7 @@ namespace NorraZo.Core.Services
 										else
 										{
 											attr.Add(new AttributedPart(AttributedPart.ColorizableParts.RedirectWord, startInd + startPosition, separation.Key));
-											Console.WriteLine("Added redirect to: " + lowerText.Substring(startPosition, separation.Key));
+											Console.WriteLine("Added redirect to: " + translationText.Substring(startPosition, separation.Key));
 											lastSeeInd = startPosition + separation.Key;
 											if (afterPrefix.Remove(0, separation.Key).StartsWithAny(",", " ,"))
 											{
@@ -369,11 +369,11 @@ namespace NorraZo.Core.Services
 					foreach (string seePref in see_prefixes_wilson)
 					{
 						int lastSeeInd = 0;
-						while (lowerText.Remove(0, lastSeeInd).Contains(seePref))
+						while (translationText.Remove(0, lastSeeInd).Contains(seePref))
 						{
 
-							int startPosition = lowerText.IndexOf(seePref, lastSeeInd) + seePref.Length;
-							string afterPrefix = lowerText.Remove(0, startPosition);
+							int startPosition = translationText.IndexOf(seePref, lastSeeInd) + seePref.Length;
+							string afterPrefix = translationText.Remove(0, startPosition);
 							while (true)
 							{
 								if (afterPrefix.Length > 0 && afterPrefix.StartsWithAny(after_stops_wilson))
@@ -401,7 +401,7 @@ namespace NorraZo.Core.Services
 									else
 									{
 										attr.Add(new AttributedPart(AttributedPart.ColorizableParts.RedirectWord, startInd + startPosition, separation.Key));
-										Console.WriteLine("Added redirect to: " + lowerText.Substring(startPosition, separation.Key));
+										Console.WriteLine("Added redirect to: " + translationText.Substring(startPosition, separation.Key));
 										lastSeeInd = startPosition + separation.Key;
 										// A comma or " and" after a target means another redirect
 										// target follows in the same reference.
@@ -643,19 +643,18 @@ namespace NorraZo.Core.Services
 		private static Dictionary<int, int> GetColoredArticle(string text, int startIndex, GrammarType type, SanDictionaries origin)
 		{
 			Dictionary<int, int> customColored = null;
-			int grammarType = (int)type;
-			string textNOW = text.Remove(0, startIndex);
-			switch (grammarType)
+			string translationText = text.Remove(0, startIndex);
+			switch (type)
 			{
-				case 0://GrmType.Masculine:
+				case GrammarType.Masculine:
 					customColored = text.AllIndexesOf(startIndex, "\nm.", " m.", " м.", " ч.");
 					// Markers at the start have no leading space, so they are added by hand with
 					// the marker's length.
-					if (textNOW.StartsWith("m.") || textNOW.StartsWith("м.") || textNOW.StartsWith("ч."))
+					if (translationText.StartsWith("m.") || translationText.StartsWith("м.") || translationText.StartsWith("ч."))
 					{
 						customColored.Add(startIndex, startIndex + 2);
 					}
-					if (textNOW.StartsWith("mn."))
+					if (translationText.StartsWith("mn."))
 					{
 						customColored.Add(startIndex, startIndex + 1);
 					}
@@ -666,18 +665,18 @@ namespace NorraZo.Core.Services
 						customColored.Add(dualInd.Key, dualInd.Value - 2);
 					}
 					break;
-				case 1://GrmType.Feminine:
+				case GrammarType.Feminine:
 					customColored = text.AllIndexesOf(startIndex, "\nf.", " f.", " ж.");
-					if (textNOW.StartsWith("f.") || textNOW.StartsWith("ж."))
+					if (translationText.StartsWith("f.") || translationText.StartsWith("ж."))
 					{
 						customColored.Add(startIndex, startIndex + 2);
 					}
 					break;
-				case 2://GrmType.Neuter:
+				case GrammarType.Neuter:
 					if (origin == SanDictionaries.Stchoupak)
 					{
 						customColored = text.AllIndexesOf(startIndex, "\nnt.", " nt.");
-						if (textNOW.StartsWith("nt."))
+						if (translationText.StartsWith("nt."))
 						{
 							customColored.Add(startIndex, startIndex + 3);
 						}
@@ -685,15 +684,15 @@ namespace NorraZo.Core.Services
 					else
 					{
 						customColored = text.AllIndexesOf(startIndex, "\nn.", " n.", " с.", " ср.");
-						if (textNOW.StartsWith("n.") || textNOW.StartsWith("с."))
+						if (translationText.StartsWith("n.") || translationText.StartsWith("с."))
 						{
 							customColored.Add(startIndex, startIndex + 2);
 						}
-						if (textNOW.StartsWith("ср."))
+						if (translationText.StartsWith("ср."))
 						{
 							customColored.Add(startIndex, startIndex + 3);
 						}
-						if (textNOW.StartsWith("mn."))
+						if (translationText.StartsWith("mn."))
 						{
 							customColored.Add(startIndex + 1, startIndex + 3);
 						}
@@ -705,19 +704,19 @@ namespace NorraZo.Core.Services
 						}
 					}
 					break;
-				case 3://GrmType.Adjective:
+				case GrammarType.Adjective:
 					if (origin == SanDictionaries.Stchoupak)
 					{
 						customColored = text.AllIndexesOf(startIndex, " a.", "adj.", " compar.", " sup.");
-						if (textNOW.StartsWith("a."))
+						if (translationText.StartsWith("a."))
 						{
 							customColored.Add(startIndex, startIndex + 2);
 						}
-						if (textNOW.StartsWith("compar."))
+						if (translationText.StartsWith("compar."))
 						{
 							customColored.Add(startIndex, startIndex + 7);
 						}
-						if (textNOW.StartsWith("sup."))
+						if (translationText.StartsWith("sup."))
 						{
 							customColored.Add(startIndex, startIndex + 4);
 						}
@@ -725,32 +724,32 @@ namespace NorraZo.Core.Services
 					else
 					{
 						customColored = text.AllIndexesOf(startIndex, "mfn.", " a.", "adj.", "mf(", ")n.", "прикм.", "прил.", " pp.", "\npp.", "\na.", "ppp.", "пас.дієпр.док.", "дієприкм.теп.ч.");
-						if (textNOW.StartsWith("a."))
+						if (translationText.StartsWith("a."))
 						{
 							customColored.Add(startIndex, startIndex + 2);
 						}
-						if (textNOW.StartsWith("pp."))
+						if (translationText.StartsWith("pp."))
 						{
 							customColored.Add(startIndex, startIndex + 3);
 						}
 					}
 					break;
-				case 4://GrmType.Adverb:
+				case GrammarType.Indeclinable:
 					customColored = text.AllIndexesOf(startIndex, "\nind.", " ind.\n", " ind. ", "\nad.", " ad. ", "adverb ", "adv.", "присл.");
-					if (textNOW.StartsWith("ind. "))
+					if (translationText.StartsWith("ind. "))
 					{
 						customColored.Add(startIndex, startIndex + 4);
 					}
-					if (textNOW.StartsWith("ad. "))
+					if (translationText.StartsWith("ad. "))
 					{
 						customColored.Add(startIndex, startIndex + 3);
 					}
 					break;
-				case 5://GrmType.Pronoun:
+				case GrammarType.Pronoun:
 					if (origin == SanDictionaries.Macdonell)
 					{
 						customColored = text.AllIndexesOf(startIndex, " pn.");
-						if (textNOW.StartsWith("pn."))
+						if (translationText.StartsWith("pn."))
 						{
 							customColored.Add(startIndex, startIndex + 3);
 						}
@@ -821,16 +820,7 @@ namespace NorraZo.Core.Services
 			string[] prefixesGrammar = { "a. v.", "a.", "abs.", "m.", "nt.", "f.", "ag.", "adv.", "dén.", "prép.", "partic.", "compar.", "sup." };
 			foreach (var definition in group)
 			{
-				int homonym = definition.Hom;
-				bool isCompound = definition.IsCompound;
-				string language = definition.Language;
-				string devaWord = definition.DevaWord;
-				string parts = definition.Parts;
-				string latinWord = definition.IastWord;
-				string fullTranslation = definition.Translation;
-				string conjugations = definition.Conjugations;
-
-				var splittedTrans = fullTranslation.Split(new string[] { "\n\n" }, StringSplitOptions.RemoveEmptyEntries);
+				var splittedTrans = definition.Translation.Split(new string[] { "\n\n" }, StringSplitOptions.RemoveEmptyEntries);
 				foreach (var singleTransl in splittedTrans)
 				{
 					string tempPrefix = null;
@@ -849,14 +839,14 @@ namespace NorraZo.Core.Services
 					{
 						NounGrammar = tempPrefix,
 						Translation = nTrans,
-						IastWord = latinWord,
-						DevaWord = devaWord,
-						Hom = homonym,
-						IsCompound = isCompound,
-						Language = language,
+						IastWord = definition.IastWord,
+						DevaWord = definition.DevaWord,
+						Hom = definition.Hom,
+						IsCompound = definition.IsCompound,
+						Language = definition.Language,
 						Origin = origin,
-						Parts = parts,
-						Conjugations = conjugations
+						Parts = definition.Parts,
+						Conjugations = definition.Conjugations
 					};
 					ret.Add(newDefinition);
 				}
