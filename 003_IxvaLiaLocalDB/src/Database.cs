@@ -24,12 +24,12 @@ namespace IxvaLia.LocalDB
                 // headword that starts with "ab"; an exact search adds nothing and matches the
                 // headword as given.
                 string exact = isExact ? "" : "%";
-                string cq = "SELECT * FROM 'tbl_translations'";
+                string sql = "SELECT * FROM 'tbl_translations'";
                 var args = new List<object>();
 
                 if (!string.IsNullOrEmpty(query))
                 {
-                    cq += " WHERE parentWord like ?";
+                    sql += " WHERE parentWord like ?";
                     args.Add(query + exact);
                 }
 
@@ -42,9 +42,9 @@ namespace IxvaLia.LocalDB
                     for (int i = 0; i < origins.Length; i++)
                     {
                         if (i == 0)
-                            cq += (args.Count == 0 ? " WHERE" : " AND") + " (origin like ?";
+                            sql += (args.Count == 0 ? " WHERE" : " AND") + " (origin like ?";
                         else
-                            cq += " OR origin like ?";
+                            sql += " OR origin like ?";
                         // Origins are passed as bound parameters rather than pasted into the SQL,
                         // so a value holding a quote or a wildcard reaches SQLite as data.
                         args.Add(origins[i]);
@@ -52,16 +52,15 @@ namespace IxvaLia.LocalDB
                     // The closing parenthesis is only added when at least one clause was opened,
                     // so an empty origins array adds no filter at all.
                     if (origins.Length > 0)
-                        cq += ")";
+                        sql += ")";
                 }
 
                 // Offset is page times page size, so with the default 50 rows, page 2 skips 100
                 // rows and returns rows 101 to 150.
-                cq += string.Format(" LIMIT {0} OFFSET {1}", pageVolume, (page * pageVolume));
+                sql += string.Format(" LIMIT {0} OFFSET {1}", pageVolume, (page * pageVolume));
 
-                var command = this.CreateCommand(cq, args.ToArray());
-                SQLite.Net.SQLiteCommandResult result = command.ExecuteDeferredQuery();
-                return result;
+                var command = this.CreateCommand(sql, args.ToArray());
+                return command.ExecuteDeferredQuery();
             }
             catch (Exception ex)
             {
@@ -98,7 +97,7 @@ namespace IxvaLia.LocalDB
                 var commandRandom = this.CreateCommand(randomWordQuery, args.ToArray());
                 SQLite.Net.SQLiteCommandResult resultRandom = commandRandom.ExecuteDeferredQuery();
                 object parentWord;
-                if (((System.Collections.Generic.Dictionary<string, object>)resultRandom.Data[0]).TryGetValue("parentWord", out parentWord))
+                if (resultRandom.Data[0].TryGetValue("parentWord", out parentWord))
                 {
                     // The follow-up lookup uses the default first page of 50 rows and ignores the
                     // page arguments of this method.
@@ -125,19 +124,19 @@ namespace IxvaLia.LocalDB
             {
                 string exact = isExact ? "" : "%";
 
-                string cq = "SELECT DISTINCT parentWord FROM 'tbl_translations'";
+                string sql = "SELECT DISTINCT parentWord FROM 'tbl_translations'";
                 var args = new List<object>();
 
                 if (!string.IsNullOrEmpty(query))
                 {
                     if (!isSearchInArticle)
                     {
-                        cq += " WHERE parentWord like ?";
+                        sql += " WHERE parentWord like ?";
                         args.Add(query + exact);
                     }
                     else
                     {
-                        cq += " WHERE translation like ?";
+                        sql += " WHERE translation like ?";
                         // Wildcards on both sides let the text match anywhere in the translation,
                         // whatever isExact says.
                         args.Add("%" + query + "%");
@@ -150,20 +149,19 @@ namespace IxvaLia.LocalDB
                     for (int i = 0; i < origins.Length; i++)
                     {
                         if (i == 0)
-                            cq += (args.Count == 0 ? " WHERE" : " AND") + " (origin like ?";
+                            sql += (args.Count == 0 ? " WHERE" : " AND") + " (origin like ?";
                         else
-                            cq += " OR origin like ?";
+                            sql += " OR origin like ?";
                         args.Add(origins[i]);
                     }
                     if (origins.Length > 0)
-                        cq += ")";
+                        sql += ")";
                 }
 
-                cq += string.Format(" LIMIT {0} OFFSET {1}", pageVolume, (page * pageVolume));
+                sql += string.Format(" LIMIT {0} OFFSET {1}", pageVolume, (page * pageVolume));
 
-                var command = this.CreateCommand(cq, args.ToArray());
-                SQLite.Net.SQLiteCommandResult result = command.ExecuteDeferredQuery();
-                return result;
+                var command = this.CreateCommand(sql, args.ToArray());
+                return command.ExecuteDeferredQuery();
             }
             catch (Exception ex)
             {

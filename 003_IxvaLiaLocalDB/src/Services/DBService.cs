@@ -97,14 +97,13 @@ namespace IxvaLia.LocalDB.Services
                         string devaWord = parentWord as string;
                         if ((devaWord != null) && (id is int))
                         {
-                            int n = (int)id;
                             // consolidate duplicate words
                             if ((prevWord == null) || (prevWord.Name != devaWord))
                             {
                                 BaseWord w = new BaseWord()
                                 {
                                     Name = devaWord,
-                                    Id = n
+                                    Id = (int)id
                                 };
 
                                 result.Add(w);
@@ -135,7 +134,7 @@ namespace IxvaLia.LocalDB.Services
                 {
                     foreach (var word in res.Data)
                     {
-                        object structure;
+                        object name;
                         object id;
                         object origin;
                         object translation;
@@ -144,7 +143,7 @@ namespace IxvaLia.LocalDB.Services
                         object nounGrammar;
                         object parentWord;
                         object parts;
-                        word.TryGetValue("name", out structure);
+                        word.TryGetValue("name", out name);
                         word.TryGetValue("id", out id);
                         word.TryGetValue("origin", out origin);
                         word.TryGetValue("translation", out translation);
@@ -153,32 +152,28 @@ namespace IxvaLia.LocalDB.Services
                         word.TryGetValue("nounGrammar", out nounGrammar);
                         word.TryGetValue("parentWord", out parentWord);
                         word.TryGetValue("parts", out parts);
-                        string deva = structure as string;
+                        string deva = name as string;
                         // A row is kept only when name, origin and translation are strings and id
                         // and hom are integers. Other rows are skipped silently.
                         if ((deva != null) && (id is int))
                         {
-                            int n = (int)id;
                             string ori = origin as string;
                             if (ori != null)
                             {
                                 string trans = translation as string;
                                 if ((trans != null) && (hom is int))
                                 {
-                                    int h = (int)hom;
                                     // Hard casts are used here, so a null column gives null, while
                                     // a non-string value throws instead of being skipped.
-                                    string ng = (string)nounGrammar;
-
                                     ExtendedWord w = new ExtendedWord()
                                     {
                                         DevaWord = deva,
-                                        Id = n,
+                                        Id = (int)id,
                                         Origin = ori,
                                         Language = "ukr",
                                         Translation = trans,
-                                        Hom = h,
-                                        NounGrammar = ng,
+                                        Hom = (int)hom,
+                                        NounGrammar = (string)nounGrammar,
                                         ArticleWord = (string)parentWord,
                                         Parts = (string)parts
                                     };
@@ -209,7 +204,7 @@ namespace IxvaLia.LocalDB.Services
             {
                 foreach (var word in res.Data)
                 {
-                    object structure;
+                    object name;
                     object id;
                     object origin;
                     object translation;
@@ -218,7 +213,7 @@ namespace IxvaLia.LocalDB.Services
                     object nounGrammar;
                     object parentWord;
                     object parts;
-                    word.TryGetValue("name", out structure);
+                    word.TryGetValue("name", out name);
                     word.TryGetValue("id", out id);
                     word.TryGetValue("origin", out origin);
                     word.TryGetValue("translation", out translation);
@@ -227,28 +222,24 @@ namespace IxvaLia.LocalDB.Services
                     word.TryGetValue("nounGrammar", out nounGrammar);
                     word.TryGetValue("parentWord", out parentWord);
                     word.TryGetValue("parts", out parts);
-                    string deva = structure as string;
+                    string deva = name as string;
                     if ((deva != null) && (id is int))
                     {
-                        int n = (int)id;
                         string ori = origin as string;
                         if (ori != null)
                         {
                             string trans = translation as string;
                             if ((trans != null) && (hom is int))
                             {
-                                int h = (int)hom;
-                                string ng = (string)nounGrammar;
-
                                 ExtendedWord w = new ExtendedWord()
                                 {
                                     DevaWord = deva,
-                                    Id = n,
+                                    Id = (int)id,
                                     Origin = ori,
                                     Language = "ukr",
                                     Translation = trans,
-                                    Hom = h,
-                                    NounGrammar = ng,
+                                    Hom = (int)hom,
+                                    NounGrammar = (string)nounGrammar,
                                     ArticleWord = (string)parentWord,
                                     Parts = (string)parts
                                 };
