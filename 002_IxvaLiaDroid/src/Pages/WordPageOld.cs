@@ -244,10 +244,9 @@ namespace IxvaLia.Droid.Pages
                 if (verbGrTS != null)
                     verbGrTS.Cancel();
                 verbGrTS = new CancellationTokenSource();
-                // The default token is overwritten at once; the lambda captures the local copy, so
-                // a later replacement of verbGrTS does not change this task's token.
-                CancellationToken cancellationToken = new CancellationToken();
-                cancellationToken = verbGrTS.Token;
+                // The lambda captures the local copy, so a later replacement of verbGrTS does not
+                // change this task's token.
+                CancellationToken cancellationToken = verbGrTS.Token;
 
                 Task.Run(() => LoadConjugationGroups(Name, cancellationToken));
             }
@@ -259,17 +258,17 @@ namespace IxvaLia.Droid.Pages
             try
             {
                 isVerbGroupsLoading = true;
-                var _wordsClient = new WordsService();
-                if (!_wordsClient.IsConnected)
+                var wordsService = new WordsService();
+                if (!wordsService.IsConnected)
                 {
                     AddNoConnectionView();
                     return;
                 }
-                var _groups = await _wordsClient.GetVerbGroupsOld(name, cancellationToken);
+                var groups = await wordsService.GetVerbGroupsOld(name, cancellationToken);
                 // Group strings from the service must be integers; a non-numeric value makes
                 // int.Parse throw, and the catch-all handler receives it.
-                if (_groups != null)
-                    verbGroups = _groups.Select(i => int.Parse(i)).ToArray();
+                if (groups != null)
+                    verbGroups = groups.Select(i => int.Parse(i)).ToArray();
                 else verbGroups = null;
                 verbGroupsLoaded = true;
                 // Raised on the UI thread because the handlers change dialog views.
@@ -551,8 +550,8 @@ namespace IxvaLia.Droid.Pages
             // Runs off the UI thread; view changes go through RunOnUiThread.
             IsLoading = IsBaseFormsLoading = true;
 
-            var _wordsClient = new WordsService();
-            if (!_wordsClient.IsConnected)
+            var wordsService = new WordsService();
+            if (!wordsService.IsConnected)
             {
                 if (!IsTranslationLoading)
                     IsLoading = false;
@@ -562,7 +561,7 @@ namespace IxvaLia.Droid.Pages
 
             try
             {
-                var response = await _wordsClient.GetGrammar(Name, cancellationToken);
+                var response = await wordsService.GetGrammar(Name, cancellationToken);
                 var wordsSet = response.Data;
 
                 // An error in the response is reported but not fatal; any data returned with it is
@@ -637,9 +636,9 @@ namespace IxvaLia.Droid.Pages
             }
 
             var formatedText = new SpannableStringBuilder(Resources.GetString(Resource.String.inDeclention) + "\n\n");
-            int l = Resources.GetString(Resource.String.inDeclention).Length;
-			formatedText.SetSpan(new ForegroundColorSpan(Designer.Theme.DictOriginColor), 0, l, 0);
-			formatedText.SetSpan(new RelativeSizeSpan(1.1f), 0, l, 0);
+            int headerLength = Resources.GetString(Resource.String.inDeclention).Length;
+			formatedText.SetSpan(new ForegroundColorSpan(Designer.Theme.DictOriginColor), 0, headerLength, 0);
+			formatedText.SetSpan(new RelativeSizeSpan(1.1f), 0, headerLength, 0);
             foreach (var item in forms)
             {
                 string fGrStr = "";
@@ -658,10 +657,10 @@ namespace IxvaLia.Droid.Pages
 
                 // The link covers only the text after the last space, which is the base word; the
                 // trailing "\n" falls inside it, and StartBaseFormsTransTask strips it again.
-                int backspace = fGrStr.LastIndexOf(' ');
-                var clickableSpan = new CustomClickableSpan(Designer.Theme.BaseFormsLinkColor, fGrStr.Substring(backspace + 1));
+                int lastSpace = fGrStr.LastIndexOf(' ');
+                var clickableSpan = new CustomClickableSpan(Designer.Theme.BaseFormsLinkColor, fGrStr.Substring(lastSpace + 1));
                 clickableSpan.Click += (s) => StartBaseFormsTransTask(s);
-                formattedGr.SetSpan(clickableSpan, backspace + 1, fGrStr.Length, SpanTypes.ExclusiveExclusive);
+                formattedGr.SetSpan(clickableSpan, lastSpace + 1, fGrStr.Length, SpanTypes.ExclusiveExclusive);
 
                 formatedText.Append(formattedGr);
             }
@@ -761,7 +760,7 @@ namespace IxvaLia.Droid.Pages
 			else if (selectedString.StartsWith(" — "))
 			{
 				var num = selectedString.Substring(3);
-                group = XmNumArabicOrString(num, roman);
+                group = RomanToNumber(num, roman);
 		    }
             // Only the ten conjugation classes, 1 to 10, open a table; a parse failure leaves
             // group at 0, which is ignored.
@@ -778,11 +777,11 @@ namespace IxvaLia.Droid.Pages
 		/// matches IX (9) and the empty rest gives 0, so the result is 9. An unmatched prefix
 		/// yields the default 0 for the whole number.
 		/// </summary>
-		int XmNumArabicOrString(string numbers, Dictionary<int, string> roman)
+		int RomanToNumber(string numbers, Dictionary<int, string> roman)
 		{
 			if (numbers.Length > 0)
 			{
-				return (from d in roman where numbers.StartsWith(d.Value) select d.Key + XmNumArabicOrString(numbers.Substring(d.Value.Length), roman)).FirstOrDefault();
+				return (from d in roman where numbers.StartsWith(d.Value) select d.Key + RomanToNumber(numbers.Substring(d.Value.Length), roman)).FirstOrDefault();
 			}
 			return 0;
 		}
@@ -790,8 +789,8 @@ namespace IxvaLia.Droid.Pages
 
         async Task ShowBaseFormTranslation(string name, CancellationToken cancellationToken)
         {
-            var _wordsServiceOld = new WordsService();
-            string origin = _wordsServiceOld.GetOriginParameter(false);
+            var wordsService = new WordsService();
+            string origin = wordsService.GetOriginParameter(false);
             IsLoading = true;
             // The tapped base form becomes a new history entry once SetTranslation runs.
             needToStoreInHistory = true;
@@ -813,7 +812,7 @@ namespace IxvaLia.Droid.Pages
                         IsLoading = false;
                     return;
                 }
-                var result = await _wordsServiceOld.GetWordOld(name, origin, cancellationToken);
+                var result = await wordsService.GetWordOld(name, origin, cancellationToken);
                 if (result != null)
                 {
                     SetTranslation(TextService.GetSimpleArticles(result.Data));
@@ -1371,55 +1370,54 @@ namespace IxvaLia.Droid.Pages
 
         private ISpannable SetClickableSpans(ISpannable originText, ClickTextType type)
         {
-            ISpannable txtView = originText;
-            string loadStr = txtView.ToString();
+            string loadStr = originText.ToString();
 
             if (type == ClickTextType.BaseForms)
             {
                 // Restored spans carry click handlers bound to the destroyed activity, so they are
                 // stripped and rebuilt with handlers pointing at this instance.
-                foreach (var item in txtView.GetSpans(0, txtView.Length(), Java.Lang.Class.FromType(typeof(CustomClickableSpan))))
+                foreach (var item in originText.GetSpans(0, originText.Length(), Java.Lang.Class.FromType(typeof(CustomClickableSpan))))
                 {
-                    txtView.RemoveSpan(item);
+                    originText.RemoveSpan(item);
                 }
                 // The text starts with a header followed by a blank line, so each base-form line
                 // begins two characters after the first "\n\n"; each line ends in a space and the
                 // linked word, and the span runs from that space to the newline.
                 int indexOfCurrWordForm = loadStr.IndexOf("\n\n") + 2;
-                int length = 0;
-                int backspace = -1;
+                int lineEnd = 0;
+                int lastSpace = -1;
                 string gramStr = null;
 
-                while ((length = loadStr.IndexOf('\n', indexOfCurrWordForm)) != -1)
+                while ((lineEnd = loadStr.IndexOf('\n', indexOfCurrWordForm)) != -1)
                 {
-                    backspace = loadStr.Remove(length).LastIndexOf(' ');
-                    gramStr = loadStr.Substring(backspace, length - backspace);
+                    lastSpace = loadStr.Remove(lineEnd).LastIndexOf(' ');
+                    gramStr = loadStr.Substring(lastSpace, lineEnd - lastSpace);
                     CustomClickableSpan forwardLink = new CustomClickableSpan(Designer.Theme.BaseFormsLinkColor, gramStr);
                     forwardLink.Click += (s) => StartBaseFormsTransTask(s);
-                    txtView.SetSpan(forwardLink, backspace, backspace + gramStr.Length, SpanTypes.ExclusiveExclusive);
-                    indexOfCurrWordForm = (int)(length + 1);
+                    originText.SetSpan(forwardLink, lastSpace, lastSpace + gramStr.Length, SpanTypes.ExclusiveExclusive);
+                    indexOfCurrWordForm = lineEnd + 1;
                 }
                 // The last base-form line has no trailing newline, so its link is added after the
                 // loop, from the last space to the end of the text.
-                length = loadStr.Length;
-                backspace = loadStr.LastIndexOf(' ');
-                gramStr = loadStr.Substring(backspace, length - backspace);
+                lineEnd = loadStr.Length;
+                lastSpace = loadStr.LastIndexOf(' ');
+                gramStr = loadStr.Substring(lastSpace, lineEnd - lastSpace);
                 CustomClickableSpan lastWordLink = new CustomClickableSpan(Designer.Theme.BaseFormsLinkColor, gramStr);
                 lastWordLink.Click += (s) => StartBaseFormsTransTask(s);
-                txtView.SetSpan(lastWordLink, backspace, backspace + gramStr.Length, SpanTypes.ExclusiveExclusive);
+                originText.SetSpan(lastWordLink, lastSpace, lastSpace + gramStr.Length, SpanTypes.ExclusiveExclusive);
             }
             else
             {
                 // Same reason as for base forms: old click handlers would call into the previous
                 // activity instance.
-                foreach (var item in txtView.GetSpans(0, txtView.Length(), Java.Lang.Class.FromType(typeof(CustomClickableSpan))))
+                foreach (var item in originText.GetSpans(0, originText.Length(), Java.Lang.Class.FromType(typeof(CustomClickableSpan))))
                 {
-                    txtView.RemoveSpan(item);
+                    originText.RemoveSpan(item);
                 }
-                txtView = TextServiceAndroid.SetClickableSpans(txtView, this, default(SanDictionaries));
+                originText = TextServiceAndroid.SetClickableSpans(originText, this, default(SanDictionaries));
             }
 
-            return txtView;
+            return originText;
         }
         #endregion
     }
