@@ -591,8 +591,7 @@ namespace IxvaLia.Droid.Pages
                     return;
                 }
 
-                Declension declensions = null;
-                declensions = await wordService.GetDeclension(name, gender);
+                Declension declensions = await wordService.GetDeclension(name, gender);
                 // Feminine fallback. When the service has no table and the word does not end in a
                 // virama, its feminine form is requested instead, and the title shows that form.
                 if (gender.Equals("f") && name.Length > 0 && 
@@ -623,9 +622,7 @@ namespace IxvaLia.Droid.Pages
                 {
                     RelativeLayout mainLayout = FindViewById<RelativeLayout>(Resource.Id.main_layout_activity);
                     int paddings = mainLayout.PaddingLeft + mainLayout.PaddingRight;
-                    DeclensionAdapter declensionAdapter = null;
-
-                    declensionAdapter = new DeclensionAdapter(this, declensions.DeclDevaList, paddings);
+                    DeclensionAdapter declensionAdapter = new DeclensionAdapter(this, declensions.DeclDevaList, paddings);
                     listViewDeclensions.Adapter = declensionAdapter;
                     Declensions = declensions.DeclDevaList;
                     isLoaded = true;
@@ -839,7 +836,7 @@ namespace IxvaLia.Droid.Pages
             RelativeLayout mainLayout = FindViewById<RelativeLayout>(Resource.Id.main_layout_activity);
             // Content width: screen width minus the horizontal padding. The first columns below
             // each get a quarter of it.
-            int paddings = Resources.DisplayMetrics.WidthPixels - mainLayout.PaddingLeft - mainLayout.PaddingRight;
+            int contentWidth = Resources.DisplayMetrics.WidthPixels - mainLayout.PaddingLeft - mainLayout.PaddingRight;
             TextView textTense = new TextView(this);
             textTense.SetTextColor(Services.Designer.Theme.ConjugationTypeColor);
             textTense.SetTextSize(ComplexUnitType.Sp, conjBigFontSize + 4);
@@ -982,10 +979,10 @@ namespace IxvaLia.Droid.Pages
                         textViewPassiveSingular.SetTextSize(ComplexUnitType.Sp, conjSmallFontSize);
                         textViewPassiveDual.SetTextSize(ComplexUnitType.Sp, conjSmallFontSize);
                         textViewPassivePlural.SetTextSize(ComplexUnitType.Sp, conjSmallFontSize);
-                        textViewNumberCase1.SetWidth(paddings / 4);
-                        textViewActiveSingular.SetWidth(paddings / 4);
-                        textViewActiveDual.SetWidth(paddings / 4);
-                        textViewActivePlural.SetWidth(paddings / 4);
+                        textViewNumberCase1.SetWidth(contentWidth / 4);
+                        textViewActiveSingular.SetWidth(contentWidth / 4);
+                        textViewActiveDual.SetWidth(contentWidth / 4);
+                        textViewActivePlural.SetWidth(contentWidth / 4);
                     }
                     int count = linearLayout.ChildCount;
                     pageIndicator.PageCount = count;
@@ -1034,7 +1031,6 @@ namespace IxvaLia.Droid.Pages
                     // Remainders short of three are dropped. Example: 8 forms give 2 rows.
                     for (int x = 0; x < ordered.Count() / 3; x++)
                     {
-                        int count = ordered.Count();
                         // Inside a row, descending gender order fixes the column order. Distinct
                         // can leave fewer than three entries.
                         var arr = ordered.Skip(x * 3).Take(3).OrderByDescending(j => j.Gender).Select(j => j.Noun).Distinct().ToArray();
@@ -1221,12 +1217,12 @@ namespace IxvaLia.Droid.Pages
         private void ShowVerbFormTranslation(View sender)
         {
             var tv = sender as TextView;
-            var name = tv.Text;
+            var text = tv.Text;
             if (tv.SelectionStart == -1 || tv.SelectionEnd == -1)
             {
                 return;
             }
-            string selectedText = name.Substring(tv.SelectionStart, tv.SelectionEnd - tv.SelectionStart);
+            string selectedText = text.Substring(tv.SelectionStart, tv.SelectionEnd - tv.SelectionStart);
 
             if (string.IsNullOrWhiteSpace(selectedText))
                 return;
@@ -1271,9 +1267,9 @@ namespace IxvaLia.Droid.Pages
         protected ObservableCollection<SimpleDeclension> GetSimpleDeclensions(ObservableCollection<DeclDevaList> declensions)
         {
             ObservableCollection<SimpleDeclension> list = new ObservableCollection<SimpleDeclension>();
-            string singularLabel = Core.Settings.GrammarScript == SanskritScript.Deva ? ((SanNumber)SanNumber.एकवचनम्).ToString() : ((SanNumberLatin)SanNumberLatin.Singular).ToString();
-            string dualLabel = Core.Settings.GrammarScript == SanskritScript.Deva ? ((SanNumber)SanNumber.द्विवचनम्).ToString() : ((SanNumberLatin)SanNumberLatin.Dual).ToString();
-            string pluralLabel = Core.Settings.GrammarScript == SanskritScript.Deva ? ((SanNumber)SanNumber.बहुवचनम्).ToString() : ((SanNumberLatin)SanNumberLatin.Plural).ToString();
+            string singularLabel = Core.Settings.GrammarScript == SanskritScript.Deva ? SanNumber.एकवचनम्.ToString() : SanNumberLatin.Singular.ToString();
+            string dualLabel = Core.Settings.GrammarScript == SanskritScript.Deva ? SanNumber.द्विवचनम्.ToString() : SanNumberLatin.Dual.ToString();
+            string pluralLabel = Core.Settings.GrammarScript == SanskritScript.Deva ? SanNumber.बहुवचनम्.ToString() : SanNumberLatin.Plural.ToString();
             // First row holds the column headers, with a null case.
             list.Add(new SimpleDeclension { Case = null, Singular = singularLabel, Dual = dualLabel, Plural = pluralLabel });
 
@@ -1293,7 +1289,7 @@ namespace IxvaLia.Droid.Pages
 
                 // The vocative row (DeclNum 8) is left out when all three of its cells are empty.
                 // Other cases are always listed.
-                if (!(decl.DeclNum == 8 && string.IsNullOrEmpty(singular) && string.IsNullOrEmpty(dual) && string.IsNullOrEmpty(plural)))
+                if (!(decl.DeclNum == (int)VibhaktiLatin.Vocative && string.IsNullOrEmpty(singular) && string.IsNullOrEmpty(dual) && string.IsNullOrEmpty(plural)))
                 {
                     list.Add(new SimpleDeclension { Case = caseLabel, Singular = singular, Dual = dual, Plural = plural });
                 }
@@ -1379,7 +1375,6 @@ namespace IxvaLia.Droid.Pages
 
                 for (int x = 0; x < orderedParticiples.Count() / 3; x++)
                 {
-                    int count = orderedParticiples.Count();
                     var arr = orderedParticiples.Skip(x * 3).Take(3).OrderByDescending(j => j.Gender).Select(j => j.Noun).Distinct().ToArray();
                     list.Add(arr);
                 }
@@ -1497,22 +1492,22 @@ namespace IxvaLia.Droid.Pages
             {
                 if (Declensions?.Count > 0)
                 {
-                    string link = LinkService.GetDeclensionTitle(WordName, Gender);
+                    string title = LinkService.GetDeclensionTitle(WordName, Gender);
                     string dynamicLink = string.Format("word={0}&gender={1}", WordName, TextService.ToShort(Gender));
                     string type = "Declensions";
                     EventAnalyst.TrackEvent(SanEvents.DynamicLinkFormed, 
                         new Dictionary<string, string> { { "Type", type } });
-                    NavigationService.FormDynamicLink(type.ToLower(), dynamicLink, link,  LinkService.GetDeclensionDescription(GetSimpleDeclensions(Declensions)), this);
+                    NavigationService.FormDynamicLink(type.ToLower(), dynamicLink, title,  LinkService.GetDeclensionDescription(GetSimpleDeclensions(Declensions)), this);
                     openingLink = true;
                 }
                 else if (Conjugations?.Count() > 0)
                 {
-                    string link = LinkService.GetConjugationTitle(WordName, Group, loadedConjType);
+                    string title = LinkService.GetConjugationTitle(WordName, Group, loadedConjType);
                     string dynamicLink = string.Format("word={0}&group={1}&type={2}", WordName, Group, loadedConjType.ToString().ToLower());
                     string type = "Conjugations";
                     EventAnalyst.TrackEvent(SanEvents.DynamicLinkFormed,
                         new Dictionary<string, string> { { "Type", type } });
-                    NavigationService.FormDynamicLink(type.ToLower(), dynamicLink, link, LinkService.GetConjugationDescription(SimpleConjugations), this);
+                    NavigationService.FormDynamicLink(type.ToLower(), dynamicLink, title, LinkService.GetConjugationDescription(SimpleConjugations), this);
                     openingLink = true;
                 }
             }
