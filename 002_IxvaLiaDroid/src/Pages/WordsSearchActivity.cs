@@ -147,16 +147,16 @@ namespace IxvaLia.Droid.Pages
             // The toggle buttons are numbered from 1, while the SearchMode values start at 0.
             tglBtnMode.SetSelectedButton((int)Page.SelectedMode + 1);
 
-            tglBtnMode.LeftButtonClick += (s, e) => OnChangeMode(0);
+            tglBtnMode.LeftButtonClick += (s, e) => OnChangeMode(SearchMode.Strict);
 
             // The center handler is attached only for a three-button toggle. With two buttons, the
             // right button maps directly to mode 2.
             if(tglBtnMode.ButtonNumber == 3)
             {
-                tglBtnMode.CenterButtonClick += (s, e) => OnChangeMode(1);
+                tglBtnMode.CenterButtonClick += (s, e) => OnChangeMode(SearchMode.NonStrict);
             }
 
-            tglBtnMode.RightButtonClick += (s, e) => OnChangeMode(2);
+            tglBtnMode.RightButtonClick += (s, e) => OnChangeMode(SearchMode.BaseForms);
 
             if (Page?.SelectedDirection == TranslationDirection.EngSan)
             {
@@ -348,9 +348,9 @@ namespace IxvaLia.Droid.Pages
             }
         }
 
-        void OnChangeMode(int buttonInd)
+        void OnChangeMode(SearchMode mode)
         {
-            Page.SelectedMode = (SearchMode)buttonInd;
+            Page.SelectedMode = mode;
         }
 
         void ClearSearch()
@@ -508,25 +508,25 @@ namespace IxvaLia.Droid.Pages
             }
             else
             {
-                var WordsListAdapter = adapter as WordsSearchAdapter;
-                if (WordsListAdapter == null)
+                var wordsAdapter = adapter as WordsSearchAdapter;
+                if (wordsAdapter == null)
                 {
                     if (Page.WordsSet?.WordsList != null)
                     {
-                        WordsListAdapter = new WordsSearchAdapter(Page.WordsSet.WordsList, rclWords, OnWordClick);
-                        WordsListAdapter.TotalCount = Page.WordsSet.TotalElements;
-                        rclWords.SwapAdapter(WordsListAdapter, true);
+                        wordsAdapter = new WordsSearchAdapter(Page.WordsSet.WordsList, rclWords, OnWordClick);
+                        wordsAdapter.TotalCount = Page.WordsSet.TotalElements;
+                        rclWords.SwapAdapter(wordsAdapter, true);
                         // The LoadMore handler is attached once, when the adapter is created. The
                         // final true asks Page for the next portion instead of a fresh search.
-                        WordsListAdapter.LoadMore += (s, e) => Page.Search(Page.SearchRequest, Page.SelectedMode, Page.SelectedDirection, true);
+                        wordsAdapter.LoadMore += (s, e) => Page.Search(Page.SearchRequest, Page.SelectedMode, Page.SelectedDirection, true);
                     }
                 }
                 else
                 {
                     // This dereferences WordsSet without a null check, on the assumption that it
                     // stays set once the adapter was built from it.
-                    WordsListAdapter.TotalCount = Page.WordsSet.TotalElements;
-                    WordsListAdapter.NotifyDataSetChanged();
+                    wordsAdapter.TotalCount = Page.WordsSet.TotalElements;
+                    wordsAdapter.NotifyDataSetChanged();
                 }
             }
         }
@@ -809,9 +809,9 @@ namespace IxvaLia.Droid.Pages
                         // The text is reassigned to itself and the caret restored. This runs even
                         // when nothing was corrected, so every keystroke with assist on rewrites
                         // the field once.
-                        var init = searchField.SelectionStart;
+                        var selectionStart = searchField.SelectionStart;
                         searchField.Text = searchField.Text;
-                        searchField.SetSelection(init);
+                        searchField.SetSelection(selectionStart);
                     }
                 }
             }
