@@ -131,7 +131,6 @@ namespace IxvaLia.Droid.Pages
 
             FindAllViews();
             rclWords.SetOnTouchListener(this);
-		    var x = Settings.Theme;
 
             if (Settings.Theme == SanTheme.Dark)
             {
@@ -426,7 +425,7 @@ namespace IxvaLia.Droid.Pages
                 var tempState = savedInstanceState.GetParcelable("listState");
 
                 if (tempState != null && tempState is LinearLayoutManager.SavedState)
-                    state = (IParcelable) tempState;
+                    state = tempState;
 			}
 			if (savedInstanceState.ContainsKey("isMenuShown"))
 			{
@@ -497,7 +496,7 @@ namespace IxvaLia.Droid.Pages
 			{
 				dialog = new Dialog(this);
 
-				dialog.RequestWindowFeature(1);
+				dialog.RequestWindowFeature((int)WindowFeatures.NoTitle);
 
                 View dialogLayout = LayoutInflater.Inflate(Resource.Layout.dialogMainMenu, null);
 
@@ -1590,10 +1589,9 @@ namespace IxvaLia.Droid.Pages
                 .SetTitle("Switch to simple mode?")
                 .SetPositiveButton("Yes", (s, e) => { 
                 Settings.PreferableScript = SanskritScript.Latin;
-                var falseVal = false;
-                    Settings.IsMcDonell = falseVal;
-                Settings.IsApte = falseVal;
-                Settings.IsMonier = falseVal;
+                    Settings.IsMcDonell = false;
+                Settings.IsApte = false;
+                Settings.IsMonier = false;
                     launchDialog.Cancel();
                     launchDialog.Dismiss();
                     launchDialog = null;
