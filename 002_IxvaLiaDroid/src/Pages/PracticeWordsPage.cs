@@ -338,8 +338,7 @@ namespace IxvaLia.Droid.Pages
                 // The answer list must hold at least one round, and each round exactly four
                 // answers with one marked correct. SetRoundQuestions and BtnAnswerSelected index
                 // into them without checks.
-                var answers = await gameService.GetWordQuizAnswers(ct);
-                activeAnswers = answers;
+                activeAnswers = await gameService.GetWordQuizAnswers(ct);
 
                 notEnoughWords.Visibility = ViewStates.Gone;
                 IsLoading = false;
@@ -556,8 +555,7 @@ namespace IxvaLia.Droid.Pages
                 tokenSource = new CancellationTokenSource();
                 CancellationToken ct = tokenSource.Token;
 
-                var answers = await gameService.GetWordQuizReversedAnswers(ct);
-                activeAnswers = answers;
+                activeAnswers = await gameService.GetWordQuizReversedAnswers(ct);
 
                 notEnoughWords.Visibility = ViewStates.Gone;
 

@@ -358,8 +358,6 @@ namespace IxvaLia.Droid.Pages
                         Settings.Theme = SanTheme.Dark;
                     }
 
-                    Settings.Theme.ToString();
-
                     EventAnalyst.TrackEvent(SanEvents.ThemeChange);
 
                     // OnSaveInstanceState stores the scroll offset before the activity is rebuilt.
@@ -394,7 +392,7 @@ namespace IxvaLia.Droid.Pages
                     int newSize = fontSize.Progress + 10;
                     ShowToast(string.Format("Font size {0}", newSize));
                 },
-                () => Settings.FontSize = (int)fontSize.Progress + 10));
+                () => Settings.FontSize = fontSize.Progress + 10));
         }
 
         private void OnAllDictCheckedChange(bool isSelected)
