@@ -66,15 +66,15 @@ namespace IxvaLia.Droid.Pages {
 		}
 
 		void RestoreOrCreatePage(bool tryRestore) {
-			PageType type = default(PageType);
+			PageType restoredPage = default(PageType);
 			if(tryRestore) {
 				// A restored page is reused only when its exact type matches; otherwise null is
 				// passed and the subclass builds a new one.
 				if(CorePageHolder.Page?.GetType() == typeof(PageType)) {
-					type = (PageType)CorePageHolder.Page;
+					restoredPage = (PageType)CorePageHolder.Page;
 				}
 			}
-			OnSetPage(type);
+			OnSetPage(restoredPage);
 		}
 		protected override void OnStart() {
 			base.OnStart();

@@ -196,7 +196,6 @@ namespace IxvaLia.Droid.Pages {
 		/// </summary>
 		void OnWordClick(View view) {
 			var textView = view as TextView;
-			string allText = textView.Text;
 			if(textView.SelectionStart == -1 || textView.SelectionEnd == -1) {
 				return;
 			}
@@ -243,9 +242,9 @@ namespace IxvaLia.Droid.Pages {
 			}
 			// The extra is always sent in the preferred script: IAST unchanged, otherwise
 			// converted to Devanagari.
-			string s1 = Core.Settings.PreferableScript == SanskritScript.IAST ? name : NorraZo.Core.Services.TextServices.ToDevanagari(name);
+			string scriptName = Core.Settings.PreferableScript == SanskritScript.IAST ? name : NorraZo.Core.Services.TextServices.ToDevanagari(name);
 			Intent intent = new Intent(this, typeof(WordArticlesActivity));
-			intent.PutExtra("name", s1);
+			intent.PutExtra("name", scriptName);
 			StartActivity(intent);
 		}
 
