@@ -35,7 +35,7 @@ namespace IxvaLia.Droid.Models
         /// exported under exactly this name.
         /// </summary>
         [Java.Interop.ExportField("CREATOR")]
-        public static Helpers.SpannableCreator GetSpannableString()
+        public static Helpers.SpannableCreator GetCreator()
         {
             return new Helpers.SpannableCreator();
         }
