@@ -25,7 +25,7 @@ namespace IxvaLia.Droid.Templates
     {
         List<DeclDevaList> declensionList;
         LayoutInflater layoutInflater;
-        int СaseWidth;
+        int CaseWidth;
         int SingWidth;
         int DualWidth;
         int PluralWidth;
@@ -171,14 +171,14 @@ namespace IxvaLia.Droid.Templates
             // Space left for the table: screen width less 20dp and the caller's padding.
             var maxWidth = (metrics.WidthPixels - (int)(metrics.Density * 20)) - padding;
             // Each column gets 20 pixels beyond its widest measured text.
-            СaseWidth = localmaxCaseWidth + 20;
+            CaseWidth = localmaxCaseWidth + 20;
             SingWidth = localmaxSingWidth + 20;
             DualWidth = localmaxDualWidth + 20;
             PluralWidth = localmaxPluralWidth + 20;
 
             // Spare width is split over the three separators, e.g. 90 px left gives 30 px each. If
             // nothing is left, SeparatorWidth stays 0 and the separators keep their layout width.
-            var leftWidth = maxWidth - (СaseWidth + SingWidth + DualWidth + PluralWidth);
+            var leftWidth = maxWidth - (CaseWidth + SingWidth + DualWidth + PluralWidth);
             if (leftWidth > 0)
             {
                 SeparatorWidth = leftWidth / 3;
@@ -379,7 +379,7 @@ namespace IxvaLia.Droid.Templates
                 txtPlural.SetTextColor(forColor);
             }
 
-            txtCase.SetWidth(СaseWidth);
+            txtCase.SetWidth(CaseWidth);
             txtSing.SetWidth(SingWidth);
             txtDual.SetWidth(DualWidth);
             txtPlural.SetWidth(PluralWidth);
