@@ -70,7 +70,7 @@ namespace IxvaLia.Droid.Pages
 	    }
 	    IParcelable state;
 	    InfiniteScrollListener infiniteListener;
-	    IRecyclerInfiniteScrollListener scrollListener;
+	    RecyclerInfiniteScrollListener scrollListener;
 	    ObservableCollection<SimpleGrammar> baseForms;
 	    ObservableCollection<SimpleGrammar> BaseForms
 	    {
@@ -1268,7 +1268,7 @@ namespace IxvaLia.Droid.Pages
         {
             recyclerAdapter = null;
             layoutManager = new LinearLayoutManager(this);
-            var listener = new IRecyclerInfiniteScrollListener(layoutManager);
+            var listener = new RecyclerInfiniteScrollListener(layoutManager);
             listener.LoadMore += OnLoadMore;
 
             rclWords.SetLayoutManager(null);

@@ -9,14 +9,14 @@ namespace IxvaLia.Droid.Helpers
     /// Raises LoadMore on every scroll while the last item is visible, so handlers must ignore
     /// repeats while loading. Example: 20 items, first visible 15, 5 children gives 20 &gt;= 20.
     /// </summary>
-    public class IRecyclerInfiniteScrollListener : RecyclerView.OnScrollListener
+    public class RecyclerInfiniteScrollListener : RecyclerView.OnScrollListener
     {
         public delegate void LoadMoreEventHandler(object sender, EventArgs e);
         public event LoadMoreEventHandler LoadMore;
 
         private LinearLayoutManager layoutManager;
 
-        public IRecyclerInfiniteScrollListener(LinearLayoutManager layoutManager)
+        public RecyclerInfiniteScrollListener(LinearLayoutManager layoutManager)
         {
             this.layoutManager = layoutManager;
         }
@@ -26,9 +26,9 @@ namespace IxvaLia.Droid.Helpers
             base.OnScrolled(recyclerView, dx, dy);
             var visibleItemCount = recyclerView.ChildCount;
             var totalItemCount = recyclerView.GetAdapter().ItemCount;
-            var p = layoutManager.FindFirstVisibleItemPosition();
+            var firstVisibleItem = layoutManager.FindFirstVisibleItemPosition();
 
-            if ((visibleItemCount + p) >= totalItemCount)
+            if ((visibleItemCount + firstVisibleItem) >= totalItemCount)
             {
                 LoadMore?.Invoke(this, EventArgs.Empty);
             }
