@@ -62,13 +62,13 @@ namespace IxvaLia.Droid.Services
             TextView textView = new TextView(editText.Context);
             float density = Resources.System.DisplayMetrics.Density;
             // 15 dp in pixels, used as padding on all four sides; at density 2.0 this gives 30 px.
-            int yellow = (int)(15f * density);
+            int padding = (int)(15f * density);
 
             switch (Settings.Theme)
             {
                 case SanTheme.Dark:
                     editText.SetBackgroundResource(Resource.Drawable.editTextBoarderLitenatumd);
-                    editText.SetPadding(yellow, yellow, yellow, yellow);
+                    editText.SetPadding(padding, padding, padding, padding);
                     // The cursor drawable field is private and may be missing or blocked on some
                     // platform versions, so failure is swallowed and the default cursor remains.
                     try
@@ -85,7 +85,7 @@ namespace IxvaLia.Droid.Services
 
                 case SanTheme.Light:
                     editText.SetBackgroundResource(Resource.Drawable.editTextBackgroundLitenatumb);
-                    editText.SetPadding(yellow, yellow, yellow, yellow);
+                    editText.SetPadding(padding, padding, padding, padding);
                     try
                     {
                         Field fCursorDrawableRes = textView.Class.GetDeclaredField("mCursorDrawableRes");
@@ -108,7 +108,6 @@ namespace IxvaLia.Droid.Services
         {
             Android.Util.DisplayMetrics metrics = context.Resources.DisplayMetrics;
             int pixels = (int)Android.Util.TypedValue.ApplyDimension(Android.Util.ComplexUnitType.Dip, valueInDp, metrics);
-            Android.Util.TypedValue.ApplyDimension(Android.Util.ComplexUnitType.Dip, valueInDp, metrics);
             return pixels;
         }
 
@@ -355,8 +354,8 @@ namespace IxvaLia.Droid.Services
 
         private static void SetItalicText(SpannableStringBuilder styledText, int startInd, int endInd)
         {
-            StyleSpan spanUrlToTheBase = new StyleSpan(Android.Graphics.TypefaceStyle.Italic);
-            styledText.SetSpan(spanUrlToTheBase, startInd, endInd, 0);
+            StyleSpan italicSpan = new StyleSpan(Android.Graphics.TypefaceStyle.Italic);
+            styledText.SetSpan(italicSpan, startInd, endInd, 0);
         }
 
         private static void SetMediumText(ISpannable styledText, int startInd, int endInd)
