@@ -12,6 +12,7 @@ using Newtonsoft.Json;
 using IxvaLia.Core;
 using IxvaLia.Core.Services;
 using IxvaLia.Droid.Pages;
+using IxvaLia.Droid.Platform;
 using NorraZo.Core.Extensions;
 using Uri = Android.Net.Uri;
 
@@ -97,7 +98,7 @@ namespace IxvaLia.Droid.Services
                             if (string.IsNullOrEmpty(gender))
                                 gender = "a";
 
-                            var genderValue = Enum.TryParse(gender, out SanGenderLatinShort conjugationType) ? conjugationType : SanGenderLatinShort.Masculine;
+                            var genderValue = Enum.TryParse(gender, out SanGenderLatinShort parsedGender) ? parsedGender : SanGenderLatinShort.Masculine;
 
                             intent = new Intent(context, typeof(ConjugationPage));
                             intent.PutExtra("name", word);
@@ -121,7 +122,7 @@ namespace IxvaLia.Droid.Services
 
                             intent = new Intent(context, typeof(ConjugationPage));
                             intent.PutExtra("name", word);
-                            intent.PutExtra("group", verbGroup.ToString());
+                            intent.PutExtra("group", verbGroup);
                             intent.PutExtra("type", verbConjugation.ToString());
                         }
                         break;
@@ -130,11 +131,11 @@ namespace IxvaLia.Droid.Services
             return intent;
         }
 
-        private static string DecodeUrl(this string uncodedUrl)
+        private static string DecodeUrl(this string encodedUrl)
         {
             // Unescapes twice so that links whose query was percent-encoded twice, as "%2520"
             // becoming a space, still yield plain values.
-            return System.Uri.UnescapeDataString(System.Uri.UnescapeDataString(uncodedUrl));
+            return System.Uri.UnescapeDataString(System.Uri.UnescapeDataString(encodedUrl));
         }
 
         private static string GetParameterByKey(this string[] parameters, string key)
@@ -208,7 +209,7 @@ namespace IxvaLia.Droid.Services
             shareIntent.PutExtra(Intent.ExtraText, data.ToString());
             var chooser = Intent.CreateChooser(shareIntent, "Share");
             // The request code 251 comes back in OnActivityResult of the calling activity.
-            context.StartActivityForResult(chooser, 251);
+            context.StartActivityForResult(chooser, ShareServiceExtension.POP_TO_ROOT_ON_RESULT);
         }
 
         private static string GetGenderParameter(this string[] parameters)
@@ -238,7 +239,7 @@ namespace IxvaLia.Droid.Services
                 // Upper-cases the first letter so lower-case link values such as "negative" match
                 // enum member names.
                 string conjugation = type[0].ToString().ToUpper() + type.Remove(0, 1);
-                var success = Enum.TryParse(typeof(SanConjugationTypeLatin), conjugation, out var result);
+                Enum.TryParse(typeof(SanConjugationTypeLatin), conjugation, out var result);
                 if (result is SanConjugationTypeLatin conjugationType)
                     return conjugationType;
             }
