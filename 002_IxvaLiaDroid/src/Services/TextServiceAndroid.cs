@@ -126,9 +126,9 @@ namespace IxvaLia.Droid.Services
             for (var j = allIt.Count - 1; j >= 0; j--)
             {
                 var pos = allIt[j];
-                var afterCharPos = formattedText.ElementAt(pos + 1);
-                System.Console.WriteLine(afterCharPos);
-                if (afterCharPos.Equals('/'))
+                var nextChar = formattedText.ElementAt(pos + 1);
+                System.Console.WriteLine(nextChar);
+                if (nextChar.Equals('/'))
                     formattedText.Delete(pos, pos + 4);
                 else
                     formattedText.Delete(pos, pos + 3);
@@ -142,24 +142,24 @@ namespace IxvaLia.Droid.Services
             if (!rawString.Contains("<b>"))
                 return text;
             var formattedText = new SpannableStringBuilder(text);
-            var itIndexesStart = AllIndexesOf(rawString, "<b>");
-            var itIndexesEnd = AllIndexesOf(rawString, "</b>");
+            var boldIndexesStart = AllIndexesOf(rawString, "<b>");
+            var boldIndexesEnd = AllIndexesOf(rawString, "</b>");
             // Works the same way as Italicize, with "<b>" and "</b>" in place of the italic tags.
-            for (var i = 0; i < itIndexesStart.Count; i++)
+            for (var i = 0; i < boldIndexesStart.Count; i++)
             {
-                if (itIndexesEnd.Count > i)
-                    formattedText.SetSpan(new StyleSpan(TypefaceStyle.Bold), itIndexesStart.ElementAt(i).Key, itIndexesEnd.ElementAt(i).Key, SpanTypes.Composing);
+                if (boldIndexesEnd.Count > i)
+                    formattedText.SetSpan(new StyleSpan(TypefaceStyle.Bold), boldIndexesStart.ElementAt(i).Key, boldIndexesEnd.ElementAt(i).Key, SpanTypes.Composing);
             }
-            var allIt = new List<int>();
-            allIt.AddRange(itIndexesStart.Select(i => i.Key));
-            allIt.AddRange(itIndexesEnd.Select(i => i.Key));
-            allIt.Sort();
-            for (var j = allIt.Count - 1; j >= 0; j--)
+            var allBold = new List<int>();
+            allBold.AddRange(boldIndexesStart.Select(i => i.Key));
+            allBold.AddRange(boldIndexesEnd.Select(i => i.Key));
+            allBold.Sort();
+            for (var j = allBold.Count - 1; j >= 0; j--)
             {
-                var pos = allIt[j];
-                var afterCharPos = formattedText.ElementAt(pos + 1);
-                System.Console.WriteLine(afterCharPos);
-                if (afterCharPos.Equals('/'))
+                var pos = allBold[j];
+                var nextChar = formattedText.ElementAt(pos + 1);
+                System.Console.WriteLine(nextChar);
+                if (nextChar.Equals('/'))
                     formattedText.Delete(pos, pos + 4);
                 else
                     formattedText.Delete(pos, pos + 3);
@@ -322,9 +322,8 @@ namespace IxvaLia.Droid.Services
             return formattedText;
         }
 
-        public static ISpannable SetClickableSpans(ISpannable originalText, Context context, SanDictionaries dictionary)
+        public static ISpannable SetClickableSpans(ISpannable formattedText, Context context, SanDictionaries dictionary)
         {
-            var formattedText = originalText;
             var originalString = formattedText.ToString();
             // Each source abbreviation becomes a tappable tip whose text is the matched
             // abbreviation. The leading space or "(" is part of some patterns so that letters
@@ -335,8 +334,8 @@ namespace IxvaLia.Droid.Services
                 // These OBR grammatical abbreviations keep their leading space inside the tip
                 // span, unlike the MW ones below. " int." is in the list above too, and keeps the
                 // span found there.
-                var caraIndexes = AllIndexesOf(originalString, " n. ", " int.", " pass.", " ifc.", " iic.", " moy.", " act.");
-                foreach (var pos in caraIndexes)
+                var obrAbbreviationIndexes = AllIndexesOf(originalString, " n. ", " int.", " pass.", " ifc.", " iic.", " moy.", " act.");
+                foreach (var pos in obrAbbreviationIndexes)
                 {
                     if (!artIndexes.ContainsKey(pos.Key))
                         artIndexes.Add(pos.Key, pos.Value);
@@ -348,8 +347,8 @@ namespace IxvaLia.Droid.Services
             }
             else if (dictionary == SanDictionaries.MW)
             {
-                var mwLocIndexes = AllIndexesOf(originalString, " cs.", " ps.", " des.", " intv.");
-                foreach (var pos in mwLocIndexes)
+                var mwAbbreviationIndexes = AllIndexesOf(originalString, " cs.", " ps.", " des.", " intv.");
+                foreach (var pos in mwAbbreviationIndexes)
                 {
                     // For MW the span starts one past the match, so the leading space is not part
                     // of the tip.
@@ -375,23 +374,23 @@ namespace IxvaLia.Droid.Services
             artIndexes.Clear();
             // "cl.10" is listed before "cl.1" so the two-digit class claims its start index first,
             // and the later "cl.1" match at the same start is skipped.
-            string[] strVerbIndexes = { "cl.10", "cl.1", "cl.2", "cl.3", "cl.4", "cl.5", "cl.6", "cl.7", "cl.8", "cl.9" };
-            string[] variousVerbIndexes = { "10 P.", "10 A.", "10 Ā.", "10 U.", "9 P.", "9 A.", "9 Ā.", "9 U.", "8 P.", "8 A.", "8 Ā.", "8 U.", "7 P.", "7 A.", "7 Ā.", "7 U.", "6 P.", "6 A.", "6 Ā.", "6 U.", "5 P.", "5 A.", "5 Ā.", "5 U.", "4 P.", "4 A.", "4 Ā.", "4 U.", "3 P.", "3 A.", "3 Ā.", "3 U.", "2 P.", "2 A.", "2 Ā.", "2 U.", "1 P.", "1 A.", "1 Ā.", "1 U." };
-            string[] verbBrs = { " — III", " — IV", " — VIII", " — VII", " — VI", " — V", " — II", " — IX", " — I", " — X" };
+            string[] clVerbClasses = { "cl.10", "cl.1", "cl.2", "cl.3", "cl.4", "cl.5", "cl.6", "cl.7", "cl.8", "cl.9" };
+            string[] digitVerbClasses = { "10 P.", "10 A.", "10 Ā.", "10 U.", "9 P.", "9 A.", "9 Ā.", "9 U.", "8 P.", "8 A.", "8 Ā.", "8 U.", "7 P.", "7 A.", "7 Ā.", "7 U.", "6 P.", "6 A.", "6 Ā.", "6 U.", "5 P.", "5 A.", "5 Ā.", "5 U.", "4 P.", "4 A.", "4 Ā.", "4 U.", "3 P.", "3 A.", "3 Ā.", "3 U.", "2 P.", "2 A.", "2 Ā.", "2 U.", "1 P.", "1 A.", "1 Ā.", "1 U." };
+            string[] romanVerbClasses = { " — III", " — IV", " — VIII", " — VII", " — VI", " — V", " — II", " — IX", " — I", " — X" };
             // Only one verb-class notation is used per entry: "cl." first, then the digit with
             // P/A/Ā/U form, then the " — " Roman numeral form. The Roman numerals are listed so
             // that longer ones, such as "III" before "I", take each start index first.
             if (originalString.Contains("cl."))
             {
-                artIndexes = AllIndexesOf(originalString, strVerbIndexes);
+                artIndexes = AllIndexesOf(originalString, clVerbClasses);
             }
             else if (originalString.Contains(" P.") || originalString.Contains(" A.") || originalString.Contains(" Ā.") || originalString.Contains(" U."))
             {
-                artIndexes = AllIndexesOf(originalString, variousVerbIndexes);
+                artIndexes = AllIndexesOf(originalString, digitVerbClasses);
             }
             else if (originalString.Contains(" — "))
             {
-                artIndexes = AllIndexesOf(originalString, verbBrs);
+                artIndexes = AllIndexesOf(originalString, romanVerbClasses);
             }
             foreach (var pos in artIndexes)
             {
