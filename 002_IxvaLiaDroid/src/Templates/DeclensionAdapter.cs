@@ -373,10 +373,10 @@ namespace IxvaLia.Droid.Templates
             // all come before it.
             if (position == 8)
             {
-                Color forColor = Theme.SambodhanaColor;
-                txtSing.SetTextColor(forColor);
-                txtDual.SetTextColor(forColor);
-                txtPlural.SetTextColor(forColor);
+                Color vocativeColor = Theme.SambodhanaColor;
+                txtSing.SetTextColor(vocativeColor);
+                txtDual.SetTextColor(vocativeColor);
+                txtPlural.SetTextColor(vocativeColor);
             }
 
             txtCase.SetWidth(CaseWidth);
