@@ -74,7 +74,7 @@ namespace IxvaLia.Droid.Templates
         /// </summary>
         public override int GetItemViewType(int position)
         {
-            if (!Grammar[position].ToString().Contains(" "))
+            if (!Grammar[position].Contains(" "))
             {
                 return headerType;
             }
@@ -128,7 +128,7 @@ namespace IxvaLia.Droid.Templates
                     view = inflater.Inflate(Resource.Layout.item_base_list, null);
                     var txt = view.FindViewById<TextView>(Resource.Id.txtBase);
 
-                    SpannableStringBuilder content = TextServiceAndroid.GetColoredBaseForm(Grammar.ElementAt(position).ToString(), true);
+                    SpannableStringBuilder content = TextServiceAndroid.GetColoredBaseForm(Grammar.ElementAt(position), true);
                     txt.SetText(content, TextView.BufferType.Spannable);
                     break;
             }

@@ -52,7 +52,7 @@ namespace IxvaLia.Droid.Templates
 			{
 				BaseFormsItemViewHolder viewHolder = (BaseFormsItemViewHolder)holder;
 				var coloredGrammar =
-					TextServiceAndroid.GetColoredBaseForm(GrammarList[position].FormattedGrammar.ToString(), true);
+					TextServiceAndroid.GetColoredBaseForm(GrammarList[position].FormattedGrammar, true);
 				viewHolder.txtBaseForm.SetText(coloredGrammar, TextView.BufferType.Spannable);
 				// The position is stored on the holder for its click listener.
 				viewHolder.Position = position;

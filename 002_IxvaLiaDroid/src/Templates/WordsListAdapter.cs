@@ -73,7 +73,7 @@ namespace IxvaLia.Droid.Templates
 			TextView txtSearchedWord = view.FindViewById<TextView>(Resource.Id.search_word_text);
 			// Words are shown as stored when the preferred script is Redensek and are transcribed
 			// otherwise.
-			string text = Settings.PreferableScript == SanskritScript.Redensek ? word : text = TextServices.ToTranscription(word);
+			string text = Settings.PreferableScript == SanskritScript.Redensek ? word : TextServices.ToTranscription(word);
 			txtSearchedWord.Text = text;
 			ImageView imgDelete = view.FindViewById<ImageView>(Resource.Id.img_delete);
 			// The deletion waits for a press animation, a release animation and then a collapse of

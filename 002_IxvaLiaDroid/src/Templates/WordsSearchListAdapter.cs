@@ -54,11 +54,9 @@ namespace IxvaLia.Droid.Templates
 			// Reads a theme dimension attribute to size the divider inside each row.
 			int[] attrs = new int[] { 16843655 };
 			TypedArray ta = context.Theme.ObtainStyledAttributes(16973829, attrs);
-			int dividerHeighDp = ta.GetDimensionPixelOffset(0, -1);
-			ta.Recycle();
-
 			// The value is already in pixels, as the layout parameters take it.
-			dividerHeight = dividerHeighDp;
+			dividerHeight = ta.GetDimensionPixelOffset(0, -1);
+			ta.Recycle();
 		}
 
 		public override int Count
@@ -145,7 +143,7 @@ namespace IxvaLia.Droid.Templates
 			}
 
 			// Redensek shows the stored name; any other script shows its transcription.
-			string text = Settings.PreferableScript == SanskritScript.Redensek ? word.Name : text = TextServices.ToTranscription(word.Name);
+			string text = Settings.PreferableScript == SanskritScript.Redensek ? word.Name : TextServices.ToTranscription(word.Name);
 			txtWord.Text = text;
 
 			return view;
