@@ -49,7 +49,7 @@ namespace IxvaLia.Droid.Services
 
             // Always carries the app's version type; caller entries with the same key overwrite
             // it.
-            var catatory = new Dictionary<string, string>()
+            var properties = new Dictionary<string, string>()
             {
                 { "VersionType",VersionManager.VersionType.ToString() }
             };
@@ -58,10 +58,10 @@ namespace IxvaLia.Droid.Services
                 foreach (var item in parameters)
                 {
                     // Indexer assignment, so duplicate keys replace instead of throwing.
-                    catatory[item.Key] = item.Value;
+                    properties[item.Key] = item.Value;
                 }
             }
-            Crashes.TrackError(exception, catatory);
+            Crashes.TrackError(exception, properties);
         }
         /// <summary>
         /// Returns the path of the latest log, or of the one before it when requested.

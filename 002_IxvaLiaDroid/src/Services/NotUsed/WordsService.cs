@@ -233,7 +233,7 @@ namespace IxvaLia.Droid.Services.NotUsed
             }
         }
 
-        internal async Task<ObservableCollection<ConjugationList>> GetCompleteConjugation(string word, string group, SanConjugationTypeLatin conjType, CancellationToken tokenSource)
+        internal async Task<ObservableCollection<ConjugationList>> GetCompleteConjugation(string word, string group, SanConjugationTypeLatin conjType, CancellationToken cancellationToken)
         {
             try
             {
@@ -246,7 +246,7 @@ namespace IxvaLia.Droid.Services.NotUsed
                     client.DefaultRequestHeaders.Add("androidId", AndroidId);
 
                     var result = "?classes=" + group + "&conjugations=" + GetConjugationParameter(conjType);
-                    var response = await client.GetAsync(new System.Uri($"{API}verb/{word}" + result), tokenSource);
+                    var response = await client.GetAsync(new System.Uri($"{API}verb/{word}" + result), cancellationToken);
                     var content = await response.Content.ReadAsStringAsync();
 
                     return JsonConvert.DeserializeObject<ObservableCollection<ConjugationList>>(content);
