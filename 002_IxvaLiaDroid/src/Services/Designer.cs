@@ -320,13 +320,13 @@ namespace IxvaLia.Droid.Services
 
             foreach (var attribute in article.Attributes)
             {
-                if (attribute.Type == AttributedPart.ColorizableParts.BigBold)
+                if (attribute.Type == AttributedPart.ColorizableParts.MediumText)
                     SetMediumText(styledText, attribute.StartInd, attribute.EndInd);
-                else if (attribute.Type == AttributedPart.ColorizableParts.Link)
+                else if (attribute.Type == AttributedPart.ColorizableParts.Tooltip)
                     SetClickableText(styledText, Theme.TooltipColor, attribute.StartInd, attribute.EndInd, clickAction);
-                else if (attribute.Type == AttributedPart.ColorizableParts.BaseForm)
+                else if (attribute.Type == AttributedPart.ColorizableParts.RedirectWord)
                     SetClickableText(styledText, Theme.BaseFormsLinkColor, attribute.StartInd, attribute.EndInd, clickAction);
-                else if (attribute.Type == AttributedPart.ColorizableParts.Searched)
+                else if (attribute.Type == AttributedPart.ColorizableParts.PaintedBackground)
                     ColorTextBackground(styledText, Theme.SearchedWordBackground, attribute.StartInd, attribute.EndInd);
                 else if (attribute.Type == AttributedPart.ColorizableParts.Italic)
                     SetItalicText(styledText, attribute.StartInd, attribute.EndInd);
@@ -385,19 +385,19 @@ namespace IxvaLia.Droid.Services
             Color color = Color.Black;
             switch (type)
             {
-                case AttributedPart.ColorizableParts.BaseWord:
+                case AttributedPart.ColorizableParts.DictionaryTitle:
                     color = Theme.DictOriginColor;
                     break;
                 case AttributedPart.ColorizableParts.Adjective:
                     color = Theme.AdjectiveColor;
                     break;
-                case AttributedPart.ColorizableParts.Maskuline:
+                case AttributedPart.ColorizableParts.GenderMasculine:
                     color = Theme.MasculineColor;
                     break;
-                case AttributedPart.ColorizableParts.Neutre:
+                case AttributedPart.ColorizableParts.GenderNeuter:
                     color = Theme.NeuterColor;
                     break;
-                case AttributedPart.ColorizableParts.Feminine:
+                case AttributedPart.ColorizableParts.GenderFeminine:
                     color = Theme.FeminineColor;
                     break;
                 case AttributedPart.ColorizableParts.Pronoun:
@@ -409,7 +409,7 @@ namespace IxvaLia.Droid.Services
                 case AttributedPart.ColorizableParts.Verb:
                     color = Theme.VerbColor;
                     break;
-                case AttributedPart.ColorizableParts.Link:
+                case AttributedPart.ColorizableParts.Tooltip:
                     color = Theme.TooltipColor;
                     break;
             }

@@ -36,10 +36,7 @@ namespace NorraZo.Core.Models
             RedirectWord,
             MediumText,
             Italic,
-            Bold,
-            // Names the Android app's Designer reads for the parts above
-            BigBold = MediumText, BaseWord = DictionaryTitle, Searched = PaintedBackground, Link = Tooltip, BaseForm = RedirectWord,
-            Maskuline = GenderMasculine, Feminine = GenderFeminine, Neutre = GenderNeuter
+            Bold
         }
 
         public AttributedPart() { }
