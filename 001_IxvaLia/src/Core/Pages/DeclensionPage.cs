@@ -61,7 +61,7 @@ namespace IxvaLia.Core.Pages
                     // The token source is replaced on every call with a 30000 ms timeout, so an
                     // expired request surfaces as OperationCanceledException and is shown as a
                     // timeout.
-                    tokenSource = RecreateTokenSource(tokenSource, 30000);
+                    tokenSource = RecreateTokenSource(tokenSource, defaultTimeout);
 
                     // The stored Name is a stem such as "मद्"; the service is queried with a full
                     // form such as "अहम्", picked by gender.
@@ -162,7 +162,7 @@ namespace IxvaLia.Core.Pages
 
                 // A case with DeclNum 8 and all three forms empty is dropped instead of being
                 // shown as an empty row.
-                if (declension.DeclNum == 8 && string.IsNullOrEmpty(singularForm) && string.IsNullOrEmpty(dualForm) && string.IsNullOrEmpty(pluralForm))
+                if (declension.DeclNum == (int)VibhaktiLatin.Vocative && string.IsNullOrEmpty(singularForm) && string.IsNullOrEmpty(dualForm) && string.IsNullOrEmpty(pluralForm))
                     continue;
 
                 var item = new SimpleDeclension { Case = name, Singular = singularForm, Dual = dualForm, Plural = pluralForm };
