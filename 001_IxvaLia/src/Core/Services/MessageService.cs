@@ -60,12 +60,12 @@ namespace IxvaLia.Core.Services
 
 		public static void ShowMessage(string message)
 		{
-			ShowMessage(null as BasePage, message, false);
+			ShowMessage(null, message, false);
 		}
 
 		public static void ShowMessage(string message, bool forceRepeat)
 		{
-			ShowMessage(null as BasePage, message, forceRepeat);
+			ShowMessage(null, message, forceRepeat);
 		}
 
 		public static void ShowMessage(BasePage context, string message)
@@ -99,7 +99,7 @@ namespace IxvaLia.Core.Services
 
 		internal static void ShowNoConnection()
 		{
-			ShowMessage(null as BasePage, noConnectionMessage, false);
+			ShowMessage(null, noConnectionMessage, false);
 		}
 
 		internal static void ShowNoConnection(BasePage context)
@@ -109,7 +109,7 @@ namespace IxvaLia.Core.Services
 
 		internal static void ShowTimeOut()
 		{
-			ShowMessage(null as BasePage, timeoutMessage, false);
+			ShowMessage(null, timeoutMessage, false);
 		}
 
 		internal static void ShowTimeOut(BasePage context)

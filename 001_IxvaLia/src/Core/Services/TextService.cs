@@ -81,11 +81,11 @@ namespace IxvaLia.Core.Services
         public static string GetFullVerbFormNameDeva(string participleName) =>
             Pair(participleName, typeof(SanParticiple), typeof(SanParticiple), typeof(SanParticipleLatin)) ?? "";
 
-        public static SanConjugationTypeLatin GetSanConjugationTypeLatin(SanConjugationType type) => (SanConjugationTypeLatin)(int)type;
+        public static SanConjugationTypeLatin GetSanConjugationTypeLatin(SanConjugationType type) => (SanConjugationTypeLatin)type;
 
-        public static string GetDevaConjugationType(SanConjugationTypeLatin type) => ((SanConjugationType)(int)type).ToString();
+        public static string GetDevaConjugationType(SanConjugationTypeLatin type) => ((SanConjugationType)type).ToString();
 
-        public static SanGenderLatinShort ToShort(this SanGenderLatin gender) => (SanGenderLatinShort)(int)gender;
+        public static SanGenderLatinShort ToShort(this SanGenderLatin gender) => (SanGenderLatinShort)gender;
 
         // The root as the server keys it: Devanagari only, without √, stress marks or homonym numbers.
         public static string ToProperVerbForm(string word) =>
@@ -187,7 +187,7 @@ namespace IxvaLia.Core.Services
         static string FirstFilled(params string[] values) => values.FirstOrDefault(i => !string.IsNullOrWhiteSpace(i));
 
         public static AttributedArticle GetAttributedTranslations(ObservableCollection<ExtendedWord> articles, string highlightedWord) =>
-            DictionaryArticlesService.GetAttributedTranslations(articles, highlightedWord, Settings.ShowDictInfo, (NorraZo.Core.SanskritScript)(int)Settings.PreferableScript);
+            DictionaryArticlesService.GetAttributedTranslations(articles, highlightedWord, Settings.ShowDictInfo, (NorraZo.Core.SanskritScript)Settings.PreferableScript);
 
         // "m, Nominative Sing.", "Caus. Present Active Third Pl.", "Infinitive": the markers 002's colouring reads.
         static string FormatGrammar(Grammar grammar)
