@@ -217,8 +217,7 @@ namespace IxvaLia.Core.Pages
                     return;
                 // Increments Round and passes the new value, so a game of 5 questions ends after
                 // Round reaches 5.
-                int temp = Round += 1;
-                SetRoundQuestions(temp);
+                SetRoundQuestions(++Round);
             });
 
             if (answerInd == rightAnswerInd)

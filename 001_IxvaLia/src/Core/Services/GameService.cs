@@ -294,8 +294,8 @@ namespace IxvaLia.Core.Services
                 {
                     // An id of "-1" or a blank id falls back to looking the word up by name.
                     string wordId = !string.IsNullOrWhiteSpace(w.Id) && w.Id != "-1" ? w.Id : w.Name;
-                    var respXml = await wordsService.GetWordArticles(wordId, dictionaries, cancellationToken);
-                    if (respXml != null && respXml is IResponse<ObservableCollection<Word>> result)
+                    var result = await wordsService.GetWordArticles(wordId, dictionaries, cancellationToken);
+                    if (result != null)
                     {
                         if (result.Data?.Count > 0)
                         {
