@@ -95,13 +95,13 @@ namespace IxvaLia.Core.Pages
                             {
                                 // Distinct keeps first-seen order, so classes 1, 4, 1 produce the
                                 // message "Conjugations available for class 1, 4".
-                                var conjugationsMulti = conjugations.Data.SelectMany(i => i.ConjDevaList).Select(i => i.Clas).Distinct().ToList();
-                                if (conjugationsMulti.Count > 0)
+                                var availableClasses = conjugations.Data.SelectMany(i => i.ConjDevaList).Select(i => i.Clas).Distinct().ToList();
+                                if (availableClasses.Count > 0)
                                 {
                                     var message = "Conjugations available for class";
-                                    for(int j = 0; j < conjugationsMulti.Count; j++)
+                                    for(int j = 0; j < availableClasses.Count; j++)
                                     {
-                                        message += (j > 0 ? "," : "" ) + " " + conjugationsMulti[j].ToString();
+                                        message += (j > 0 ? "," : "" ) + " " + availableClasses[j].ToString();
                                     }
                                     
                                     MessageService.ShowMessage(message);
@@ -163,10 +163,10 @@ namespace IxvaLia.Core.Pages
                 // GroupBy never yields an empty group, so this check always passes.
                 if (unsortedGroup.Count() > 0)
                 {
-                    var persons = unsortedGroup.First();
+                    var firstIndeclinable = unsortedGroup.First();
                     var indecl = new ConjugationIndeclinable
                     {
-                        Group = persons.Clas,
+                        Group = firstIndeclinable.Clas,
                         Type = (SanVerbIndeclinable)Enum.Parse(typeof(SanVerbIndeclinable), unsortedGroup.Key),
                         IndeclinableTitle = Settings.GrammarScript == GrammarScript.Devanagari ? unsortedGroup.Key : TextService.GetIndeclVerbFormLatin(unsortedGroup.Key),
                         Forms = Settings.PreferableScript == PreferableScript.Devanagari ? unsortedGroup.Select(i => TextService.ApplyVerbCorrections(i.Word)).ToArray() :

@@ -493,8 +493,8 @@ namespace IxvaLia.Core.Pages
 
                 if (wordsToRedirect.Any(i => charIndex >= i.StartInd && charIndex <= i.EndInd))
                 {
-                    AttributedPart clickedTooltip = wordsToRedirect.First(i => charIndex >= i.StartInd && charIndex <= i.EndInd);
-                    var newWord = AttributedTranslations.Text.Substring(clickedTooltip.StartInd, clickedTooltip.Length);
+                    AttributedPart clickedWord = wordsToRedirect.First(i => charIndex >= i.StartInd && charIndex <= i.EndInd);
+                    var newWord = AttributedTranslations.Text.Substring(clickedWord.StartInd, clickedWord.Length);
                     if (!string.IsNullOrWhiteSpace(newWord))
                     {
                         // Words shown in Latin script are converted back to Devanagari before

@@ -29,7 +29,7 @@ namespace IxvaLia.Core.Pages
         /// Returned by GetWordsPage when every item is already loaded; this sentinel stops a
         /// load-more request.
         /// </summary>
-        const int MAX_WORDS = -1;
+        const int allPagesLoaded = -1;
 
         public event EventHandler<bool> WordsLoaded;
         public event EventHandler<ConnectivityChangedEventArgs> ConnectionStatusChanged;
@@ -208,7 +208,7 @@ namespace IxvaLia.Core.Pages
             // items at 30 per page gives page 2.
             int page = extraRange ? GetWordsPage(volume) : 0;
 
-            if (page == MAX_WORDS)
+            if (page == allPagesLoaded)
             {
                 return;
             }
@@ -311,7 +311,7 @@ namespace IxvaLia.Core.Pages
             }
             int volume = (direction == TranslationDirection.DevaEng) ? pageHighVolume : pageLowVolume;
             int page = extraRange ? GetWordsPage(volume) : 0;
-            if (page == MAX_WORDS)
+            if (page == allPagesLoaded)
                 return;
 
             bool reverse = direction == TranslationDirection.EngDeva;
@@ -328,7 +328,7 @@ namespace IxvaLia.Core.Pages
             }
             // A full page suggests more rows may exist, so the total is set one above the loaded
             // count to keep load-more enabled; a short page makes the total equal the count, and
-            // GetWordsPage then returns MAX_WORDS.
+            // GetWordsPage then returns allPagesLoaded.
             if (words.Count() == volume)
             {
                 //hack to active load more
@@ -546,11 +546,11 @@ namespace IxvaLia.Core.Pages
             grammarSet.Word = result.Request;
             grammarSet.Grammar.Clear();
 
-            var srtFormattedBaseForms = TextService.GetFormattedBaseForms(result.Request, result, true);
+            var formattedBaseForms = TextService.GetFormattedBaseForms(result.Request, result, true);
 
-            foreach (var sGr in srtFormattedBaseForms)
+            foreach (var baseForm in formattedBaseForms)
             {
-                grammarSet.Grammar.Add(sGr);
+                grammarSet.Grammar.Add(baseForm);
             }
             // An empty result gets one placeholder with BaseWord "-2" so the list is never blank.
             if (grammarSet.Grammar.Count == 0)
@@ -600,7 +600,7 @@ namespace IxvaLia.Core.Pages
                 }
                 else
                 {
-                    calcPage = MAX_WORDS;
+                    calcPage = allPagesLoaded;
                 }
             }
             return calcPage;

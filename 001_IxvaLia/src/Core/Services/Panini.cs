@@ -114,18 +114,18 @@ namespace IxvaLia.Core.Services
 			if (decl != null)
 			{
 				// There are eight case rows, each with singular, dual and plural forms.
-				for (int octet = 0; octet < 8; octet++)
+				for (int caseIndex = 0; caseIndex < 8; caseIndex++)
 				{
 					var singleDecl = new DeclDevaList
 					{
-						DeclNum = octet + 1
+						DeclNum = caseIndex + 1
 					};
 
-					for (int quadr = 0; quadr < 3; quadr++)
+					for (int numberIndex = 0; numberIndex < 3; numberIndex++)
 					{
 						string _decl = "";
 
-						string letter = decl[octet][quadr];
+						string letter = decl[caseIndex][numberIndex];
 						// A "|" entry holds the plain form first and the retroflex form second.
 						if (letter.Contains("|"))
 						{
@@ -172,7 +172,7 @@ namespace IxvaLia.Core.Services
 						
 						
 						_decl = modWord + letter;
-						switch (quadr)
+						switch (numberIndex)
 						{
 							case 0:
 								singleDecl.Singular = _decl;
