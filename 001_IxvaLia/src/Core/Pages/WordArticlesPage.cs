@@ -559,7 +559,7 @@ namespace IxvaLia.Core.Pages
             // nothing and completion is not invoked.
             if (LoadArticlesStatus == LoadStatus.Finished)
             {
-                var title = LinkService.GetDeclensionTitle(WordName);
+                var title = LinkService.GetArticlesTitle(WordName);
                 var description = LinkService.GetArticlesDescription(AttributedTranslations?.Text);
                 var parameters = $"word={WordName}";
                 if (!string.IsNullOrEmpty(HighlightedWord))

@@ -25,7 +25,7 @@ namespace IxvaLia.Core.Services
             linkExtension = NorraZo.Core.Services.DependencyService.Resolve<IDeepLinkExtension>();
         }
 
-        public static string GetDeclensionTitle(string word)
+        public static string GetArticlesTitle(string word)
         {
             return $"Dictionary articles for word {word}";
         }
