@@ -53,7 +53,7 @@ namespace IxvaLia.Core.Models
     /// <summary>
     /// Set of OneToManyQuestion items; Error is set when loading failed.
     /// </summary>
-    public class QuizSet2
+    public class OneToManyQuizSet
     {
         [JsonProperty("text")]
         public string Word { get; set; }
@@ -65,7 +65,7 @@ namespace IxvaLia.Core.Models
     }
 
     /// <summary>
-    /// Set of QuestionAnswersWord items; it shares the "text" and "questions" keys with QuizSet2.
+    /// Set of QuestionAnswersWord items; it shares the "text" and "questions" keys with OneToManyQuizSet.
     /// </summary>
     public class QuizSet
     {
