@@ -54,7 +54,7 @@ namespace IxvaLia.Tests
         [Fact]
         public void BaseFormsAreFormattedForBothPages()
         {
-            WordsSet2 Analyses() => new WordsSet2
+            FullWordsSet Analyses() => new FullWordsSet
             {
                 new Word
                 {

@@ -1432,7 +1432,7 @@ namespace IxvaLia.Droid.Pages
                     });
                     return;
                 }
-                IResponse<WordsSet2> result = await WordsService.GetGrammar(searchRequest, cancellationToken);
+                IResponse<FullWordsSet> result = await WordsService.GetGrammar(searchRequest, cancellationToken);
                 var grammarList = result.Data;
 
                 Log.Info(Resources.GetString(Resource.String.tag_RunTime), "!Search finished for " + searchRequest);

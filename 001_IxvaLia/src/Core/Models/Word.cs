@@ -177,7 +177,7 @@ namespace IxvaLia.Core.Models
     /// <summary>
     /// Full words as a bindable collection tagged with the query that produced them.
     /// </summary>
-    public class WordsSet2 : ObservableCollection<Word>
+    public class FullWordsSet : ObservableCollection<Word>
     {
         public string Request { get; set; }
     }

@@ -539,7 +539,7 @@ namespace IxvaLia.Core.Pages
             });
         }
 
-        void AddGrammarToSet(WordsSet2 result, SimpleGrammarSet grammarSet)
+        void AddGrammarToSet(FullWordsSet result, SimpleGrammarSet grammarSet)
         {
             Logger.Info("AddGrammarToSet");
 

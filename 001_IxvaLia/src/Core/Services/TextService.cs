@@ -228,7 +228,7 @@ namespace IxvaLia.Core.Services
         }
 
         // Word page: "grammar from √root\n" or "grammar of noun base\n", the base last (it is the link).
-        public static ObservableCollection<SimpleGrammar> GetFormattedBaseForms(WordsSet2 words)
+        public static ObservableCollection<SimpleGrammar> GetFormattedBaseForms(FullWordsSet words)
         {
             var forms = GetFormattedBaseForms(words.SelectMany(i => i.GrammarList ?? new ObservableCollection<Grammar>())
                 .Select(i => { i.BaseWord = TakeOnlyDevanagari(i.BaseWord); return i; }), false);
@@ -238,7 +238,7 @@ namespace IxvaLia.Core.Services
         }
 
         // Search list: "√root - grammar"; a Latin request may match several words, so each gets a title row.
-        public static IEnumerable<SimpleGrammar> GetFormattedBaseForms(string request, WordsSet2 words, bool sort)
+        public static IEnumerable<SimpleGrammar> GetFormattedBaseForms(string request, FullWordsSet words, bool sort)
         {
             var isLatinRequest = string.IsNullOrEmpty(request) || !devaChars.Contains(request[0]);
             var result = new ObservableCollection<SimpleGrammar>();

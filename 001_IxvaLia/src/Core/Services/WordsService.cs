@@ -128,12 +128,12 @@ namespace IxvaLia.Core.Services
             return ret;
         }
 
-        public async Task<IResponse<WordsSet2>> GetGrammar(string name, CancellationToken cancellationToken)
+        public async Task<IResponse<FullWordsSet>> GetGrammar(string name, CancellationToken cancellationToken)
         {
-            var response = await RestService.GetAsync<WordsSet2>(GetBaseFormsMethod + name, cancellationToken, true);
+            var response = await RestService.GetAsync<FullWordsSet>(GetBaseFormsMethod + name, cancellationToken, true);
             if (response != null)
             {
-                (response.Data = response.Data ?? new WordsSet2()).Request = name;
+                (response.Data = response.Data ?? new FullWordsSet()).Request = name;
                 response.Error = response?.Error;
                 return response;
             }
@@ -198,7 +198,7 @@ namespace IxvaLia.Core.Services
                 (GetWordsMethod + idOrName + "/translations", param, cancellationToken, true);
         }
 
-        public async Task<IResponse<WordsSet2>> GetAnotherWord(string dictionaries, CancellationToken cancellationToken)
+        public async Task<IResponse<FullWordsSet>> GetAnotherWord(string dictionaries, CancellationToken cancellationToken)
         {
             var param = new Dictionary<string, string>
             {
@@ -208,7 +208,7 @@ namespace IxvaLia.Core.Services
             {
                 param.Add("origin", filteredOrigins);
             }
-            return await RestService.GetAsync<WordsSet2>
+            return await RestService.GetAsync<FullWordsSet>
                 (GetAnotherWordMethod, param, cancellationToken, true);
         }
 

@@ -137,7 +137,7 @@ namespace IxvaLia.Droid.Services.NotUsed
             }
         }
 
-        internal async Task<WordsSet2> GetGrammar(string name, CancellationToken cancellationToken)
+        internal async Task<FullWordsSet> GetGrammar(string name, CancellationToken cancellationToken)
         {
             try
             {
@@ -152,10 +152,10 @@ namespace IxvaLia.Droid.Services.NotUsed
 
                     var content = await response.Content.ReadAsStringAsync();
 
-                    var wordSet = new WordsSet2();
+                    var wordSet = new FullWordsSet();
 
                     if (!content.Contains("timestamp"))
-                        wordSet = JsonConvert.DeserializeObject<WordsSet2>(content);
+                        wordSet = JsonConvert.DeserializeObject<FullWordsSet>(content);
 
                     wordSet.Request = name;
 
@@ -312,7 +312,7 @@ namespace IxvaLia.Droid.Services.NotUsed
                 Core.Settings.IsKocherhina == true ||
                 Core.Settings.IsStchoupak == true);
 
-        internal async Task<WordsSet2> GetAnotherWord(string dictionaries, CancellationToken cancellationToken)
+        internal async Task<FullWordsSet> GetAnotherWord(string dictionaries, CancellationToken cancellationToken)
         {
             using (var client = new HttpClient(new ModernHttpClient.NativeMessageHandler()))
             {
@@ -328,12 +328,12 @@ namespace IxvaLia.Droid.Services.NotUsed
                 if (!string.IsNullOrWhiteSpace(originsString))
                     paramString += "origin=" + originsString;
 
-                var wordSet = new WordsSet2();
+                var wordSet = new FullWordsSet();
                 var response = await client.GetAsync(new System.Uri($"{API}api/words/random/translations{paramString}"), cancellationToken);
                 var content = await response.Content.ReadAsStringAsync();
 
                 if (!content.Contains("timestamp"))
-                    wordSet = JsonConvert.DeserializeObject<WordsSet2>(content);
+                    wordSet = JsonConvert.DeserializeObject<FullWordsSet>(content);
                 return wordSet;
             }
         }
