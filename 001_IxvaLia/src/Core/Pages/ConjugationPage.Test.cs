@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using IxvaLia.Core.Models;
 using IxvaLia.Core.Services;
 using NorraZo.Core.Services;
-using PreferableScript = IxvaLia.SanskritScript;
 
 namespace IxvaLia.Core.Pages
 {
@@ -25,7 +24,7 @@ namespace IxvaLia.Core.Pages
             {
                 if (!String.IsNullOrEmpty(Word))
                 {
-                    if (Settings.PreferableScript == PreferableScript.Devanagari)
+                    if (Settings.PreferableScript == SanskritScript.Devanagari)
                         return $"{Word}  ◦  cl.{Group}  ◦  IxvaLia";
                     else
                         return $"{Word.ToTranscription()}  ◦  cl.{Group}  ◦  IxvaLia";

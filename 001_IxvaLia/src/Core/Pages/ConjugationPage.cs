@@ -7,8 +7,6 @@ using IxvaLia.Core.Models;
 using IxvaLia.Core.Services;
 using NorraZo.Core.Services;
 using MessageService = IxvaLia.Core.Services.MessageService;
-using PreferableScript = IxvaLia.SanskritScript;
-using GrammarScript = IxvaLia.SanskritScript;
 
 namespace IxvaLia.Core.Pages
 {
@@ -28,7 +26,7 @@ namespace IxvaLia.Core.Pages
             {
                 if (!String.IsNullOrEmpty(Word))
                 {
-                    if (Settings.PreferableScript == PreferableScript.Devanagari)
+                    if (Settings.PreferableScript == SanskritScript.Devanagari)
                         return $"{Word}  ◦  cl.{Group}  ◦  IxvaLia";
                     else
                         return $"{Word.ToTranscription()}  ◦  cl.{Group}  ◦  IxvaLia";
@@ -168,8 +166,8 @@ namespace IxvaLia.Core.Pages
                     {
                         Group = firstIndeclinable.Clas,
                         Type = (SanVerbIndeclinable)Enum.Parse(typeof(SanVerbIndeclinable), unsortedGroup.Key),
-                        IndeclinableTitle = Settings.GrammarScript == GrammarScript.Devanagari ? unsortedGroup.Key : TextService.GetIndeclVerbFormLatin(unsortedGroup.Key),
-                        Forms = Settings.PreferableScript == PreferableScript.Devanagari ? unsortedGroup.Select(i => TextService.ApplyVerbCorrections(i.Word)).ToArray() :
+                        IndeclinableTitle = Settings.GrammarScript == SanskritScript.Devanagari ? unsortedGroup.Key : TextService.GetIndeclVerbFormLatin(unsortedGroup.Key),
+                        Forms = Settings.PreferableScript == SanskritScript.Devanagari ? unsortedGroup.Select(i => TextService.ApplyVerbCorrections(i.Word)).ToArray() :
                                     unsortedGroup.Select(i => TextService.ApplyVerbCorrections(i.Word).ToTranscription()).ToArray(),
                     };
 
@@ -202,7 +200,7 @@ namespace IxvaLia.Core.Pages
                     };
                     // The Devanagari title comes from the SanParticiple member with the same
                     // numeric value, where "___" stands for " / " and "_" for a space.
-                    participle.ParticipleTitle = Settings.GrammarScript == GrammarScript.Devanagari ?
+                    participle.ParticipleTitle = Settings.GrammarScript == SanskritScript.Devanagari ?
                         ((SanParticiple)participle.ParticipleType).ToString().Replace("___", " / ").Replace("_", " ") : unsortedGroup.Key;
 
                     var sortedParticiples = unsortedGroup.OrderBy(i => i.Noun);
@@ -228,8 +226,8 @@ namespace IxvaLia.Core.Pages
                         noun2 = TextService.ApplyVerbCorrections(noun2);
                         var form = new ConjugationParticipleForm
                         {
-                            MasculineNeuter = Settings.PreferableScript == PreferableScript.Devanagari ? noun1 : noun1.ToTranscription(),
-                            Feminine = Settings.PreferableScript == PreferableScript.Devanagari ? noun2 : noun2.ToTranscription(),
+                            MasculineNeuter = Settings.PreferableScript == SanskritScript.Devanagari ? noun1 : noun1.ToTranscription(),
+                            Feminine = Settings.PreferableScript == SanskritScript.Devanagari ? noun2 : noun2.ToTranscription(),
                         };
                         participle.Forms.Add(form);
                     }
@@ -263,7 +261,7 @@ namespace IxvaLia.Core.Pages
 
                 var tense = new ConjugationTense();
                 tense.Tense = (SanTenseLatin)Enum.Parse(typeof(SanTenseLatin), TextService.GetTenseLatin(tenseGroup.Key).Replace(" ", "_"));
-                tense.TenseTitle = Settings.GrammarScript == GrammarScript.Devanagari ? tenseGroup.Key : TextService.GetTenseLatin(tenseGroup.Key);
+                tense.TenseTitle = Settings.GrammarScript == SanskritScript.Devanagari ? tenseGroup.Key : TextService.GetTenseLatin(tenseGroup.Key);
                 foreach (var voiceGroup in tenseGroup)
                 {
                     var preparedVoice = new ConjugationVoice();
@@ -275,9 +273,9 @@ namespace IxvaLia.Core.Pages
 
                         var conjugationPerson = new ConjugationPerson
                         {
-                            Singular = (Settings.PreferableScript == PreferableScript.Devanagari ? singular : singular.ToTranscription()),
-                            Dual = (Settings.PreferableScript == PreferableScript.Devanagari ? dual : dual.ToTranscription()),
-                            Plural = (Settings.PreferableScript == PreferableScript.Devanagari ? plural : plural.ToTranscription())
+                            Singular = (Settings.PreferableScript == SanskritScript.Devanagari ? singular : singular.ToTranscription()),
+                            Dual = (Settings.PreferableScript == SanskritScript.Devanagari ? dual : dual.ToTranscription()),
+                            Plural = (Settings.PreferableScript == SanskritScript.Devanagari ? plural : plural.ToTranscription())
                         };
 
                         // Person names not listed leave that person slot unset in the voice.
@@ -287,17 +285,17 @@ namespace IxvaLia.Core.Pages
                                 // The Sanskrit first (prathama) person is the Latin third person,
                                 // and uttama is the Latin first.
                                 conjugationPerson.Person = SanPersonLatin.Third;
-                                conjugationPerson.PersonTitle = Settings.GrammarScript == GrammarScript.Devanagari ? SanPerson.प्रथम.ToString() : SanPersonLatin.Third.ToString();
+                                conjugationPerson.PersonTitle = Settings.GrammarScript == SanskritScript.Devanagari ? SanPerson.प्रथम.ToString() : SanPersonLatin.Third.ToString();
                                 preparedVoice.ThirdPerson = conjugationPerson;
                                 break;
                             case "मध्यम":
                                 conjugationPerson.Person = SanPersonLatin.Second;
-                                conjugationPerson.PersonTitle = Settings.GrammarScript == GrammarScript.Devanagari ? SanPerson.मध्यम.ToString() : SanPersonLatin.Second.ToString();
+                                conjugationPerson.PersonTitle = Settings.GrammarScript == SanskritScript.Devanagari ? SanPerson.मध्यम.ToString() : SanPersonLatin.Second.ToString();
                                 preparedVoice.SecondPerson = conjugationPerson;
                                 break;
                             case "उत्तम":
                                 conjugationPerson.Person = SanPersonLatin.First;
-                                conjugationPerson.PersonTitle = Settings.GrammarScript == GrammarScript.Devanagari ? SanPerson.उत्तम.ToString() : SanPersonLatin.First.ToString();
+                                conjugationPerson.PersonTitle = Settings.GrammarScript == SanskritScript.Devanagari ? SanPerson.उत्तम.ToString() : SanPersonLatin.First.ToString();
                                 preparedVoice.FirstPerson = conjugationPerson;
                                 break;
                         }
@@ -307,17 +305,17 @@ namespace IxvaLia.Core.Pages
                     {
                         case "परस्मैपदे":
                             preparedVoice.Voice = SanVoiceLatin.Active;
-                            preparedVoice.VoiceTitle = Settings.GrammarScript == GrammarScript.Devanagari ? SanVoice.परस्मैपदे.ToString() : SanVoiceLatin.Active.ToString();
+                            preparedVoice.VoiceTitle = Settings.GrammarScript == SanskritScript.Devanagari ? SanVoice.परस्मैपदे.ToString() : SanVoiceLatin.Active.ToString();
                             tense.Active = preparedVoice;
                             break;
                         case "आत्मनेपदे":
                             preparedVoice.Voice = SanVoiceLatin.Middle;
-                            preparedVoice.VoiceTitle = Settings.GrammarScript == GrammarScript.Devanagari ? SanVoice.आत्मनेपदे.ToString() : SanVoiceLatin.Middle.ToString();
+                            preparedVoice.VoiceTitle = Settings.GrammarScript == SanskritScript.Devanagari ? SanVoice.आत्मनेपदे.ToString() : SanVoiceLatin.Middle.ToString();
                             tense.Middle = preparedVoice;
                             break;
                         case "कर्मणि":
                             preparedVoice.Voice = SanVoiceLatin.Passive;
-                            preparedVoice.VoiceTitle = Settings.GrammarScript == GrammarScript.Devanagari ? SanVoice.कर्मणि.ToString() : SanVoiceLatin.Passive.ToString();
+                            preparedVoice.VoiceTitle = Settings.GrammarScript == SanskritScript.Devanagari ? SanVoice.कर्मणि.ToString() : SanVoiceLatin.Passive.ToString();
                             tense.Passive = preparedVoice;
                             break;
                     }
