@@ -81,11 +81,11 @@ namespace IxvaLia.Core.Services
         public static string GetFullVerbFormNameDeva(string participleName) =>
             Pair(participleName, typeof(SanParticiple), typeof(SanParticiple), typeof(SanParticipleLatin)) ?? "";
 
-        public static SanConjugationTypeLatin GetSanConjugationTypeLatin(SanConjugationType type) => (SanConjugationTypeLatin)(int)type;
+        public static SanConjugationTypeLatin GetSanConjugationTypeLatin(SanConjugationType type) => (SanConjugationTypeLatin)type;
 
-        public static string GetDevaConjugationType(SanConjugationTypeLatin type) => ((SanConjugationType)(int)type).ToString();
+        public static string GetDevaConjugationType(SanConjugationTypeLatin type) => ((SanConjugationType)type).ToString();
 
-        public static SanGenderLatinShort ToShort(this SanGenderLatin gender) => (SanGenderLatinShort)(int)gender;
+        public static SanGenderLatinShort ToShort(this SanGenderLatin gender) => (SanGenderLatinShort)gender;
 
         // The root as the server keys it: Devanagari only, without √, stress marks or homonym numbers.
         public static string ToProperVerbForm(string word) =>
@@ -187,7 +187,7 @@ namespace IxvaLia.Core.Services
         static string FirstFilled(params string[] values) => values.FirstOrDefault(i => !string.IsNullOrWhiteSpace(i));
 
         public static AttributedArticle GetAttributedTranslations(ObservableCollection<ExtendedWord> articles, string highlightedWord) =>
-            DictionaryArticlesService.GetAttributedTranslations(articles, highlightedWord, Settings.ShowDictInfo, (NorraZo.Core.SanskritScript)(int)Settings.PreferableScript);
+            DictionaryArticlesService.GetAttributedTranslations(articles, highlightedWord, Settings.ShowDictInfo, (NorraZo.Core.SanskritScript)Settings.PreferableScript);
 
         // "m, Nominative Sing.", "Caus. Present Active Third Pl.", "Infinitive": the markers 002's colouring reads.
         static string FormatGrammar(Grammar grammar)
@@ -228,7 +228,7 @@ namespace IxvaLia.Core.Services
         }
 
         // Word page: "grammar from √root\n" or "grammar of noun base\n", the base last (it is the link).
-        public static ObservableCollection<SimpleGrammar> GetFormattedBaseForms(WordsSet2 words)
+        public static ObservableCollection<SimpleGrammar> GetFormattedBaseForms(FullWordsSet words)
         {
             var forms = GetFormattedBaseForms(words.SelectMany(i => i.GrammarList ?? new ObservableCollection<Grammar>())
                 .Select(i => { i.BaseWord = TakeOnlyDevanagari(i.BaseWord); return i; }), false);
@@ -238,7 +238,7 @@ namespace IxvaLia.Core.Services
         }
 
         // Search list: "√root - grammar"; a Latin request may match several words, so each gets a title row.
-        public static IEnumerable<SimpleGrammar> GetFormattedBaseForms(string request, WordsSet2 words, bool sort)
+        public static IEnumerable<SimpleGrammar> GetFormattedBaseForms(string request, FullWordsSet words, bool sort)
         {
             var isLatinRequest = string.IsNullOrEmpty(request) || !devaChars.Contains(request[0]);
             var result = new ObservableCollection<SimpleGrammar>();
