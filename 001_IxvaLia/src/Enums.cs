@@ -4,15 +4,13 @@ namespace IxvaLia {
     /// </summary>
     public enum TranslationDirection {
         DevaEng,
-        EngDeva,
-        SanEng = DevaEng, EngSan = EngDeva
+        EngDeva
     }
 
     public enum SearchMode {
         Strict,
         NonStrict,
-        BaseForms,
-        WholeWord = Strict, PartOfWord = NonStrict, BetweenIx = BaseForms, Origin = BaseForms
+        BaseForms
     }
 
     public enum SanTheme {
@@ -26,9 +24,7 @@ namespace IxvaLia {
     public enum SanskritScript {
         Devanagari,
         Latin,
-        Combo,
-        Deva = Devanagari, devaNagari = Devanagari, Redensek = Devanagari,   // Redensek: words shown as stored (Devanagari)
-        Lat = Latin, transcription = Latin, IAST = Latin
+        Combo
     }
 
     /// <summary>

@@ -20,7 +20,6 @@ namespace IxvaLia
         Normal,
         Causative,   // causative
         Desiderative,   // Desiderative
-        Intensive,   // Intensive
-        FirstPresent = Normal, SecondPresent = Causative, BrahminicOptative = Desiderative, VernacularOptative = Intensive, Affirmative = Normal
+        Intensive   // Intensive
     }
 }

@@ -16,8 +16,7 @@ namespace IxvaLia
         Masculine,
         Feminine,
         Neuter,
-        Any,
-        All = Any
+        Any
     }
 
     /// <summary>
@@ -28,7 +27,6 @@ namespace IxvaLia
         m,
         f,
         n,
-        a,
-        Masculine = m
+        a
     }
 }

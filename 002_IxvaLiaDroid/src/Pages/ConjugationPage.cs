@@ -166,7 +166,7 @@ namespace IxvaLia.Droid.Pages
                     Gender = ToLongGender((SanGenderLatinShort)Enum.Parse(typeof(SanGenderLatinShort), gender));
                 }
                 catch (Exception e) { }
-                string derivedWord = Core.Settings.PreferableScript == SanskritScript.Deva ? name : TextServices.ToTranscription(name);
+                string derivedWord = Core.Settings.PreferableScript == SanskritScript.Devanagari ? name : TextServices.ToTranscription(name);
                 ActionBar.Title = $"{derivedWord}  ◦  {gender}  ◦  {Resources.GetString(Resource.String.app_name)}";
 
                 if (savedInstanceState == null)
@@ -217,7 +217,7 @@ namespace IxvaLia.Droid.Pages
             else
             {
                 WordName = name;
-                string derivedWord = Core.Settings.PreferableScript == SanskritScript.Deva ? name : TextServices.ToTranscription(name);
+                string derivedWord = Core.Settings.PreferableScript == SanskritScript.Devanagari ? name : TextServices.ToTranscription(name);
                 ActionBar.Title = $"{derivedWord}  ◦  cl.{group}  ◦  {Resources.GetString(Resource.String.app_name)}";
                 // A fresh token cancels any earlier load run by this activity.
                 CancellationToken ct = GetNewCancellationToken();
@@ -378,40 +378,40 @@ namespace IxvaLia.Droid.Pages
                 // Each button resets the offline flag and isLoaded before loading.
                 // OnSaveInstanceState then records the new choice as not loaded yet.
                 ShownNoConnection = false;
-                loadedConjType = SanConjugationTypeLatin.FirstPresent;
+                loadedConjType = SanConjugationTypeLatin.Normal;
                 isLoaded = false;
                 CancellationToken ct = GetNewCancellationToken();
-                Task.Run(() => LoadConjugation(name, group, SanConjugationTypeLatin.FirstPresent, ct));
+                Task.Run(() => LoadConjugation(name, group, SanConjugationTypeLatin.Normal, ct));
                 dialog.Hide();
                 dialog.Dismiss();
             };
             buttonSecondClass.Click += (s, e) =>
             {
                 ShownNoConnection = false;
-                loadedConjType = SanConjugationTypeLatin.SecondPresent;
+                loadedConjType = SanConjugationTypeLatin.Causative;
                 isLoaded = false;
                 CancellationToken ct = GetNewCancellationToken();
-                Task.Run(() => LoadConjugation(name, group, SanConjugationTypeLatin.SecondPresent, ct));
+                Task.Run(() => LoadConjugation(name, group, SanConjugationTypeLatin.Causative, ct));
                 dialog.Hide();
                 dialog.Dismiss();
             };
             buttonThirdClass.Click += (s, e) =>
             {
                 ShownNoConnection = false;
-                loadedConjType = SanConjugationTypeLatin.BrahminicOptative;
+                loadedConjType = SanConjugationTypeLatin.Desiderative;
                 isLoaded = false;
                 CancellationToken ct = GetNewCancellationToken();
-                Task.Run(() => LoadConjugation(name, group, SanConjugationTypeLatin.BrahminicOptative, ct));
+                Task.Run(() => LoadConjugation(name, group, SanConjugationTypeLatin.Desiderative, ct));
                 dialog.Hide();
                 dialog.Dismiss();
             };
             buttonFourthClass.Click += (s, e) =>
             {
                 ShownNoConnection = false;
-                loadedConjType = SanConjugationTypeLatin.VernacularOptative;
+                loadedConjType = SanConjugationTypeLatin.Intensive;
                 isLoaded = false;
                 CancellationToken ct = GetNewCancellationToken();
-                Task.Run(() => LoadConjugation(name, group, SanConjugationTypeLatin.VernacularOptative, ct));
+                Task.Run(() => LoadConjugation(name, group, SanConjugationTypeLatin.Intensive, ct));
                 dialog.Hide();
                 dialog.Dismiss();
             };
@@ -844,7 +844,7 @@ namespace IxvaLia.Droid.Pages
                 ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
             textTense.Gravity = GravityFlags.Center;
             SpannableString content = null;
-            if (Core.Settings.GrammarScript == SanskritScript.Deva)
+            if (Core.Settings.GrammarScript == SanskritScript.Devanagari)
             {
                 // The header shows loadedConjType, not the conjType argument.
                 content = new SpannableString(TextService.GetDevaConjugationType(loadedConjType));
@@ -864,7 +864,7 @@ namespace IxvaLia.Droid.Pages
                 {
                     View view = LayoutInflater.Inflate(Resource.Layout.template_item_conjugation, null, false);
                     TextView title = view.FindViewById<TextView>(Resource.Id.title);
-                    title.Text = Core.Settings.GrammarScript == SanskritScript.Deva ?
+                    title.Text = Core.Settings.GrammarScript == SanskritScript.Devanagari ?
                         conjugation.First().Tense :
                         TextService.GetTenseLatin(conjugation.First().Tense);
                     HorizontalScrollView hs = view.FindViewById<HorizontalScrollView>(Resource.Id.scrlViewMain);
@@ -929,16 +929,16 @@ namespace IxvaLia.Droid.Pages
                         TextView textViewPassiveDual = viewVoiceTemplate.FindViewById<TextView>(Resource.Id.textViewPassiveDual);
                         TextView textViewPassivePlural = viewVoiceTemplate.FindViewById<TextView>(Resource.Id.textViewPassivePlural);
                         
-                        textViewVoice.Text = Core.Settings.GrammarScript == SanskritScript.Deva ?
+                        textViewVoice.Text = Core.Settings.GrammarScript == SanskritScript.Devanagari ?
                             active.Voice : TextService.GetVoiceLatin(active.Voice);
-                        textViewNumberSingular.Text = Core.Settings.GrammarScript == SanskritScript.Deva ? "एकवचनम्" : "Singular";
-                        textViewNumberDual.Text = Core.Settings.GrammarScript == SanskritScript.Deva ? "द्विवचनम्" : "Dual";
-                        textViewNumberPlural.Text = Core.Settings.GrammarScript == SanskritScript.Deva ? "बहुवचनम्" : "Plural";
+                        textViewNumberSingular.Text = Core.Settings.GrammarScript == SanskritScript.Devanagari ? "एकवचनम्" : "Singular";
+                        textViewNumberDual.Text = Core.Settings.GrammarScript == SanskritScript.Devanagari ? "द्विवचनम्" : "Dual";
+                        textViewNumberPlural.Text = Core.Settings.GrammarScript == SanskritScript.Devanagari ? "बहुवचनम्" : "Plural";
                         // Grammar labels: प्रथम is shown as "Third" and उत्तम as "First".
-                        textViewNumberCase1.Text = Core.Settings.GrammarScript == SanskritScript.Deva ? "प्रथम" : "Third";
-                        textViewNumberCase2.Text = Core.Settings.GrammarScript == SanskritScript.Deva ? "मध्यम" : "Second";
-                        textViewNumberCase3.Text = Core.Settings.GrammarScript == SanskritScript.Deva ? "उत्तम" : "First";
-                        if (Core.Settings.PreferableScript == SanskritScript.Deva)
+                        textViewNumberCase1.Text = Core.Settings.GrammarScript == SanskritScript.Devanagari ? "प्रथम" : "Third";
+                        textViewNumberCase2.Text = Core.Settings.GrammarScript == SanskritScript.Devanagari ? "मध्यम" : "Second";
+                        textViewNumberCase3.Text = Core.Settings.GrammarScript == SanskritScript.Devanagari ? "उत्तम" : "First";
+                        if (Core.Settings.PreferableScript == SanskritScript.Devanagari)
                         {
                             textViewActiveSingular.Text = MadeComplexConjugationForm(active.Singular, active.Singular2, active.Singular3, active.Singular4);
                             textViewActiveDual.Text = MadeComplexConjugationForm(active.Dual, active.Dual2, active.Dual3, active.Dual4);
@@ -998,7 +998,7 @@ namespace IxvaLia.Droid.Pages
                 participlesTitle.LayoutParameters = new LinearLayout.LayoutParams(
                     ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
                 participlesTitle.Gravity = GravityFlags.Center;
-                if (Core.Settings.GrammarScript == SanskritScript.Deva)
+                if (Core.Settings.GrammarScript == SanskritScript.Devanagari)
                 {
                     participlesTitle.Text = "कृदन्त";
                 }
@@ -1040,7 +1040,7 @@ namespace IxvaLia.Droid.Pages
                     foreach (var item in list)
                     {
                         string itemSpannable = " ";
-                        if (Core.Settings.PreferableScript == SanskritScript.Deva)
+                        if (Core.Settings.PreferableScript == SanskritScript.Devanagari)
                         {
                             itemSpannable += string.Join(" | ", item);
                         }
@@ -1100,7 +1100,7 @@ namespace IxvaLia.Droid.Pages
                 indeclinablesTitle.LayoutParameters = new LinearLayout.LayoutParams(
                     ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
                 indeclinablesTitle.Gravity = GravityFlags.Center;
-                if (Core.Settings.GrammarScript == SanskritScript.Deva)
+                if (Core.Settings.GrammarScript == SanskritScript.Devanagari)
                 {
                     indeclinablesTitle.Text = "अव्यय";
                 }
@@ -1115,7 +1115,7 @@ namespace IxvaLia.Droid.Pages
                 {
                     View view = LayoutInflater.Inflate(Resource.Layout.template_item_participles, null);
                     TextView participleFormTitle = view.FindViewById<TextView>(Resource.Id.participleFormTitle);
-                    string formName = Core.Settings.GrammarScript == SanskritScript.Deva ?
+                    string formName = Core.Settings.GrammarScript == SanskritScript.Devanagari ?
                         forms.First().Form :
                         TextService.GetIndeclVerbFormLatin(forms.First().Form);
                         participleFormTitle.Text = formName;
@@ -1123,7 +1123,7 @@ namespace IxvaLia.Droid.Pages
                     foreach (var item in forms.Select(i => i.Word).Distinct())
                     {
                         string itemSpannable = " ";
-                        if (Core.Settings.PreferableScript == SanskritScript.Deva)
+                        if (Core.Settings.PreferableScript == SanskritScript.Devanagari)
                         {
                             itemSpannable += item + " \n";
                         }
@@ -1260,30 +1260,30 @@ namespace IxvaLia.Droid.Pages
                 case SanGenderLatinShort.m: return SanGenderLatin.Masculine;
                 case SanGenderLatinShort.f: return SanGenderLatin.Feminine;
                 case SanGenderLatinShort.n: return SanGenderLatin.Neuter;
-                default: return SanGenderLatin.All;
+                default: return SanGenderLatin.Any;
             }
         }
 
         protected ObservableCollection<SimpleDeclension> GetSimpleDeclensions(ObservableCollection<DeclDevaList> declensions)
         {
             ObservableCollection<SimpleDeclension> list = new ObservableCollection<SimpleDeclension>();
-            string singularLabel = Core.Settings.GrammarScript == SanskritScript.Deva ? SanNumber.एकवचनम्.ToString() : SanNumberLatin.Singular.ToString();
-            string dualLabel = Core.Settings.GrammarScript == SanskritScript.Deva ? SanNumber.द्विवचनम्.ToString() : SanNumberLatin.Dual.ToString();
-            string pluralLabel = Core.Settings.GrammarScript == SanskritScript.Deva ? SanNumber.बहुवचनम्.ToString() : SanNumberLatin.Plural.ToString();
+            string singularLabel = Core.Settings.GrammarScript == SanskritScript.Devanagari ? SanNumber.एकवचनम्.ToString() : SanNumberLatin.Singular.ToString();
+            string dualLabel = Core.Settings.GrammarScript == SanskritScript.Devanagari ? SanNumber.द्विवचनम्.ToString() : SanNumberLatin.Dual.ToString();
+            string pluralLabel = Core.Settings.GrammarScript == SanskritScript.Devanagari ? SanNumber.बहुवचनम्.ToString() : SanNumberLatin.Plural.ToString();
             // First row holds the column headers, with a null case.
             list.Add(new SimpleDeclension { Case = null, Singular = singularLabel, Dual = dualLabel, Plural = pluralLabel });
 
             foreach (DeclDevaList decl in declensions)
             {
-                string caseLabel = Core.Settings.GrammarScript == SanskritScript.Deva ?
+                string caseLabel = Core.Settings.GrammarScript == SanskritScript.Devanagari ?
                     ((Vibhakti)decl.DeclNum).ToString() : ((VibhaktiLatin)decl.DeclNum).ToString();
                 string singularcp = TextService.MakeComplexDeclensionForm(decl.Singular, decl.Singular2, decl.Singular3);
-                string singular = Core.Settings.PreferableScript == SanskritScript.Deva ? singularcp : TextServices.ToTranscription(singularcp);
+                string singular = Core.Settings.PreferableScript == SanskritScript.Devanagari ? singularcp : TextServices.ToTranscription(singularcp);
                 string dualcp = TextService.MakeComplexDeclensionForm(decl.Dual, decl.Dual2, decl.Dual3);
-                string dual = Core.Settings.PreferableScript == SanskritScript.Deva ? dualcp : TextServices.ToTranscription(dualcp);
+                string dual = Core.Settings.PreferableScript == SanskritScript.Devanagari ? dualcp : TextServices.ToTranscription(dualcp);
                 // Plural takes only two variants, while singular and dual take three.
                 string pluralcp = TextService.MakeComplexDeclensionForm(decl.Plural, decl.Plural2, null);
-                string plural = Core.Settings.PreferableScript == SanskritScript.Deva ? pluralcp : TextServices.ToTranscription(pluralcp);
+                string plural = Core.Settings.PreferableScript == SanskritScript.Devanagari ? pluralcp : TextServices.ToTranscription(pluralcp);
 
 
 
@@ -1337,10 +1337,10 @@ namespace IxvaLia.Droid.Pages
                     {
                         Group = firstIndeclinable.Clas,
                         Type = (SanVerbIndeclinable)Enum.Parse(typeof(SanVerbIndeclinable), formIndeclinables.Key),
-                        IndeclinableTitle = Core.Settings.GrammarScript == SanskritScript.Deva ?
+                        IndeclinableTitle = Core.Settings.GrammarScript == SanskritScript.Devanagari ?
                             formIndeclinables.Key :
                             TextService.GetIndeclVerbFormLatin(formIndeclinables.Key),
-                        Forms = Core.Settings.PreferableScript == SanskritScript.Deva ?
+                        Forms = Core.Settings.PreferableScript == SanskritScript.Devanagari ?
                             formIndeclinables.Select(i => TextService.ApplyVerbCorrections(i.Word)).ToArray() :
                             formIndeclinables.Select(i => TextServices.ToTranscription(TextService.ApplyVerbCorrections(i.Word))).ToArray(),
                     };
@@ -1367,7 +1367,7 @@ namespace IxvaLia.Droid.Pages
                     ParticipleType = (SanParticipleLatin)Enum.Parse(typeof(SanParticipleLatin), formParticiples.Key.Replace(" ", "_")),
                     Forms = new ObservableCollection<ConjugationParticipleForm>(),
                 };
-                participleForm.ParticipleTitle = Core.Settings.GrammarScript == SanskritScript.Deva ?
+                participleForm.ParticipleTitle = Core.Settings.GrammarScript == SanskritScript.Devanagari ?
                             formParticiples.Key : participleForm.ParticipleType.ToString().Replace("___", " / ").Replace("_", " ");
 
                 var orderedParticiples = formParticiples.OrderBy(i => i.Noun);
@@ -1387,9 +1387,9 @@ namespace IxvaLia.Droid.Pages
                     var female = TextService.ApplyVerbCorrections(item[1]);
                     ConjugationParticipleForm conjugationParticipleForm = new ConjugationParticipleForm
                     {
-                        MasculineNeuter = Core.Settings.PreferableScript == SanskritScript.Deva ?
+                        MasculineNeuter = Core.Settings.PreferableScript == SanskritScript.Devanagari ?
                             maleNeutral : TextServices.ToTranscription(maleNeutral),
-                        Feminine = Core.Settings.PreferableScript == SanskritScript.Deva ?
+                        Feminine = Core.Settings.PreferableScript == SanskritScript.Devanagari ?
                             female : TextServices.ToTranscription(female),
                     };
                     participleForm.Forms.Add(conjugationParticipleForm);
@@ -1415,7 +1415,7 @@ namespace IxvaLia.Droid.Pages
                     ConjugationTense tense = new ConjugationTense();
                     tense.Tense = (SanTenseLatin)Enum.Parse(typeof(SanTenseLatin),
                         TextService.GetTenseLatin(tenseWrapper.Key).Replace(" ", "_"));
-                    tense.TenseTitle = Core.Settings.GrammarScript == SanskritScript.Deva ?
+                    tense.TenseTitle = Core.Settings.GrammarScript == SanskritScript.Devanagari ?
                             tenseWrapper.Key : TextService.GetTenseLatin(tenseWrapper.Key);
                     foreach (IGrouping<string, ConjDevaList> voiceWrapper in tenseWrapper)
                     {
@@ -1434,9 +1434,9 @@ namespace IxvaLia.Droid.Pages
 
                             ConjugationPerson person = new ConjugationPerson
                             {
-                                Singular = Core.Settings.PreferableScript == SanskritScript.Deva ? singular : TextServices.ToTranscription(singular),
-                                Dual = Core.Settings.PreferableScript == SanskritScript.Deva ? dual : TextServices.ToTranscription(dual),
-                                Plural = Core.Settings.PreferableScript == SanskritScript.Deva ? plural : TextServices.ToTranscription(plural),
+                                Singular = Core.Settings.PreferableScript == SanskritScript.Devanagari ? singular : TextServices.ToTranscription(singular),
+                                Dual = Core.Settings.PreferableScript == SanskritScript.Devanagari ? dual : TextServices.ToTranscription(dual),
+                                Plural = Core.Settings.PreferableScript == SanskritScript.Devanagari ? plural : TextServices.ToTranscription(plural),
                             };
                             // A person value outside the three handled cases is left unset in the
                             // voice.
@@ -1444,17 +1444,17 @@ namespace IxvaLia.Droid.Pages
                             {
                                 case "प्रथम":
                                     person.Person = SanPersonLatin.Third;
-                                    person.PersonTitle = Core.Settings.GrammarScript == SanskritScript.Deva ? SanPerson.प्रथम.ToString() : SanPersonLatin.Third.ToString();
+                                    person.PersonTitle = Core.Settings.GrammarScript == SanskritScript.Devanagari ? SanPerson.प्रथम.ToString() : SanPersonLatin.Third.ToString();
                                     voice.ThirdPerson = person;
                                     break;
                                 case "मध्यम":
                                     person.Person = SanPersonLatin.Second;
-                                    person.PersonTitle = Core.Settings.GrammarScript == SanskritScript.Deva ? SanPerson.मध्यम.ToString() : SanPersonLatin.Second.ToString();
+                                    person.PersonTitle = Core.Settings.GrammarScript == SanskritScript.Devanagari ? SanPerson.मध्यम.ToString() : SanPersonLatin.Second.ToString();
                                     voice.SecondPerson = person;
                                     break;
                                 case "उत्तम":
                                     person.Person = SanPersonLatin.First;
-                                    person.PersonTitle = Core.Settings.GrammarScript == SanskritScript.Deva ? SanPerson.उत्तम.ToString() : SanPersonLatin.First.ToString();
+                                    person.PersonTitle = Core.Settings.GrammarScript == SanskritScript.Devanagari ? SanPerson.उत्तम.ToString() : SanPersonLatin.First.ToString();
                                     voice.FirstPerson = person;
                                     break;
                             }
@@ -1463,17 +1463,17 @@ namespace IxvaLia.Droid.Pages
                         {
                             case "परस्मैपदे":
                                 voice.Voice = SanVoiceLatin.Active;
-                                voice.VoiceTitle = Core.Settings.GrammarScript == SanskritScript.Deva ? SanVoice.परस्मैपदे.ToString() : SanVoiceLatin.Active.ToString();
+                                voice.VoiceTitle = Core.Settings.GrammarScript == SanskritScript.Devanagari ? SanVoice.परस्मैपदे.ToString() : SanVoiceLatin.Active.ToString();
                                 tense.Active = voice;
                                 break;
                             case "आत्मनेपदे":
                                 voice.Voice = SanVoiceLatin.Middle;
-                                voice.VoiceTitle = Core.Settings.GrammarScript == SanskritScript.Deva ? SanVoice.आत्मनेपदे.ToString() : SanVoiceLatin.Middle.ToString();
+                                voice.VoiceTitle = Core.Settings.GrammarScript == SanskritScript.Devanagari ? SanVoice.आत्मनेपदे.ToString() : SanVoiceLatin.Middle.ToString();
                                 tense.Middle = voice;
                                 break;
                             case "कर्मणि":
                                 voice.Voice = SanVoiceLatin.Passive;
-                                voice.VoiceTitle = Core.Settings.GrammarScript == SanskritScript.Deva ? SanVoice.कर्मणि.ToString() : SanVoiceLatin.Passive.ToString();
+                                voice.VoiceTitle = Core.Settings.GrammarScript == SanskritScript.Devanagari ? SanVoice.कर्मणि.ToString() : SanVoiceLatin.Passive.ToString();
                                 tense.Passive = voice;
                                 break;
                         }

@@ -171,7 +171,7 @@ namespace IxvaLia.Droid.Pages {
 		}
 		void OnTranslationsLoaded() {
 			Logger.Info("OnTranslationsLoaded");
-			if(Page.LoadArticlesStatus == Core.Pages.BasePage.LoadStatus.Loaded) {
+			if(Page.LoadArticlesStatus == Core.Pages.BasePage.LoadStatus.Finished) {
 				// The not-found text is centred, unlike real articles.
 				if(Page.AttributedTranslations.Text == Page.NoArticlesFoundString.Text) {
 					txtTranslations.Gravity = GravityFlags.CenterHorizontal;
@@ -203,7 +203,7 @@ namespace IxvaLia.Droid.Pages {
 		}
 		void OnOriginFormsLoaded() {
 			Logger.Info("OnOriginFormsLoaded");
-			if(Page.LoadOriginFormsStatus == Core.Pages.BasePage.LoadStatus.Loaded) {
+			if(Page.LoadOriginFormsStatus == Core.Pages.BasePage.LoadStatus.Finished) {
 				// Null or empty origin forms hide the view, the same as an empty list.
 				if(Page.OriginForms?.Count > 0) {
 					txtOriginForms.Visible();
@@ -234,7 +234,7 @@ namespace IxvaLia.Droid.Pages {
 				.Replace("\n", "")
 				.Replace("√", "");
 			// do nothing if clicked on same word
-			if((Core.Settings.PreferableScript == SanskritScript.IAST && name.Equals(NorraZo.Core.Services.TextServices.ToTranscription(Page.WordName)))
+			if((Core.Settings.PreferableScript == SanskritScript.Latin && name.Equals(NorraZo.Core.Services.TextServices.ToTranscription(Page.WordName)))
 				|| (Core.Settings.PreferableScript == SanskritScript.Devanagari && name.Equals(Page.WordName))) {
 				// The clicked form may be written in either script, so it is compared with the
 				// current word in the preferred script before opening anything.
@@ -242,7 +242,7 @@ namespace IxvaLia.Droid.Pages {
 			}
 			// The extra is always sent in the preferred script: IAST unchanged, otherwise
 			// converted to Devanagari.
-			string scriptName = Core.Settings.PreferableScript == SanskritScript.IAST ? name : NorraZo.Core.Services.TextServices.ToDevanagari(name);
+			string scriptName = Core.Settings.PreferableScript == SanskritScript.Latin ? name : NorraZo.Core.Services.TextServices.ToDevanagari(name);
 			Intent intent = new Intent(this, typeof(WordArticlesActivity));
 			intent.PutExtra("name", scriptName);
 			StartActivity(intent);
@@ -320,7 +320,7 @@ namespace IxvaLia.Droid.Pages {
 			btnGroup10.Click += (s, e) => OpenConjugationPage(intent, (s as Button).Text);
 			// Verb groups may be loaded already or arrive later, so both paths reveal the matching
 			// buttons.
-			if(Page.LoadVerbGroupsStatus == BasePage.LoadStatus.Loaded) {
+			if(Page.LoadVerbGroupsStatus == BasePage.LoadStatus.Finished) {
 				if( Page.VerbGroups?.Length > 0) {
 					HideUnusedConjugations(view, Page.VerbGroups);
 				}
@@ -409,7 +409,7 @@ namespace IxvaLia.Droid.Pages {
 		/// </summary>
 		bool openingLink;
 		void OnLinkClick() {
-			if(Page.LoadArticlesStatus == Core.Pages.BasePage.LoadStatus.Loaded) {
+			if(Page.LoadArticlesStatus == Core.Pages.BasePage.LoadStatus.Finished) {
 				if(!openingLink) {
 					openingLink = true;
 					Page.OnLinkClick(() => {

@@ -80,7 +80,7 @@ namespace IxvaLia.Droid.Pages
             }
 
             Name = Intent.GetStringExtra("name");
-            var toolbarTitle = Settings.PreferableScript == SanskritScript.devaNagari ? Name : NorraZo.Core.Services.TextServices.ToTranscription(Name);
+            var toolbarTitle = Settings.PreferableScript == SanskritScript.Devanagari ? Name : NorraZo.Core.Services.TextServices.ToTranscription(Name);
             searchedWord = Intent.GetStringExtra("searchedWord");
 
             Designer.SetTheme(this);
@@ -642,7 +642,7 @@ namespace IxvaLia.Droid.Pages
             foreach (var item in forms)
             {
                 string fGrStr = "";
-                var tooltipText = Settings.PreferableScript == SanskritScript.devaNagari ? item.BaseWord : NorraZo.Core.Services.TextServices.ToTranscription(item.BaseWord);
+                var tooltipText = Settings.PreferableScript == SanskritScript.Devanagari ? item.BaseWord : NorraZo.Core.Services.TextServices.ToTranscription(item.BaseWord);
                 // Verbal forms link to the root with "from √", and other forms to the noun with
                 // "of noun".
                 if (item.Parts.Contains("verb") || item.Parts.Contains("participle") || item.Parts.Contains("indeclinable"))
@@ -699,14 +699,14 @@ namespace IxvaLia.Droid.Pages
 
             // Tapping the word already shown does nothing once it has loaded; while needToLoad is
             // still true the tap is allowed to reload it.
-            if (name.Equals(Name) || (Settings.PreferableScript == SanskritScript.transcription && name.Equals(NorraZo.Core.Services.TextServices.ToTranscription(Name))))
+            if (name.Equals(Name) || (Settings.PreferableScript == SanskritScript.Latin && name.Equals(NorraZo.Core.Services.TextServices.ToTranscription(Name))))
             {
                 if (!needToLoad)
                     return;
             }
             // Names are kept in Devanagari internally, so a transcribed link is converted back
             // before loading.
-            if (Settings.PreferableScript == SanskritScript.transcription)
+            if (Settings.PreferableScript == SanskritScript.Latin)
                 name = NorraZo.Core.Services.TextServices.ToDevanagari(name);
 
             // The intent extras are rewritten so that a later rotation or OnStart reloads the
@@ -816,7 +816,7 @@ namespace IxvaLia.Droid.Pages
                 if (result != null)
                 {
                     SetTranslation(TextService.GetSimpleArticles(result.Data));
-                    var rightScriptName = Settings.PreferableScript == SanskritScript.devaNagari ? Name : NorraZo.Core.Services.TextServices.ToTranscription(Name);
+                    var rightScriptName = Settings.PreferableScript == SanskritScript.Devanagari ? Name : NorraZo.Core.Services.TextServices.ToTranscription(Name);
                     RunOnUiThread(() => ActionBar.Title = $"{rightScriptName}  ◦  {Resources.GetString(Resource.String.app_name)}");
 
                     if (baseFormsTS != null)
@@ -991,7 +991,7 @@ namespace IxvaLia.Droid.Pages
                 if (words.Any(i => !string.IsNullOrWhiteSpace(i.Name)))
                 {
                     Name = words.First(i => !string.IsNullOrWhiteSpace(i.Name)).Name;
-                    var rightScriptName = Settings.PreferableScript == SanskritScript.devaNagari ? Name : NorraZo.Core.Services.TextServices.ToTranscription(Name);
+                    var rightScriptName = Settings.PreferableScript == SanskritScript.Devanagari ? Name : NorraZo.Core.Services.TextServices.ToTranscription(Name);
                     RunOnUiThread(() => ActionBar.Title = $"{rightScriptName}  ◦  {Resources.GetString(Resource.String.app_name)}");
                     Intent.PutExtra("name", Name);
                 }

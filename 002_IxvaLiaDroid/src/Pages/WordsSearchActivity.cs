@@ -158,7 +158,7 @@ namespace IxvaLia.Droid.Pages
 
             tglBtnMode.RightButtonClick += (s, e) => OnChangeMode(SearchMode.BaseForms);
 
-            if (Page?.SelectedDirection == TranslationDirection.EngSan)
+            if (Page?.SelectedDirection == TranslationDirection.EngDeva)
             {
                 var secondItem = ActionBar?.Menu?.SecondItem;
                 if (secondItem != null)
@@ -374,7 +374,7 @@ namespace IxvaLia.Droid.Pages
 
                 intent.PutExtra("name", wordPreview.Name);
 
-                if(Page.SelectedDirection == TranslationDirection.EngSan)
+                if(Page.SelectedDirection == TranslationDirection.EngDeva)
                 {
                     // The typed query is passed only in English-to-Sanskrit mode, alongside the
                     // chosen word.
@@ -487,8 +487,8 @@ namespace IxvaLia.Droid.Pages
 
             // Only Sanskrit-to-English search in Origin mode shows base forms. Every other
             // combination uses the word list adapter.
-            if(Page.SelectedDirection == TranslationDirection.SanEng
-                       && Page.SelectedMode == SearchMode.Origin)
+            if(Page.SelectedDirection == TranslationDirection.DevaEng
+                       && Page.SelectedMode == SearchMode.BaseForms)
             {
                 var grammarAdapter = adapter as OriginFormsAdapter;
                 // The adapter is created once and holds the Page's list, so later loads only need
@@ -550,16 +550,16 @@ namespace IxvaLia.Droid.Pages
             // This clears any current message before the direction changes.
             MessageService.Dispose();
 
-            if (Page.SelectedDirection == TranslationDirection.SanEng)
+            if (Page.SelectedDirection == TranslationDirection.DevaEng)
             {
                 ActionBar.Menu.SecondItem.Icon = Designer.Theme.EngDevaIcon;
-                Page.SelectedDirection = TranslationDirection.EngSan;
+                Page.SelectedDirection = TranslationDirection.EngDeva;
                 tglBtnMode.Hide();
             }
             else
             {
                 ActionBar.Menu.SecondItem.Icon = Designer.Theme.DevaEngIcon;
-                Page.SelectedDirection = TranslationDirection.SanEng;
+                Page.SelectedDirection = TranslationDirection.DevaEng;
                 tglBtnMode.Show();
             }
         }

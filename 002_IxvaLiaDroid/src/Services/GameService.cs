@@ -119,7 +119,7 @@ namespace IxvaLia.Droid.Services
 
                 // In Latin script only the question word is transcribed. The answers are English
                 // translations and are left as they are.
-                if (Settings.PreferableScript == SanskritScript.Lat)
+                if (Settings.PreferableScript == SanskritScript.Latin)
                 {
                     ObservableCollection<QuestionAnswersWord> transformed =
                         new ObservableCollection<QuestionAnswersWord>();
@@ -224,7 +224,7 @@ namespace IxvaLia.Droid.Services
                     }
                 }
 
-                if (Settings.PreferableScript == SanskritScript.Lat)
+                if (Settings.PreferableScript == SanskritScript.Latin)
                 {
                     ObservableCollection<QuestionAnswersWord> transformed =
                         new ObservableCollection<QuestionAnswersWord>();

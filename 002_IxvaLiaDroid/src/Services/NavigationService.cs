@@ -98,7 +98,7 @@ namespace IxvaLia.Droid.Services
                             if (string.IsNullOrEmpty(gender))
                                 gender = "a";
 
-                            var genderValue = Enum.TryParse(gender, out SanGenderLatinShort parsedGender) ? parsedGender : SanGenderLatinShort.Masculine;
+                            var genderValue = Enum.TryParse(gender, out SanGenderLatinShort parsedGender) ? parsedGender : SanGenderLatinShort.m;
 
                             intent = new Intent(context, typeof(ConjugationPage));
                             intent.PutExtra("name", word);
@@ -243,8 +243,8 @@ namespace IxvaLia.Droid.Services
                 if (result is SanConjugationTypeLatin conjugationType)
                     return conjugationType;
             }
-            // Empty or unparsable types fall back to Affirmative.
-            return SanConjugationTypeLatin.Affirmative;
+            // Empty or unparsable types fall back to Normal.
+            return SanConjugationTypeLatin.Normal;
         }
     }
 }

@@ -72,7 +72,7 @@ namespace IxvaLia.Droid.Templates
 
 			TextView txtSearchedWord = view.FindViewById<TextView>(Resource.Id.search_word_text);
 
-			string text = Settings.PreferableScript == SanskritScript.Redensek ? Words[position] : TextServices.ToTranscription(Words[position]);
+			string text = Settings.PreferableScript == SanskritScript.Devanagari ? Words[position] : TextServices.ToTranscription(Words[position]);
 
 			txtSearchedWord.Text = text;
 			ImageView imgDelete = view.FindViewById<ImageView>(Resource.Id.img_delete);

@@ -71,9 +71,9 @@ namespace IxvaLia.Droid.Templates
 			var word = Words[position];
 			view = layoutInflater.Inflate(Resource.Layout.search_history_row, parent, false);
 			TextView txtSearchedWord = view.FindViewById<TextView>(Resource.Id.search_word_text);
-			// Words are shown as stored when the preferred script is Redensek and are transcribed
+			// Words are shown as stored when the preferred script is Devanagari and are transcribed
 			// otherwise.
-			string text = Settings.PreferableScript == SanskritScript.Redensek ? word : TextServices.ToTranscription(word);
+			string text = Settings.PreferableScript == SanskritScript.Devanagari ? word : TextServices.ToTranscription(word);
 			txtSearchedWord.Text = text;
 			ImageView imgDelete = view.FindViewById<ImageView>(Resource.Id.img_delete);
 			// The deletion waits for a press animation, a release animation and then a collapse of

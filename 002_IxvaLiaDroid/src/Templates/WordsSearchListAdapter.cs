@@ -142,8 +142,8 @@ namespace IxvaLia.Droid.Templates
 				content.TranslationX = unTouchArea;
 			}
 
-			// Redensek shows the stored name; any other script shows its transcription.
-			string text = Settings.PreferableScript == SanskritScript.Redensek ? word.Name : TextServices.ToTranscription(word.Name);
+			// Devanagari shows the stored name; any other script shows its transcription.
+			string text = Settings.PreferableScript == SanskritScript.Devanagari ? word.Name : TextServices.ToTranscription(word.Name);
 			txtWord.Text = text;
 
 			return view;

@@ -32,8 +32,7 @@ namespace IxvaLia.Core.Pages
         public enum LoadStatus
         {
             Finished,
-            Fail,
-            Loaded = Finished
+            Fail
         }
 
         public ObservableTokenSource RecreateTokenSource(ObservableTokenSource tokenSource, int timeout = defaultTimeout)

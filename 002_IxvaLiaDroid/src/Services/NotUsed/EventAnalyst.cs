@@ -26,13 +26,13 @@ namespace IxvaLia.Droid.Services.NotUsed
             {
                 switch (IxvaLia.Core.Settings.SearchMode)
                 {
-                    case SearchMode.WholeWord:
+                    case SearchMode.Strict:
                         mode = "Words Search";
                         break;
-                    case SearchMode.PartOfWord:
+                    case SearchMode.NonStrict:
                         mode = "??";
                         break;
-                    case SearchMode.BetweenIx:
+                    case SearchMode.BaseForms:
                         mode = "Origin Forms";
                         break;
                 }
@@ -40,13 +40,13 @@ namespace IxvaLia.Droid.Services.NotUsed
             }
             switch (IxvaLia.Core.Settings.SearchMode)
             {
-                case SearchMode.WholeWord:
+                case SearchMode.Strict:
                     mode = "Whole Word";
                     break;
-                case SearchMode.PartOfWord:
+                case SearchMode.NonStrict:
                     mode = "Part Of Word";
                     break;
-                case SearchMode.BetweenIx:
+                case SearchMode.BaseForms:
                     mode = "Origin Forms";
                     break;
             }
