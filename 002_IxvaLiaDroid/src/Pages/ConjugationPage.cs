@@ -341,8 +341,8 @@ namespace IxvaLia.Droid.Pages
         }
 
         /// <summary>
-        /// Picker for the four tense/mood tables. Any dialog already open is dismissed first, so
-        /// there is only one at a time.
+        /// Picker for the four conjugation types (normal, causative, desiderative, intensive). Any
+        /// dialog already open is dismissed first, so there is only one at a time.
         /// </summary>
         private void ShowConjugationSubMenu()
         {
