@@ -288,8 +288,8 @@ namespace NorraZo.Core.Services
 
 		private static void AddRedirectAttributes(string text, int startInd, SanDictionaries dictionary, ObservableCollection<AttributedPart> attr)
 		{
-			// translationText is the suffix from startInd, so local positions are added back to startInd
-			// when spans are recorded.
+			// translationText is the suffix from startInd, so local positions are added back to
+			// startInd when spans are recorded.
 			string translationText = text.Remove(0, startInd);
 			switch (dictionary)
 			{
